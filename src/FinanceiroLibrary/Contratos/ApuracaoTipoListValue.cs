@@ -1,7 +1,5 @@
 using Csla;
 using System;
-using FinanceiroLibrary.Properties;
-using Util.Library;
 
 namespace FinanceiroLibrary.Contratos
 {

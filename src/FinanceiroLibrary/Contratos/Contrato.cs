@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using CoreLibrary;
 using Csla;
 using Csla.Data;
-using Csla.Security;
 using Csla.Validation;
 using OtimizaCsla;
 using System.Text.RegularExpressions;
@@ -1123,6 +1122,7 @@ namespace FinanceiroLibrary.Contratos
                 {
                     dia = dias[0];
                     dataFaturamento = dataFaturamento.AddMonths(1);
+                    dia = Math.Min(dia, DateTime.DaysInMonth(dataFaturamento.Year, dataFaturamento.Month));
                     dataFaturamento = dataFaturamento.AddDays(dia - dataFaturamento.Day);
                 }
             }
@@ -1171,7 +1171,7 @@ namespace FinanceiroLibrary.Contratos
             String nome = String.Empty;
             if (_contatoId == Guid.Empty) return nome;
 
-            if (_contatoCpfCnpj == null)
+            if (String.IsNullOrEmpty(_contatoCpfCnpj))
                 nome = _contatoNomeRazaoSocial;
             else
                 nome = _contatoCpfCnpj + " - " + _contatoNomeRazaoSocial;

@@ -5,8 +5,8 @@ using System.Windows.Forms;
 using Csla;
 using Csla.Core;
 using Csla.Data;
-using TalberiaCoreSF;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 using CoreLibrary;
 
 namespace FinanceiroLibrary.Contratos

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using CoreLibrary;
 using Csla;
 using Csla.Data;
@@ -423,7 +423,7 @@ namespace FinanceiroLibrary.Eventos
 
 		private void DataPortal_Fetch(Criteria criteria)
 		{
-			using (CytatorSqlConnection cn = new CytatorSqlConnection(CoreDatabase.PrincipalConnections))
+			using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
 			{
 				try
 				{
@@ -437,9 +437,9 @@ namespace FinanceiroLibrary.Eventos
 			}
 		}
 
-		private void ExecuteFetch(CytatorSqlConnection cn, Criteria criteria)
+		private void ExecuteFetch(OtmSqlConnection cn, Criteria criteria)
 		{
-			using (CytatorSqlCommand cm = cn.CreateCommand())
+			using (OtmSqlCommand cm = cn.CreateCommand())
 			{
 				cm.CommandType = CommandType.StoredProcedure;
 				cm.CommandText = "Financeiro_Eventos_Get";
@@ -497,7 +497,7 @@ namespace FinanceiroLibrary.Eventos
 
 		protected override void DataPortal_Insert()
 		{
-			using (CytatorSqlConnection cn = new CytatorSqlConnection(CoreDatabase.PrincipalConnections))
+			using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
 			{
 				try
 				{
@@ -512,9 +512,9 @@ namespace FinanceiroLibrary.Eventos
 			}
 		}
 
-		private void ExecuteInsert(CytatorSqlConnection cn)
+		private void ExecuteInsert(OtmSqlConnection cn)
 		{
-			using (CytatorSqlCommand cm = cn.CreateCommand())
+			using (OtmSqlCommand cm = cn.CreateCommand())
 			{
 				cm.CommandType = CommandType.StoredProcedure;
 				cm.CommandText = "Financeiro_Eventos_Add";
@@ -531,7 +531,7 @@ namespace FinanceiroLibrary.Eventos
 			}
 		}
 
-		private void AddInsertParameters(CytatorSqlCommand cm)
+		private void AddInsertParameters(OtmSqlCommand cm)
 		{
 			cm.Parameters.AddWithValue("@Id", _id);
 			cm.Parameters.AddWithValue("@UnidadeOrganizacionalId", _unidadeOrganizacionalId);
@@ -566,7 +566,7 @@ namespace FinanceiroLibrary.Eventos
 
 		protected override void DataPortal_Update()
 		{
-			using (CytatorSqlConnection cn = new CytatorSqlConnection(_databaseConnection))
+			using (OtmSqlConnection cn = new OtmSqlConnection(_databaseConnection))
 			{
 				try
 				{
@@ -584,9 +584,9 @@ namespace FinanceiroLibrary.Eventos
 			}
 		}
 
-		private void ExecuteUpdate(CytatorSqlConnection cn)
+		private void ExecuteUpdate(OtmSqlConnection cn)
 		{
-			using (CytatorSqlCommand cm = cn.CreateCommand())
+			using (OtmSqlCommand cm = cn.CreateCommand())
 			{
 				cm.CommandType = CommandType.StoredProcedure;
 				cm.CommandText = "Financeiro_Eventos_Update";
@@ -602,7 +602,7 @@ namespace FinanceiroLibrary.Eventos
 			}
 		}
 
-		private void AddUpdateParameters(CytatorSqlCommand cm)
+		private void AddUpdateParameters(OtmSqlCommand cm)
 		{
 			cm.Parameters.AddWithValue("@Id", _id);
 			cm.Parameters.AddWithValue("@UnidadeOrganizacionalId", _unidadeOrganizacionalId);
@@ -631,7 +631,7 @@ namespace FinanceiroLibrary.Eventos
 			cm.Parameters.AddWithValue("@VersaoBancoHistoricos", _versaoBancoHistoricos);
 		}
 
-		private void UpdateChildren(CytatorSqlConnection cn)
+		private void UpdateChildren(OtmSqlConnection cn)
 		{
 		}
 
@@ -646,7 +646,7 @@ namespace FinanceiroLibrary.Eventos
 
 		private void DataPortal_Delete(DeleteCriteria criteria)
 		{
-			using (CytatorSqlConnection cn = new CytatorSqlConnection(CoreDatabase.PrincipalConnections))
+			using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
 			{
 				try
 				{
@@ -660,9 +660,9 @@ namespace FinanceiroLibrary.Eventos
 			}
 		}
 
-		private void ExecuteDelete(CytatorSqlConnection cn, DeleteCriteria criteria)
+		private void ExecuteDelete(OtmSqlConnection cn, DeleteCriteria criteria)
 		{
-			using (CytatorSqlCommand cm = cn.CreateCommand())
+			using (OtmSqlCommand cm = cn.CreateCommand())
 			{
 				cm.CommandType = CommandType.StoredProcedure;
 				cm.CommandText = "Financeiro_Eventos_Delete";
@@ -694,7 +694,7 @@ namespace FinanceiroLibrary.Eventos
 			return child;
 		}
 
-		internal void DeleteChild(CytatorSqlConnection cn)
+		internal void DeleteChild(OtmSqlConnection cn)
 		{
 			if (!base.IsDirty) return;
 			if (base.IsNew) return;

@@ -2,8 +2,7 @@ using System;
 using System.Web;
 using Csla;
 using Csla.Data;
-using Talberia;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using CoreLibrary;
 
 namespace FinanceiroLibrary.Contratos

@@ -3,12 +3,9 @@ using System.Xml.Serialization;
 using System.Data;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using Otimiza.DataObject;
-using Otimiza.Csla;
-using Otimiza.DataAccess;
+using Csla;
 using FinanceiroLibrary;
 using FinanceiroLibrary.Contratos;
-using CoreLibrary.Cadastros.Contatos;
 
 namespace FinanceiroLibrary.Contratos
 {

@@ -643,7 +643,7 @@ namespace FinanceiroLibrary.Contratos
                 var dataVencimento = DateTime.MinValue;
                 if (DateTime.TryParse(_dataVencimento, out dataVencimento)) dataVencimento = dataVencimento.AddDays(1);
                 if (dataVencimento != DateTime.MinValue)
-                    filter.Append(String.Format("DataEmissao < '{0}' AND ", dataVencimento.ToString("s")));
+                    filter.Append(String.Format("DataVencimento < '{0}' AND ", dataVencimento.ToString("s")));
             }
 
 

@@ -1,0 +1,34 @@
+// Stand-in for the maker's OtimizaCsla (also called TalberiaCsla): the filter text helpers, the search-filter
+// interface and the attributes that the library's classes use.
+using System;
+
+namespace OtimizaCsla
+{
+    /// <summary>Makes user text safe inside a quoted SQL literal of a filter.</summary>
+    public static class FilterParser
+    {
+        public static string Parse(string value)
+        {
+            return value == null ? string.Empty : value.Replace("'", "''");
+        }
+
+        /// <summary>string.Format with each argument made safe by Parse.</summary>
+        public static string Format(string format, params object[] args)
+        {
+            var parsed = new object[args.Length];
+            for (var i = 0; i < args.Length; i++) parsed[i] = Parse(Convert.ToString(args[i]));
+            return string.Format(format, parsed);
+        }
+    }
+
+    /// <summary>A search form that builds the WHERE text of a list.</summary>
+    public interface ISearchBase
+    {
+        string Filter { get; }
+        string GetFilter();
+    }
+
+    /// <summary>Marks a property whose change raises no notification of its own.</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class NotNotifyPropertyChangeAttribute : Attribute { }
+}
