@@ -6,8 +6,14 @@ using Csla.Validation;
 
 namespace Csla.Core
 {
+    /// <summary>What the data portal saves: a business object or an editable list.</summary>
+    internal interface ISavable
+    {
+        void SaveSelf();
+    }
+
     [Serializable]
-    public abstract class BusinessBase : INotifyPropertyChanged
+    public abstract class BusinessBase : INotifyPropertyChanged, ISavable
     {
         [NonSerialized]
         private PropertyChangedEventHandler _propertyChanged;
@@ -137,7 +143,7 @@ namespace Csla.Core
         protected virtual void DataPortal_DeleteSelf() { throw new NotSupportedException("DeleteSelf"); }
 
         /// <summary>Runs the insert, update or delete that the object's state asks for, then marks it saved.</summary>
-        internal void SaveSelf()
+        void ISavable.SaveSelf()
         {
             if (IsDeleted)
             {
@@ -154,6 +160,18 @@ namespace Csla.Core
                 DataPortal_Update();
                 MarkOld();
             }
+        }
+
+        /// <summary>A copy of the object, with its rules bound to the copy.</summary>
+        protected object CloneObject()
+        {
+            var copy = (BusinessBase)MemberwiseClone();
+            copy._propertyChanged = null;
+            copy._validationRules = null;
+            copy.AddInstanceBusinessRules();
+            copy.AddBusinessRules();
+            copy.ValidationRules.CheckRules();
+            return copy;
         }
 
         internal void MarkFetched() { MarkOld(); }
@@ -175,6 +193,11 @@ namespace Csla
             if (!IsValid && !IsDeleted) throw new ValidationException("O objeto não é válido para ser salvo: " + BrokenRulesCollection);
             if (!IsDirty) return (T)this;
             return DataPortal.Update((T)this);
+        }
+
+        public virtual T Clone()
+        {
+            return (T)CloneObject();
         }
 
         public override bool Equals(object obj)

@@ -44,9 +44,9 @@ namespace Csla
 
         public static T Update<T>(T obj)
         {
-            var business = obj as Core.BusinessBase;
-            if (business == null) throw new NotSupportedException("Objeto sem acesso a dados: " + typeof(T).Name);
-            Run(business.SaveSelf);
+            var savable = obj as Core.ISavable;
+            if (savable == null) throw new NotSupportedException("Objeto sem acesso a dados: " + typeof(T).Name);
+            Run(savable.SaveSelf);
             return obj;
         }
 

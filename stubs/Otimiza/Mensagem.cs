@@ -59,7 +59,7 @@ namespace OtimizaCoreSF
         }
     }
 
-    public static class MensagemErroSF
+    public static partial class MensagemErroSF
     {
         public const string RegistroNaoEncontrado = "Registro de {0} não encontrado.";
         public const string ObjetoNaoValido = "Os dados informados não são válidos:\r\n{0}";
@@ -69,7 +69,7 @@ namespace OtimizaCoreSF
         public const string FalhaAoExcluir = "Falha ao excluir o registro: {0}";
     }
 
-    public static class MensagemDefeitoSF
+    public static partial class MensagemDefeitoSF
     {
         public const string ArgumentoNulo = "Argumento nulo informado ao método. {0}";
     }

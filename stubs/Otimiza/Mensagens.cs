@@ -2,13 +2,13 @@
 // each name that the library uses.
 namespace Mensagens
 {
-    public static class MensagemErro
+    public static partial class MensagemErro
     {
         public const string FalhaAoSalvar = "Falha ao salvar: {0}";
         public const string FalhaAoExcluir = "Falha ao excluir: {0}";
     }
 
-    public static class MensagemRestricao
+    public static partial class MensagemRestricao
     {
         public const string IX_Financeiro_Contratos_Numero_UnidadeOrganizacionalId = "Já existe um contrato com o número {0} nesta unidade organizacional.";
         public const string FK_Financeiro_PagamentosPeriodicos_Financeiro_Contratos = "O contrato não pode ser excluído: há pagamentos periódicos vinculados a ele.";
