@@ -441,7 +441,7 @@ namespace FinanceiroLibrary.GruposGerenciaisDadosAdicionais
 		/// </summary>
 		protected override void DataPortal_DeleteSelf()
 		{
-			DataPortal_Delete(new Criteria(_grupoGerencialId));
+			DataPortal_Delete(new DeleteCriteria(_grupoGerencialId));
 		}
 
 		/// <summary>

@@ -132,6 +132,13 @@ namespace Csla
         public DatabaseValidationException(string message) : base(message) { }
     }
 
+    /// <summary>A fetch by key found no row.</summary>
+    [Serializable]
+    public class RowNotFoundException : Exception
+    {
+        public RowNotFoundException() : base("Registro não encontrado.") { }
+    }
+
     [Serializable]
     public class DatabaseConnectionException : Exception
     {

@@ -5,6 +5,10 @@ CREATE TABLE Principal_GruposGerenciais (
     Id CHAR(36) NOT NULL PRIMARY KEY,
     Nome VARCHAR(255) NOT NULL
 );
+-- The management group's details that the financial data list shows.
+ALTER TABLE Principal_GruposGerenciais ADD COLUMN NomeIdentificacaoRapida VARCHAR(50) NOT NULL DEFAULT '',
+    ADD COLUMN Observacao VARCHAR(255) NOT NULL DEFAULT '', ADD COLUMN ResponsavelNome VARCHAR(255) NOT NULL DEFAULT '',
+    ADD COLUMN ResponsavelTelefoneDDD VARCHAR(4) NOT NULL DEFAULT '', ADD COLUMN ResponsavelTelefone VARCHAR(20) NOT NULL DEFAULT '';
 
 CREATE TABLE Principal_UnidadesOrganizacionais (
     Id CHAR(36) NOT NULL PRIMARY KEY,

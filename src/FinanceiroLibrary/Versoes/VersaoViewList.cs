@@ -375,7 +375,7 @@ namespace FinanceiroLibrary.Versoes
 
             try
             {
-                businessObject = VersaoViewListInfo.Get(string.Empty, "Id DESC", 1, 1);
+                businessObject = VersaoViewListInfo.Get(string.Empty, "MajorVersion DESC, MinorVersion DESC, BuildNumber DESC, RevisionVersion DESC", 1, 1);
             }
             catch (Exception ex)
             {

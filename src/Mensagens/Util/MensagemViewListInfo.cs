@@ -174,7 +174,7 @@ namespace FinanceiroLibrary.Email
 
         public static MensagemViewListInfo GetByGrupoGerencial(Guid grupoGerencialId, int rowStart, int rowEnd)
         {
-            return Get(FilterParser.Format("GrupoGerencialId LIKE '{0}' ORDER BY Nome", grupoGerencialId), string.Empty, rowStart, rowEnd, false);
+            return Get(FilterParser.Format("GrupoGerencialId LIKE '{0}'", grupoGerencialId), "Nome", rowStart, rowEnd, false);
         }
 
         public static MensagemViewListInfo GetByNome(Guid grupoGerencialId, string filter)
@@ -184,7 +184,7 @@ namespace FinanceiroLibrary.Email
 
         public static MensagemViewListInfo GetByNome(Guid grupoGerencialId, string filter, int rowStart, int rowEnd)
         {
-            return Get(FilterParser.Format("(Nome LIKE '%{0}%') AND (GrupoGerencialId LIKE '{1}') ORDER BY Nome", filter, grupoGerencialId), string.Empty, rowStart, rowEnd, false);
+            return Get(FilterParser.Format("(Nome LIKE '%{0}%') AND (GrupoGerencialId LIKE '{1}')", filter, grupoGerencialId), "Nome", rowStart, rowEnd, false);
         }
 
         public static MensagemViewListInfo GetByNomeExato(Guid grupoGerencialId, string filter)

@@ -10,12 +10,9 @@ using System.IO;
 using System.Data.SqlClient;
 using Csla;
 using Csla.Validation;
-using Csla.Serialization;
-using Csla.Serialization.Mobile;
 using Csla.Data;
 
 using OtimizaCsla;
-using OtimizaCsla.Validation.CommonRules;
 
 using CoreLibrary;
 

@@ -3,8 +3,6 @@ using Csla;
 using Csla.Data;
 using CoreLibrary;
 using OtimizaCsla;
-using Otimiza.Csla;
-using Otimiza.Windows;
 
 namespace FinanceiroLibrary.GruposGerenciaisDadosAdicionais
 {
