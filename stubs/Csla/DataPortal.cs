@@ -133,6 +133,12 @@ namespace Csla
     }
 
     [Serializable]
+    public class RowNotFoundException : Exception
+    {
+        public RowNotFoundException() : base("Registro não encontrado.") { }
+    }
+
+    [Serializable]
     public class DatabaseConnectionException : Exception
     {
         public DatabaseConnectionException(object connection, Exception innerException)

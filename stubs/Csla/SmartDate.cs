@@ -68,6 +68,10 @@ namespace Csla
 
         public override int GetHashCode() { return Date.GetHashCode(); }
 
+        public static bool operator ==(SmartDate date, DateTime value) { return date.Date == value; }
+
+        public static bool operator !=(SmartDate date, DateTime value) { return date.Date != value; }
+
         public int CompareTo(object obj)
         {
             if (obj is SmartDate) return Date.CompareTo(((SmartDate)obj).Date);

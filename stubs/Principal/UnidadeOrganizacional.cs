@@ -14,11 +14,34 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
     {
         private Guid _id;
         private string _nomeRazaoSocial = string.Empty;
+        private string _nomeFantasia = string.Empty;
+        private Guid _grupoGerencialId;
 
         private UnidadeOrganizacional() { }
 
         public Guid Id { get { return _id; } }
         public string NomeRazaoSocial { get { return _nomeRazaoSocial; } }
+        public string NomeFantasia { get { return _nomeFantasia; } }
+        public Guid GrupoGerencialId { get { return _grupoGerencialId; } }
+
+        /// <summary>The trade name, or the company name when the unit has none.</summary>
+        public string NomeFantasiaOuRazaoSocial
+        {
+            get { return string.IsNullOrEmpty(_nomeFantasia) ? _nomeRazaoSocial : _nomeFantasia; }
+        }
+
+        /// <summary>The user may see the unit: holds the role Principal_UnidadeOrganizacionalGet_{id}.</summary>
+        public static bool CanGetObject(Guid id)
+        {
+            return ApplicationContext.User.IsInRole(string.Format("Principal_UnidadeOrganizacionalGet_{0}", id));
+        }
+
+        /// <summary>The unit's trade name (or company name); empty when there is no such unit.</summary>
+        public static string ObterNomeFantasia(Guid id)
+        {
+            UnidadeOrganizacional unidade;
+            return TryGet(id, out unidade).Sucesso ? unidade.NomeFantasiaOuRazaoSocial : string.Empty;
+        }
 
         protected override object GetIdValue() { return _id; }
 
@@ -52,13 +75,15 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                 using (var cm = cn.CreateCommand())
                 {
                     cm.CommandType = CommandType.Text;
-                    cm.CommandText = "SELECT Id, NomeRazaoSocial FROM dbo.Principal_UnidadesOrganizacionais WHERE Id = @Id";
+                    cm.CommandText = "SELECT Id, NomeRazaoSocial, NomeFantasia, GrupoGerencialId FROM dbo.Principal_UnidadesOrganizacionais WHERE Id = @Id";
                     cm.Parameters.AddWithValue("@Id", id);
                     using (var dr = new SafeDataReader(cm.ExecuteReader()))
                     {
                         if (!dr.Read()) return;
                         _id = dr.GetGuid("Id");
                         _nomeRazaoSocial = dr.GetString("NomeRazaoSocial");
+                        _nomeFantasia = dr.GetString("NomeFantasia");
+                        _grupoGerencialId = dr.GetGuid("GrupoGerencialId");
                     }
                 }
             }

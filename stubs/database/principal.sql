@@ -11,6 +11,7 @@ CREATE TABLE Principal_UnidadesOrganizacionais (
     GrupoGerencialId CHAR(36) NOT NULL,
     NomeRazaoSocial VARCHAR(255) NOT NULL,
     NomeFantasia VARCHAR(255) NOT NULL DEFAULT '',
+    NomeIdentificacaoRapida VARCHAR(50) NOT NULL DEFAULT '',
     CONSTRAINT FK_Principal_UnidadesOrganizacionais_Principal_GruposGerenciais FOREIGN KEY (GrupoGerencialId) REFERENCES Principal_GruposGerenciais (Id)
 );
 

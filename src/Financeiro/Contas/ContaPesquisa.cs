@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 using System.Text;
-using FiscalLibrary;
-using TalberiaCsla;
+using OtimizaCsla;
 
 namespace FinanceiroLibrary.Contas
 {

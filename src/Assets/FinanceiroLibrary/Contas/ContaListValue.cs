@@ -6,9 +6,7 @@ using Csla.Data;
 using System.Data;
 using CoreLibrary;
 using PrincipalLibrary;
-using FiscalLibrary;
-using TalberiaCoreSF;
-using OfxLibrary;
+using OtimizaCoreSF;
 using PrincipalLibrary.UnidadesOrganizacionais;
 
 namespace FinanceiroLibrary.Contas

@@ -3,13 +3,6 @@ using System.Web;
 using System.Web.UI;
 using Csla;
 using Csla.Data;
-using Talberia.Library;
-using Talberia.CayenneData.Administrativo;
-using Talberia.CayenneData.Estoque;
-using Talberia.CayenneData.Financeiro;
-using Talberia.CayenneData.Fiscal;
-using Talberia;
-using Talberia.Core;
 namespace FinanceiroLibrary.Contas
 {
 	[Serializable()]

@@ -50,7 +50,7 @@ namespace FinanceiroLibrary.Contas
       if (string.IsNullOrEmpty(filter))
         filter = string.Format("GrupoGerencialId='{0}'" , grupoGerencialId);
       else
-        filter += string.Format(" AND GrupoGerencialId='{0}'" , grupoGerencialId);
+        filter = string.Format("({0}) AND GrupoGerencialId='{1}'", filter, grupoGerencialId);
       return DataPortal.Fetch<ContaConsultaViewListInfo>(new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true, podeVerTodasContas));
     }
 

@@ -1,8 +1,5 @@
 using System;
 using System.ComponentModel;
-using Talberia.Csla;
-using TalberiaCsla;
-using TalberiaCoreSF;
 using CoreLibrary;
 using Csla;
 using Csla.Data;

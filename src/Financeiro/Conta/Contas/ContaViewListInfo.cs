@@ -1,7 +1,6 @@
 using System;
-using Talberia.Csla;
-using TalberiaCsla;
-using TalberiaCoreSF;
+using OtimizaCsla;
+using OtimizaCoreSF;
 using CoreLibrary;
 using Csla;
 using Csla.Data;
@@ -130,7 +129,7 @@ namespace FinanceiroLibrary.Contas
 
       protected override void DataPortal_Execute()
       {
-        using (CytatorSqlConnection cn = new CytatorSqlConnection(CoreDatabase.PrincipalConnections))
+        using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
         {
           try
           {
@@ -141,7 +140,7 @@ namespace FinanceiroLibrary.Contas
             throw new DatabaseConnectionException(cn.SqlConnection, ex);
           }
 
-          using (CytatorSqlCommand cm = cn.CreateCommand())
+          using (OtmSqlCommand cm = cn.CreateCommand())
           {
             string where = "SELECT count(*) FROM dbo.Financeiro_Contas_View";
             if (_filter != string.Empty)
@@ -185,7 +184,7 @@ namespace FinanceiroLibrary.Contas
 
       protected override void DataPortal_Execute()
       {
-        using (CytatorSqlConnection cn = new CytatorSqlConnection(CoreDatabase.PrincipalConnections))
+        using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
         {
           try
           {
@@ -196,7 +195,7 @@ namespace FinanceiroLibrary.Contas
             throw new DatabaseConnectionException(cn.SqlConnection, ex);
           }
 
-          using (CytatorSqlCommand cm = cn.CreateCommand())
+          using (OtmSqlCommand cm = cn.CreateCommand())
           {
             string where = "SELECT Id FROM dbo.Financeiro_Contas_View";
             if (_filter != string.Empty)
@@ -232,7 +231,7 @@ namespace FinanceiroLibrary.Contas
     {
       RaiseListChangedEvents = false;
       IsReadOnly = false;
-      using (CytatorSqlConnection cn = new CytatorSqlConnection(CoreDatabase.PrincipalConnections))
+      using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
       {
         try
         {
@@ -252,7 +251,7 @@ namespace FinanceiroLibrary.Contas
       ProcessarTotalizadores();
     }
 
-    private void ExecuteFetch(CytatorSqlConnection cn, FilterCriteria criteria)
+    private void ExecuteFetch(OtmSqlConnection cn, FilterCriteria criteria)
     {
       string selectFilter = string.Empty;
       if (criteria.Filter != string.Empty)
@@ -279,7 +278,7 @@ namespace FinanceiroLibrary.Contas
         select = String.Format("SELECT * FROM dbo.Financeiro_Contas_View{0}{1}", selectFilter, selectOrder);
       }
 
-      using (CytatorSqlCommand cmd = cn.CreateCommand())
+      using (OtmSqlCommand cmd = cn.CreateCommand())
       {
         cmd.CommandType = CommandType.Text;
         cmd.CommandText = select;
@@ -344,9 +343,9 @@ namespace FinanceiroLibrary.Contas
 
     #region " Mensagens "
     
-    public static TalberiaCoreSF.Mensagem TryGet(string filter, out ContaViewListInfo businessObject, bool verTodasAsContas)
+    public static OtimizaCoreSF.Mensagem TryGet(string filter, out ContaViewListInfo businessObject, bool verTodasAsContas)
     {
-      TalberiaCoreSF.Mensagem m = new TalberiaCoreSF.Mensagem();
+      OtimizaCoreSF.Mensagem m = new OtimizaCoreSF.Mensagem();
       businessObject = null;
       try
       {
@@ -359,9 +358,9 @@ namespace FinanceiroLibrary.Contas
       return m;
     }
 
-    public static TalberiaCoreSF.Mensagem TryGet(string filter, string sortOrder, out ContaViewListInfo businessObject)
+    public static OtimizaCoreSF.Mensagem TryGet(string filter, string sortOrder, out ContaViewListInfo businessObject)
     {
-      TalberiaCoreSF.Mensagem m = new TalberiaCoreSF.Mensagem();
+      OtimizaCoreSF.Mensagem m = new OtimizaCoreSF.Mensagem();
       businessObject = null;
       try
       {
@@ -374,9 +373,9 @@ namespace FinanceiroLibrary.Contas
       return m;
     }
 
-    public static TalberiaCoreSF.Mensagem TryGet(string filter, string sortOrder, int rowStart, int rowEnd, out ContaViewListInfo businessObject, bool visualizandoMovimentacao)
+    public static OtimizaCoreSF.Mensagem TryGet(string filter, string sortOrder, int rowStart, int rowEnd, out ContaViewListInfo businessObject, bool visualizandoMovimentacao)
     {
-      TalberiaCoreSF.Mensagem m = new TalberiaCoreSF.Mensagem();
+      OtimizaCoreSF.Mensagem m = new OtimizaCoreSF.Mensagem();
       businessObject = null;
       try
       {
@@ -389,9 +388,9 @@ namespace FinanceiroLibrary.Contas
       return m;
     }
 
-    public static TalberiaCoreSF.Mensagem TryGet(string filter, string sortOrder, int rowStart, int rowEnd, out ContaViewListInfo businessObject)
+    public static OtimizaCoreSF.Mensagem TryGet(string filter, string sortOrder, int rowStart, int rowEnd, out ContaViewListInfo businessObject)
     {
-      TalberiaCoreSF.Mensagem m = new TalberiaCoreSF.Mensagem();
+      OtimizaCoreSF.Mensagem m = new OtimizaCoreSF.Mensagem();
       businessObject = null;
       try
       {
@@ -404,9 +403,9 @@ namespace FinanceiroLibrary.Contas
       return m;
     }
 
-    public static TalberiaCoreSF.Mensagem TryGetCount(out int count)
+    public static OtimizaCoreSF.Mensagem TryGetCount(out int count)
     {
-      TalberiaCoreSF.Mensagem m = new TalberiaCoreSF.Mensagem();
+      OtimizaCoreSF.Mensagem m = new OtimizaCoreSF.Mensagem();
       count = 0;
       try
       {
@@ -419,9 +418,9 @@ namespace FinanceiroLibrary.Contas
       return m;
     }
 
-    public static TalberiaCoreSF.Mensagem TryGetCount(string filter, out int count)
+    public static OtimizaCoreSF.Mensagem TryGetCount(string filter, out int count)
     {
-      TalberiaCoreSF.Mensagem m = new TalberiaCoreSF.Mensagem();
+      OtimizaCoreSF.Mensagem m = new OtimizaCoreSF.Mensagem();
       count = 0;
       try
       {
@@ -434,9 +433,9 @@ namespace FinanceiroLibrary.Contas
       return m;
     }
 
-    public static TalberiaCoreSF.Mensagem TryGetById(string filter, out int id)
+    public static OtimizaCoreSF.Mensagem TryGetById(string filter, out int id)
     {
-      Mensagem m = new TalberiaCoreSF.Mensagem();
+      Mensagem m = new OtimizaCoreSF.Mensagem();
       id = 0;
       try
       {

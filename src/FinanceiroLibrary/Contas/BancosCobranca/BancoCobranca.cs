@@ -4,10 +4,8 @@ using System.Data;
 using System.ComponentModel;
 using Mensagens;
 using Csla;
-using Csla.Security;
 using Csla.Validation;
 using Csla.Data;
-using Talberia;
 using CoreLibrary;
 using PrincipalLibrary;
 using PrincipalLibrary.Historicos;
@@ -372,7 +370,7 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
 		
 		protected override void DataPortal_DeleteSelf()
 		{
-			DataPortal_Delete(new Criteria(_id));
+			DataPortal_Delete(new DeleteCriteria(_id));
 		}
 		
 		private void DataPortal_Delete(DeleteCriteria criteria)
@@ -492,10 +490,10 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
         /// <param name="id" type="Guid">Id do objeto</param>
         /// <param name="businessObject" type="ByRef - BusinessObject">Objeto a ser criado</param>
         /// <param name="verificarHasData" type="bool">Se a busca atentica que retornou dados</param>
-        /// <returns type="TalberiaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro ou o registro não exista</returns>
-        public static TalberiaCoreSF.Mensagem TryGet(Guid id, out BancoCobranca businessObject, bool verificarHasData)
+        /// <returns type="OtimizaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro ou o registro não exista</returns>
+        public static OtimizaCoreSF.Mensagem TryGet(Guid id, out BancoCobranca businessObject, bool verificarHasData)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             try
@@ -504,13 +502,13 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return mensagem;
             }
 
             if (verificarHasData && !businessObject.HasData)
             {
-                mensagem = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemErroSF.RegistroNaoEncontrado, businessObject.GetType().Name));
+                mensagem = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.RegistroNaoEncontrado, businessObject.GetType().Name));
                 return mensagem;
             }
             return mensagem;
@@ -521,8 +519,8 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
         /// </summary>
         /// <param name="id" type="Guid">Id do objeto</param>
         /// <param name="businessObject" type="ByRef - BusinessObject">Objeto a ser criado</param>
-        /// <returns type="TalberiaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro ou o registro não exista</returns>
-        public static TalberiaCoreSF.Mensagem TryGet(Guid id, out BancoCobranca businessObject)
+        /// <returns type="OtimizaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro ou o registro não exista</returns>
+        public static OtimizaCoreSF.Mensagem TryGet(Guid id, out BancoCobranca businessObject)
         {
             return BancoCobranca.TryGet(id, out businessObject, true);
         }
@@ -530,10 +528,10 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
         /// Retorna um novo objeto de negócio
         /// </summary>
         /// <param name="businessObject" type="ByRef - BusinessObject">Objeto a ser criado</param>
-        /// <returns type="TalberiaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro</returns>
-        public static TalberiaCoreSF.Mensagem TryNew(out BancoCobranca businessObject)
+        /// <returns type="OtimizaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro</returns>
+        public static OtimizaCoreSF.Mensagem TryNew(out BancoCobranca businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
             try
             {
@@ -541,7 +539,7 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
             }
             return mensagem;
         }
@@ -549,18 +547,18 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
         /// Deleta objeto de negócio
         /// </summary>
         /// <param name="id" type="Guid">Id do objeto a ser deletado</param>
-        /// <returns type="TalberiaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro</returns>
-        public static TalberiaCoreSF.Mensagem TryDelete(Guid id)
+        /// <returns type="OtimizaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro</returns>
+        public static OtimizaCoreSF.Mensagem TryDelete(Guid id)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             try
             {
                 BancoCobranca.Delete(id);
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref mensagem);
-                mensagem = new TalberiaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoExcluir, mensagem.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref mensagem);
+                mensagem = new OtimizaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoExcluir, mensagem.Exception.Message));
             }
             return mensagem;
         }
@@ -568,10 +566,10 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
         /// Salva o objeto de negócio
         /// </summary>
         /// <param name="businessObject" type="ByRef - BusinessObject">Objeto a ser salvo</param>
-        /// <returns type="TalberiaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro ou objeto seja inválido</returns>
-        public static TalberiaCoreSF.Mensagem TrySave(ref BancoCobranca businessObject)
+        /// <returns type="OtimizaCoreSF.Mensagem">Mensagem de erro caso tenha ocorrido erro ou objeto seja inválido</returns>
+        public static OtimizaCoreSF.Mensagem TrySave(ref BancoCobranca businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
 
             try
             {
@@ -582,7 +580,7 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.ArgumentException ex)
             {
-                mensagem = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
+                mensagem = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
                 return mensagem;
             }
 
@@ -591,7 +589,7 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
 
                 if (!businessObject.IsValid)
                 {
-                    mensagem = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    mensagem = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
                     return mensagem;
                 }
 
@@ -600,8 +598,8 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref mensagem);
-                mensagem = new TalberiaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoSalvar, mensagem.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref mensagem);
+                mensagem = new OtimizaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoSalvar, mensagem.Exception.Message));
             }
 
             return mensagem;

@@ -5,7 +5,7 @@ using Csla;
 using Csla.Core;
 using Csla.Data;
 using CoreLibrary;
-using TalberiaCsla;
+using OtimizaCsla;
 
 namespace FinanceiroLibrary.Contas.BancosCobranca
 {
@@ -374,9 +374,9 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
         #endregion
 
         #region Overloaded methods with message exceptions
-        public static TalberiaCoreSF.Mensagem TryGet(string filter, out BancoCobrancaViewListInfo businessObject)
+        public static OtimizaCoreSF.Mensagem TryGet(string filter, out BancoCobrancaViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             try
@@ -385,15 +385,15 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
             
         }
        
-        public static TalberiaCoreSF.Mensagem TryGet(string filter, string sortOrder, out BancoCobrancaViewListInfo businessObject)
+        public static OtimizaCoreSF.Mensagem TryGet(string filter, string sortOrder, out BancoCobrancaViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             try
@@ -402,13 +402,13 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
         }
-        public static TalberiaCoreSF.Mensagem TryGet(string filter, string sortOrder, int rowStart, int rowEnd, out BancoCobrancaViewListInfo businessObject)
+        public static OtimizaCoreSF.Mensagem TryGet(string filter, string sortOrder, int rowStart, int rowEnd, out BancoCobrancaViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             try
@@ -417,13 +417,13 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
         }
-        public static TalberiaCoreSF.Mensagem TryGetById(Guid id, out BancoCobrancaViewListInfo businessObject)
+        public static OtimizaCoreSF.Mensagem TryGetById(Guid id, out BancoCobrancaViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
             try
             {
@@ -431,14 +431,14 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
         }
       
-        public static TalberiaCoreSF.Mensagem TryGetCount(string filter, out int count)
+        public static OtimizaCoreSF.Mensagem TryGetCount(string filter, out int count)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             count = 0;
 
             try
@@ -447,7 +447,7 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
             }
             catch (System.Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
 

@@ -18,19 +18,11 @@ using Mensagens;
 using Otimiza;
 using OtimizaCoreSF;
 using OtimizaCsla;
-using CoreLibraryException;
-using Util;
 
 using PrincipalLibrary.Historicos;
 using PrincipalLibrary.UnidadesOrganizacionais;
 
-using FinanceiroLibrary.Contas.Tipos;
-using FinanceiroLibrary.Bancos;
-using FinanceiroLibrary.Metas;
 using FinanceiroLibrary.Boletos.Remessas;
-using FinanceiroLibrary.Grupos;
-using FinanceiroLibrary.Grupos.Gerenciais;
-using Utilitarios;
 
 namespace FinanceiroLibrary.Contas
 {
@@ -2248,7 +2240,7 @@ namespace FinanceiroLibrary.Contas
             if (this._pastaArquivoRetorno == string.Empty)
                 retorno += "Pasta de Arquivo Retorno, ";
 
-            if (this.CodigoCedente == string.Empty)
+            if (this.CodigoCedente == "0")
                 retorno += "Codigo Cedente, ";
 
             if (this.AgenciaCompleta == string.Empty)

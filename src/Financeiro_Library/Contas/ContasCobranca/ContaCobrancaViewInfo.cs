@@ -6,7 +6,6 @@ using System.Security;
 using Csla;
 using Csla.Data;
 using OtimizaCsla;
-using OtimizaCsla.Security;
 using OtimizaCoreSF;
 using CoreLibrary;
 using Mensagens;

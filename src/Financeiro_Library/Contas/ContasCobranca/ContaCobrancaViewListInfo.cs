@@ -7,7 +7,6 @@ using System.Security;
 using Csla;
 using Csla.Data;
 using OtimizaCsla;
-using OtimizaCsla.Security;
 using OtimizaCoreSF;
 using CoreLibrary;
 using Mensagens;

@@ -96,15 +96,15 @@ namespace FinanceiroLibrary.Contas.Recebimentos.Cobranca
 		/// mensagemAux = CobrancaDados.TryNew(out testaCarregar);
 		/// </code></example>
 		/// </summary>
-		public static TalberiaCoreSF.Mensagem TryNew(out CobrancaDados businessObject)
+		public static OtimizaCoreSF.Mensagem TryNew(out CobrancaDados businessObject)
 		{
-            TalberiaCoreSF.Mensagem status = new TalberiaCoreSF.Mensagem(); businessObject = null;
+            OtimizaCoreSF.Mensagem status = new OtimizaCoreSF.Mensagem(); businessObject = null;
 			try
 			{
 				businessObject = CobrancaDados.New();
 			}
 			catch(Exception ex)
-			{ TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref status); }
+			{ OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref status); }
 			return status;
 		}
 
