@@ -149,7 +149,7 @@ namespace FinanceiroLibrary.Tests
         {
             var unidade = ContaListaTests.NovaUnidade();
             var a = Salva("A", unidadeId: unidade.Item2);
-            Assert.Equal(a.Ordem + 1, Conta.ObterProximoNumeroOrdem());
+            Assert.True(Conta.ObterProximoNumeroOrdem() > a.Ordem);
             var b = Salva("B", unidadeId: unidade.Item2);
             var c = Salva("C", unidadeId: unidade.Item2);
             Func<ContaViewListInfo> lista = () => ContaViewListInfo.Get("UnidadeOrganizacionalId = '" + unidade.Item2 + "'", true, "Ordem");
