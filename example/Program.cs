@@ -9,7 +9,7 @@ namespace FinanceiroLibrary.Example
     /// <summary>Registers a contract with the library, reads it back and lists the unit's contracts.</summary>
     public static class Program
     {
-        // The unit and the contact that stubs/database/principal.sql loads.
+        // The unit and the contact that stubs/database/00_principal.sql loads.
         private static readonly Guid UnidadeId = new Guid("6f1c1a3e-0d55-4c6e-9a51-3f1f0d0a0002");
         private static readonly Guid ContatoId = new Guid("6f1c1a3e-0d55-4c6e-9a51-3f1f0d0a0003");
 
