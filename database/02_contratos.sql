@@ -1,4 +1,6 @@
--- Contracts (Contrato), their fiscal data (ContratoDadoFiscal) and the view that the contract lists read.
+-- Contracts (Contrato), their fiscal data (ContratoDadoFiscal) and the view that the contract lists read. The fiscal
+-- data's PlanoContaTipo is the type (ContaTipo) of its chart account. CnaeServicoId has no foreign key: the name that
+-- ContratoDadoFiscal looks for (FK_..._Financeiro_EmpresaCnaeServicos) is longer than MariaDB's 64 characters.
 
 CREATE TABLE Financeiro_Contratos (
     Id CHAR(36) NOT NULL PRIMARY KEY,
@@ -43,9 +45,9 @@ CREATE TABLE Financeiro_ContratosDadosFiscais (
     ObservacaoBoleto VARCHAR(255) NOT NULL DEFAULT '',
     CentroCustoId CHAR(36) NULL,
     PlanoContaId CHAR(36) NULL,
-    PlanoContaTipo VARCHAR(2) NOT NULL DEFAULT '',
     CONSTRAINT FK_Financeiro_ContratosDadosFiscais_Financeiro_Contratos FOREIGN KEY (ContratoId) REFERENCES Financeiro_Contratos (Id) ON DELETE CASCADE,
-    CONSTRAINT FK_Financeiro_ContratosDadosFiscais_Financeiro_CentrosCustos FOREIGN KEY (CentroCustoId) REFERENCES Financeiro_CentrosCustos (Id)
+    CONSTRAINT FK_Financeiro_ContratosDadosFiscais_Financeiro_CentrosCustos FOREIGN KEY (CentroCustoId) REFERENCES Financeiro_CentrosCustos (Id),
+    CONSTRAINT FK_Financeiro_ContratosDadosFiscais_Financeiro_EmpresaCnae FOREIGN KEY (CnaeId) REFERENCES Empresas_EmpresasCnaes (Id)
 );
 
 CREATE VIEW Financeiro_Contratos_View AS
@@ -55,7 +57,7 @@ SELECT c.Id, c.UnidadeOrganizacionalId, u.NomeRazaoSocial AS UnidadeOrganizacion
        c.EntradaUsuario, c.DataEmissao, c.DataVencimento, c.IndicacaoContatoId, c.MesFaturamento,
        f.CentroCustoId, cc.Nome AS CentroCustoNome, f.CodigoNaturezaOperacao, f.MunicipioCodigoIBGE, f.MunicipioServico,
        f.UfServico, f.TomadorRetemISS, f.AliquotaISSRetencao, f.CnaeId, f.CnaeServicoId, f.EmitirNotaFiscal,
-       f.EmitirRecibo, f.EmitirBoleto, f.ObservacaoBoleto, f.PlanoContaTipo, f.PlanoContaId, pc.Nome AS PlanoContaNome,
+       f.EmitirRecibo, f.EmitirBoleto, f.ObservacaoBoleto, pc.ContaTipo AS PlanoContaTipo, f.PlanoContaId, pc.Nome AS PlanoContaNome,
        ct.CpfCnpj AS ContatoCpfCnpj, ct.NomeRazaoSocial AS ContatoNomeRazaoSocial, ct.Municipio AS ContatoMunicipio,
        ct.UF AS ContatoUF, ct.NomeFantasia AS ContatoNomeFantasia, ct.Nome AS ContatoNome, ct.Cargo AS CargoContato,
        ct.Telefone1DDD, ct.Telefone1, ct.Telefone1Tipo, ct.Telefone2DDD, ct.Telefone2, ct.Telefone2Tipo,
@@ -68,7 +70,7 @@ JOIN Principal_UnidadesOrganizacionais u ON u.Id = c.UnidadeOrganizacionalId
 JOIN Principal_Contatos ct ON ct.Id = c.ContatoId
 LEFT JOIN Financeiro_ContratosDadosFiscais f ON f.ContratoId = c.Id
 LEFT JOIN Financeiro_CentrosCustos cc ON cc.Id = f.CentroCustoId
-LEFT JOIN Financeiro_PlanosContas pc ON pc.Id = f.PlanoContaId;
+LEFT JOIN Financeiro_PlanoContas pc ON pc.Id = f.PlanoContaId;
 
 DELIMITER //
 
@@ -138,6 +140,50 @@ BEGIN
     FROM Financeiro_Contratos c
     WHERE c.ContatoId = ContatoId
     ORDER BY c.Numero;
+END //
+
+CREATE PROCEDURE Financeiro_ContratosDadosFiscais_Get(IN ContratoId CHAR(36))
+BEGIN
+    SELECT f.ContratoId, f.CodigoNaturezaOperacao, f.MunicipioCodigoIBGE, f.MunicipioServico, f.UfServico,
+           f.TomadorRetemISS, f.AliquotaISSRetencao, f.CnaeId, f.CnaeServicoId, f.EmitirNotaFiscal, f.EmitirRecibo,
+           f.EmitirBoleto, f.ObservacaoBoleto, f.CentroCustoId, f.PlanoContaId, pc.ContaTipo AS PlanoContaTipo
+    FROM Financeiro_ContratosDadosFiscais f
+    LEFT JOIN Financeiro_PlanoContas pc ON pc.Id = f.PlanoContaId
+    WHERE f.ContratoId = ContratoId;
+END //
+
+CREATE PROCEDURE Financeiro_ContratosDadosFiscais_Add(IN ContratoId CHAR(36), IN CodigoNaturezaOperacao INT,
+    IN MunicipioCodigoIBGE INT, IN MunicipioServico VARCHAR(72), IN UfServico VARCHAR(2), IN TomadorRetemISS TINYINT(1),
+    IN AliquotaISSRetencao DOUBLE, IN CnaeId CHAR(36), IN CnaeServicoId CHAR(36), IN EmitirNotaFiscal TINYINT(1),
+    IN EmitirRecibo TINYINT(1), IN EmitirBoleto TINYINT(1), IN ObservacaoBoleto VARCHAR(255), IN CentroCustoId CHAR(36),
+    IN PlanoContaId CHAR(36))
+BEGIN
+    INSERT INTO Financeiro_ContratosDadosFiscais (ContratoId, CodigoNaturezaOperacao, MunicipioCodigoIBGE,
+        MunicipioServico, UfServico, TomadorRetemISS, AliquotaISSRetencao, CnaeId, CnaeServicoId, EmitirNotaFiscal,
+        EmitirRecibo, EmitirBoleto, ObservacaoBoleto, CentroCustoId, PlanoContaId)
+    VALUES (ContratoId, CodigoNaturezaOperacao, MunicipioCodigoIBGE, MunicipioServico, UfServico, TomadorRetemISS,
+        AliquotaISSRetencao, CnaeId, CnaeServicoId, EmitirNotaFiscal, EmitirRecibo, EmitirBoleto, ObservacaoBoleto,
+        CentroCustoId, PlanoContaId);
+END //
+
+CREATE PROCEDURE Financeiro_ContratosDadosFiscais_Update(IN ContratoId CHAR(36), IN CodigoNaturezaOperacao INT,
+    IN MunicipioCodigoIBGE INT, IN MunicipioServico VARCHAR(72), IN UfServico VARCHAR(2), IN TomadorRetemISS TINYINT(1),
+    IN AliquotaISSRetencao DOUBLE, IN CnaeId CHAR(36), IN CnaeServicoId CHAR(36), IN EmitirNotaFiscal TINYINT(1),
+    IN EmitirRecibo TINYINT(1), IN EmitirBoleto TINYINT(1), IN ObservacaoBoleto VARCHAR(255), IN CentroCustoId CHAR(36),
+    IN PlanoContaId CHAR(36))
+BEGIN
+    UPDATE Financeiro_ContratosDadosFiscais f
+    SET f.CodigoNaturezaOperacao = CodigoNaturezaOperacao, f.MunicipioCodigoIBGE = MunicipioCodigoIBGE,
+        f.MunicipioServico = MunicipioServico, f.UfServico = UfServico, f.TomadorRetemISS = TomadorRetemISS,
+        f.AliquotaISSRetencao = AliquotaISSRetencao, f.CnaeId = CnaeId, f.CnaeServicoId = CnaeServicoId,
+        f.EmitirNotaFiscal = EmitirNotaFiscal, f.EmitirRecibo = EmitirRecibo, f.EmitirBoleto = EmitirBoleto,
+        f.ObservacaoBoleto = ObservacaoBoleto, f.CentroCustoId = CentroCustoId, f.PlanoContaId = PlanoContaId
+    WHERE f.ContratoId = ContratoId;
+END //
+
+CREATE PROCEDURE Financeiro_ContratosDadosFiscais_Delete(IN ContratoId CHAR(36))
+BEGIN
+    DELETE f FROM Financeiro_ContratosDadosFiscais f WHERE f.ContratoId = ContratoId;
 END //
 
 DELIMITER ;

@@ -36,9 +36,11 @@ namespace Csla
         public static T Fetch<T>(object criteria)
         {
             var obj = NewObject<T>();
-            Invoke(obj, "DataPortal_Fetch", criteria);
             var business = obj as Core.BusinessBase;
+            // As in CSLA, the object is old while its DataPortal_Fetch runs; one that the fetch marks new stays new.
             if (business != null) business.MarkFetched();
+            Invoke(obj, "DataPortal_Fetch", criteria);
+            if (business != null && !business.IsNew) business.MarkFetched();
             return obj;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the maker's OtimizaCsla (also called TalberiaCsla): the filter text helpers, the search-filter
-// interface and the attributes that the library's classes use.
+// interface, the attributes that the library's classes use and the kinds of change of the history log.
 using System;
 
 namespace OtimizaCsla
@@ -31,4 +31,14 @@ namespace OtimizaCsla
     /// <summary>Marks a property whose change raises no notification of its own.</summary>
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class NotNotifyPropertyChangeAttribute : Attribute { }
+}
+
+namespace OtimizaCsla.HistoryLogging
+{
+    /// <summary>The kind of change that an entry of an object's history records.</summary>
+    public enum OperationTypes
+    {
+        Update,
+        Edit
+    }
 }

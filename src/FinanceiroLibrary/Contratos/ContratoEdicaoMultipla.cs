@@ -649,7 +649,7 @@ namespace FinanceiroLibrary.Contratos
             {
                 if (value == null) value = string.Empty;
 
-                if (!_valor.Equals(value))
+                if (!ValorString.Equals(value))
                 {
                     decimal Valor = new decimal();
                     if (!decimal.TryParse(value, out Valor))
@@ -1616,6 +1616,8 @@ namespace FinanceiroLibrary.Contratos
                 contratoDadoFiscal.MunicipioCodigoIBGE = this.MunicipioCodigoIBGE;
             if (_aliquotaISSRetencaoChanged)
                 contratoDadoFiscal.AliquotaISSRetencao = this.AliquotaISSRetencao;
+            if (_dataVencimentoChanged)
+                contrato.DataVencimento = this.DataVencimento;
             if (_dataEmissaoChanged)
                 contrato.DataEmissao = this.DataEmissao;
             if (PlanoContaIdChanged)

@@ -533,6 +533,9 @@ namespace FinanceiroLibrary.ContratosDadosFiscais
                     _databaseConnection = cn.ConnectionString;
                     if (!base.ReadData(dr))
                     {
+                        _contratoId = criteria.ContratoId;
+                        MarkNew();
+                        ObterDadosDaUnidadeOrganizacional();
                         ValidationRules.CheckRules();
                         return;
                     }

@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using Csla;
 using Csla.Data;
 using Csla.Core;
-using Csla.Security;
 using Csla.Validation;
 using CoreLibrary;
 using Mensagens;

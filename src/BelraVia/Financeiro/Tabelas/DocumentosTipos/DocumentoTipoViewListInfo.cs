@@ -56,7 +56,7 @@ namespace FinanceiroLibrary.Tabelas.DocumentosTipos
 			{
 				return Get(
 					FilterParser.Format(
-						"((Nome LIKE '%{0}%' AND Ativo=1) OR (Id LIKE '{1}') AND GrupoGerencialId LIKE '{2}')",
+						"(((Nome LIKE '%{0}%' AND Ativo=1) OR (Id LIKE '{1}')) AND GrupoGerencialId LIKE '{2}')",
 						filter,
 						itemAtualId,
 						grupoGerencialId));				
@@ -80,7 +80,7 @@ namespace FinanceiroLibrary.Tabelas.DocumentosTipos
 			{
 				return Get(
 					FilterParser.Format(
-						"((Nome LIKE '%{0}%' AND Ativo=1) OR (Id LIKE '{1}') AND GrupoGerencialId LIKE '{2}')", 
+						"(((Nome LIKE '%{0}%' AND Ativo=1) OR (Id LIKE '{1}')) AND GrupoGerencialId LIKE '{2}')", 
 						filter, 
 						itemAtualId, 
 						grupoGerencialId),

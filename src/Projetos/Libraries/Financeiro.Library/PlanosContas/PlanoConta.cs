@@ -4,7 +4,7 @@ using Csla;
 using Csla.Data;
 using CoreLibrary;
 using Mensagens;
-using TalberiaCsla;
+using OtimizaCsla;
 using PrincipalLibrary.Historicos;
 using Csla.Validation;
 
@@ -670,12 +670,12 @@ namespace FinanceiroLibrary.PlanosContas
         /// <param name="businessObject">Objeto de retorno.</param>
         /// <param name="verificarHasData">Busca true para verificar se o objeto voltou vazio.</param>
         /// <returns>Uma mensagem de sucesso/erro.</returns>
-        public static TalberiaCoreSF.Mensagem TryGet
+        public static OtimizaCoreSF.Mensagem TryGet
             (Guid id
             , out PlanoConta businessObject
             , bool verificarHasData)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             #region Get
@@ -685,14 +685,14 @@ namespace FinanceiroLibrary.PlanosContas
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref retorno);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref retorno);
                 return retorno;
             }
             if (verificarHasData)
             {
                 if (!businessObject.HasData)
                 {
-                    retorno = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemErroSF.RegistroNaoEncontrado, businessObject.GetType().Name));
+                    retorno = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.RegistroNaoEncontrado, businessObject.GetType().Name));
                     return retorno;
                 }
             }
@@ -708,7 +708,7 @@ namespace FinanceiroLibrary.PlanosContas
         /// <param name="id">Codigo do objeto desejado.</param>
         /// <param name="businessObject">Objeto de retorno.</param>
         /// <returns>Uma mensagem de sucesso/erro.</returns>
-        public static TalberiaCoreSF.Mensagem TryGet
+        public static OtimizaCoreSF.Mensagem TryGet
             (Guid id
             , out PlanoConta businessObject)
         {
@@ -720,10 +720,10 @@ namespace FinanceiroLibrary.PlanosContas
         /// </summary>
         /// <param name="businessObject">Retorna a businessObject criada.</param>
         /// <returns>Uma mensagem de sucesso/erro.</returns>
-        public static TalberiaCoreSF.Mensagem TryNew
+        public static OtimizaCoreSF.Mensagem TryNew
             (out PlanoConta businessObject)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             #region New
@@ -733,7 +733,7 @@ namespace FinanceiroLibrary.PlanosContas
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref retorno);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref retorno);
             }
             #endregion New
 
@@ -745,10 +745,10 @@ namespace FinanceiroLibrary.PlanosContas
         /// </summary>
         /// <param name="id">Id do PlanoConta a ser excluído.</param>
         /// <returns>Uma mensagem de sucesso/erro.</returns>
-        public static TalberiaCoreSF.Mensagem TryDelete
+        public static OtimizaCoreSF.Mensagem TryDelete
             (Guid id)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
 
             #region Delete
             try
@@ -757,8 +757,8 @@ namespace FinanceiroLibrary.PlanosContas
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref retorno);
-                retorno = new TalberiaCoreSF.Mensagem(string.Format(MensagemErro.FalhaAoExcluir, retorno.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref retorno);
+                retorno = new OtimizaCoreSF.Mensagem(string.Format(MensagemErro.FalhaAoExcluir, retorno.Exception.Message));
             }
             #endregion Delete
 
@@ -769,10 +769,10 @@ namespace FinanceiroLibrary.PlanosContas
         /// Factory method. Salva a businessObject no banco de dados.
         /// </summary>
         /// <returns>Objeto salvo</returns>
-        public static TalberiaCoreSF.Mensagem TrySave
+        public static OtimizaCoreSF.Mensagem TrySave
             (ref PlanoConta businessObject)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
             #region NullPlanoConta
 
             try
@@ -784,7 +784,7 @@ namespace FinanceiroLibrary.PlanosContas
             }
             catch (Exception ex)
             {
-                retorno = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
+                retorno = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
                 return retorno;
             }
 
@@ -795,7 +795,7 @@ namespace FinanceiroLibrary.PlanosContas
             {
                 if (!businessObject.IsValid)
                 {
-                    retorno = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    retorno = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
                 }
 
                 businessObject.ApplyEdit();
@@ -804,8 +804,8 @@ namespace FinanceiroLibrary.PlanosContas
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref retorno);
-                retorno = new TalberiaCoreSF.Mensagem(string.Format(MensagemErro.FalhaAoSalvar, retorno.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref retorno);
+                retorno = new OtimizaCoreSF.Mensagem(string.Format(MensagemErro.FalhaAoSalvar, retorno.Exception.Message));
             }
             #endregion Save
 

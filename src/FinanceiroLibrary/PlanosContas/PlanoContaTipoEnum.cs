@@ -1,0 +1,12 @@
+namespace FinanceiroLibrary.PlanosContas
+{
+    /// <summary>
+    /// Tipos de plano de conta (coluna ContaTipo): D = despesa, R = receita, T = transferência.
+    /// </summary>
+    public enum PlanoContaTipoEnum
+    {
+        Despesa,
+        Receita,
+        Transferencia
+    }
+}
