@@ -134,7 +134,7 @@ CREATE VIEW Financeiro_ContasCobranca_View AS
 SELECT cc.Id, cc.ContaId, cc.OcorrenciaCodigo, cc.MotivoCodigo, cc.Descricao, cc.ValorUnitario, cc.PlanoContaId,
        pc.Nome AS PlanoContaNome
 FROM Financeiro_ContasCobranca cc
-LEFT JOIN Financeiro_PlanosContas pc ON pc.Id = cc.PlanoContaId;
+LEFT JOIN Financeiro_PlanoContas pc ON pc.Id = cc.PlanoContaId;
 
 DELIMITER //
 

@@ -46,7 +46,7 @@ namespace FinanceiroLibrary.Tests
         {
             var conta = ContaTests.Salva(Unico("Cobrança "), ContaTipoEnum.Cobranca);
             var planoId = Guid.NewGuid();
-            Sql("INSERT INTO Financeiro_PlanosContas (Id, Nome) VALUES (@p0, 'Tarifas bancárias')", planoId);
+            Sql("INSERT INTO Financeiro_PlanoContas (Id, Codigo, Nome, RegistroVersao) VALUES (@p0, LEFT(@p0, 20), 'Tarifas bancárias', 0)", planoId);
 
             ContaCobranca tarifa;
             Mensagem mensagem;
