@@ -10,12 +10,9 @@ using CoreLibrary;
 using Csla;
 using Csla.Data;
 using Mensagens;
-using TalberiaCoreSF;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 using PrincipalLibrary;
-using FiscalLibrary;
-using DynamicExpresso;
-using Talberia;
 namespace FinanceiroLibrary.ParametrosData
 {
     #region ParametroData
@@ -435,7 +432,7 @@ namespace FinanceiroLibrary.ParametrosData
 
         protected override void DataPortal_DeleteSelf()
         {
-            DataPortal_Delete(new Criteria(this._id));
+            DataPortal_Delete(new DeleteCriteria(this._id));
         }
 
         private void DataPortal_Delete(DeleteCriteria criteria)

@@ -36,8 +36,10 @@ namespace Csla
         public static T Fetch<T>(object criteria)
         {
             var obj = NewObject<T>();
-            Invoke(obj, "DataPortal_Fetch", criteria);
+            // A fetched object is old while it loads (its rules see IsNew false) and clean once loaded.
             var business = obj as Core.BusinessBase;
+            if (business != null) business.MarkFetched();
+            Invoke(obj, "DataPortal_Fetch", criteria);
             if (business != null) business.MarkFetched();
             return obj;
         }
@@ -130,6 +132,12 @@ namespace Csla
     public class DatabaseValidationException : Exception
     {
         public DatabaseValidationException(string message) : base(message) { }
+    }
+
+    [Serializable]
+    public class RowNotFoundException : Exception
+    {
+        public RowNotFoundException() : base("Registro não encontrado.") { }
     }
 
     [Serializable]

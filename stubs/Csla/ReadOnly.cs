@@ -18,7 +18,19 @@ namespace Csla
     [Serializable]
     public abstract class ReadOnlyBase<T> where T : ReadOnlyBase<T>
     {
+        private bool _hasData;
+
         protected abstract object GetIdValue();
+
+        /// <summary>True once a fetch found the row it asked for (see ReadData).</summary>
+        public bool HasData { get { return _hasData; } }
+
+        /// <summary>Moves the reader to its first row; tells (and remembers in HasData) whether there was one.</summary>
+        protected bool ReadData(Data.SafeDataReader dr)
+        {
+            _hasData = dr.Read();
+            return _hasData;
+        }
 
         public override bool Equals(object obj)
         {

@@ -58,6 +58,9 @@ namespace Csla
 
         public override string ToString() { return Text; }
 
+        /// <summary>The date in the format; empty for an empty date.</summary>
+        public string ToString(string format) { return IsEmpty ? string.Empty : Date.ToString(format); }
+
         public override bool Equals(object obj)
         {
             if (obj is SmartDate) return Date == ((SmartDate)obj).Date;

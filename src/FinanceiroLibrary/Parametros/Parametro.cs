@@ -5,7 +5,7 @@ using System.Text;
 using Csla;
 using Csla.Data;
 using Csla.Validation;
-using TalberiaCsla;
+using OtimizaCsla;
 
 namespace FinanceiroLibrary.Parametros
 {
@@ -320,11 +320,11 @@ namespace FinanceiroLibrary.Parametros
                 {
                     return String.Empty;
                 }
-                return Talberia.Ciphering.AES.Decrypt(_ultimaConsultaWebServiceDataHora, _tokenCriptografia, Talberia.Ciphering.AES.AESCryptographyLevel.AES128);
+                return Otimiza.Ciphering.AES.Decrypt(_ultimaConsultaWebServiceDataHora, _tokenCriptografia, Otimiza.Ciphering.AES.AESCryptographyLevel.AES128);
             }
             set
             {
-                string encryptedValue = Talberia.Ciphering.AES.Encrypt(value, _tokenCriptografia, Talberia.Ciphering.AES.AESCryptographyLevel.AES128);
+                string encryptedValue = Otimiza.Ciphering.AES.Encrypt(value, _tokenCriptografia, Otimiza.Ciphering.AES.AESCryptographyLevel.AES128);
 
                 if (!_ultimaConsultaWebServiceDataHora.Equals(encryptedValue))
                 {
@@ -345,11 +345,11 @@ namespace FinanceiroLibrary.Parametros
                 {
                     return String.Empty;
                 }
-                return Talberia.Ciphering.AES.Decrypt(_diasLimiteUtilizacao, _tokenCriptografia, Talberia.Ciphering.AES.AESCryptographyLevel.AES128);
+                return Otimiza.Ciphering.AES.Decrypt(_diasLimiteUtilizacao, _tokenCriptografia, Otimiza.Ciphering.AES.AESCryptographyLevel.AES128);
             }
             set
             {
-                string encryptedValue = Talberia.Ciphering.AES.Encrypt(value, _tokenCriptografia, Talberia.Ciphering.AES.AESCryptographyLevel.AES128);
+                string encryptedValue = Otimiza.Ciphering.AES.Encrypt(value, _tokenCriptografia, Otimiza.Ciphering.AES.AESCryptographyLevel.AES128);
 
                 if (!_diasLimiteUtilizacao.Equals(encryptedValue))
                 {
@@ -585,7 +585,7 @@ namespace FinanceiroLibrary.Parametros
         /// <param name="criteria"></param>
         private void DataPortal_Fetch(Criteria criteria)
         {
-            using (CoreLibrary.CytatorSqlConnection cn = new CoreLibrary.CytatorSqlConnection(CoreLibrary.CoreDatabase.PrincipalConnections))
+            using (CoreLibrary.OtmSqlConnection cn = new CoreLibrary.OtmSqlConnection(CoreLibrary.CoreDatabase.PrincipalConnections))
             {
                 try
                 {
@@ -600,9 +600,9 @@ namespace FinanceiroLibrary.Parametros
             }
         }
 
-        private void ExecuteFetch(CoreLibrary.CytatorSqlConnection cn, Criteria criteria)
+        private void ExecuteFetch(CoreLibrary.OtmSqlConnection cn, Criteria criteria)
         {
-            using (CoreLibrary.CytatorSqlCommand cm = cn.CreateCommand())
+            using (CoreLibrary.OtmSqlCommand cm = cn.CreateCommand())
             {
                 cm.CommandType = CommandType.StoredProcedure;
                 cm.CommandText = "Financeiro_Parametros_Get";
@@ -666,7 +666,7 @@ namespace FinanceiroLibrary.Parametros
         /// </summary>
         protected override void DataPortal_Insert()
         {
-            using (CoreLibrary.CytatorSqlConnection cn = new CoreLibrary.CytatorSqlConnection(CoreLibrary.CoreDatabase.PrincipalConnections))
+            using (CoreLibrary.OtmSqlConnection cn = new CoreLibrary.OtmSqlConnection(CoreLibrary.CoreDatabase.PrincipalConnections))
             {
                 try
                 {
@@ -683,9 +683,9 @@ namespace FinanceiroLibrary.Parametros
             }
         }
 
-        private void ExecuteInsert(CoreLibrary.CytatorSqlConnection cn)
+        private void ExecuteInsert(CoreLibrary.OtmSqlConnection cn)
         {
-            using (CoreLibrary.CytatorSqlCommand cm = cn.CreateCommand())
+            using (CoreLibrary.OtmSqlCommand cm = cn.CreateCommand())
             {
                 cm.CommandType = CommandType.StoredProcedure;
                 cm.CommandText = "Financeiro_Parametros_Add";
@@ -704,7 +704,7 @@ namespace FinanceiroLibrary.Parametros
             }
         }
 
-        private void AddInsertParameters(CoreLibrary.CytatorSqlCommand cm)
+        private void AddInsertParameters(CoreLibrary.OtmSqlCommand cm)
         {
             cm.Parameters.AddWithValue("@Id", _id);
             cm.Parameters.AddWithValue("@GrupoGerencialId", _grupoGerencialId);
@@ -733,7 +733,7 @@ namespace FinanceiroLibrary.Parametros
         #region Update
         protected override void DataPortal_Update()
         {
-            using (CoreLibrary.CytatorSqlConnection cn = new CoreLibrary.CytatorSqlConnection(_databaseConnection))
+            using (CoreLibrary.OtmSqlConnection cn = new CoreLibrary.OtmSqlConnection(_databaseConnection))
             {
                 try
                 {
@@ -753,9 +753,9 @@ namespace FinanceiroLibrary.Parametros
             }
         }
 
-        private void ExecuteUpdate(CoreLibrary.CytatorSqlConnection cn)
+        private void ExecuteUpdate(CoreLibrary.OtmSqlConnection cn)
         {
-            using (CoreLibrary.CytatorSqlCommand cm = cn.CreateCommand())
+            using (CoreLibrary.OtmSqlCommand cm = cn.CreateCommand())
             {
                 cm.CommandType = CommandType.StoredProcedure;
                 cm.CommandText = "Financeiro_Parametros_Update";
@@ -773,7 +773,7 @@ namespace FinanceiroLibrary.Parametros
             }
         }
 
-        private void AddUpdateParameters(CoreLibrary.CytatorSqlCommand cm)
+        private void AddUpdateParameters(CoreLibrary.OtmSqlCommand cm)
         {
             cm.Parameters.AddWithValue("@Id", _id);
             cm.Parameters.AddWithValue("@GrupoGerencialId", _grupoGerencialId);
@@ -799,7 +799,7 @@ namespace FinanceiroLibrary.Parametros
         }
         #endregion
 
-        private void UpdateChildren(CoreLibrary.CytatorSqlConnection cn)
+        private void UpdateChildren(CoreLibrary.OtmSqlConnection cn)
         {
         }
 
@@ -810,12 +810,12 @@ namespace FinanceiroLibrary.Parametros
         /// </summary>
         protected override void DataPortal_DeleteSelf()
         {
-            DataPortal_Delete(new Criteria(_id));
+            DataPortal_Delete(new DeleteCriteria(_id));
         }
 
         private void DataPortal_Delete(DeleteCriteria criteria)
         {
-            using (CoreLibrary.CytatorSqlConnection cn = new CoreLibrary.CytatorSqlConnection(CoreLibrary.CoreDatabase.PrincipalConnections))
+            using (CoreLibrary.OtmSqlConnection cn = new CoreLibrary.OtmSqlConnection(CoreLibrary.CoreDatabase.PrincipalConnections))
             {
                 try
                 {
@@ -830,9 +830,9 @@ namespace FinanceiroLibrary.Parametros
             }
         }
 
-        private void ExecuteDelete(CoreLibrary.CytatorSqlConnection cn, DeleteCriteria criteria)
+        private void ExecuteDelete(CoreLibrary.OtmSqlConnection cn, DeleteCriteria criteria)
         {
-            using (CoreLibrary.CytatorSqlCommand cm = cn.CreateCommand())
+            using (CoreLibrary.OtmSqlCommand cm = cn.CreateCommand())
             {
                 cm.CommandType = CommandType.StoredProcedure;
                 cm.CommandText = "Financeiro_Parametros_Delete";
@@ -892,9 +892,9 @@ namespace FinanceiroLibrary.Parametros
         /// <param name="id">The Id property of the <see cref="Parametro"/> to retrieve.</param>
         /// <param name="businessObject">Busness Object</param>
         /// <returns>A reference to the fetched <see cref="Parametro"/>.</returns>
-        public static TalberiaCoreSF.Mensagem TryGet(Guid id, out Parametro businessObject)
+        public static OtimizaCoreSF.Mensagem TryGet(Guid id, out Parametro businessObject)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             try
@@ -903,7 +903,7 @@ namespace FinanceiroLibrary.Parametros
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref retorno);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref retorno);
             }
 
             return retorno;
@@ -915,9 +915,9 @@ namespace FinanceiroLibrary.Parametros
         /// <param name="grupoGerencialId"></param>
         /// <param name="businessObject"></param>
         /// <returns></returns>
-        public static TalberiaCoreSF.Mensagem TryGetPorGrupoGerencial(Guid grupoGerencialId, out Parametro businessObject)
+        public static OtimizaCoreSF.Mensagem TryGetPorGrupoGerencial(Guid grupoGerencialId, out Parametro businessObject)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             ParametroViewListInfo lisInfo;
@@ -931,7 +931,7 @@ namespace FinanceiroLibrary.Parametros
                 }
                 catch (Exception ex)
                 {
-                    TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref retorno);
+                    OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref retorno);
                 }
             }
 
@@ -944,10 +944,10 @@ namespace FinanceiroLibrary.Parametros
         /// </summary>
         /// <param name="businessObject">Busness Object</param>
         /// <returns>A reference to the created <see cref="Parametro"/>.</returns>
-        public static TalberiaCoreSF.Mensagem TryNew(out Parametro businessObject)
+        public static OtimizaCoreSF.Mensagem TryNew(out Parametro businessObject)
         {
             businessObject = null;
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
 
             try
             {
@@ -955,7 +955,7 @@ namespace FinanceiroLibrary.Parametros
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref retorno);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref retorno);
             }
 
             return retorno;
@@ -966,9 +966,9 @@ namespace FinanceiroLibrary.Parametros
         /// Deletes an existing <see cref="Parametro"/> object.
         /// </summary>
         /// <param name="id">The Id property of the <see cref="Parametro"/> to delete.</param>
-        public static TalberiaCoreSF.Mensagem TryDelete(Guid id)
+        public static OtimizaCoreSF.Mensagem TryDelete(Guid id)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
             try
             {
 
@@ -976,8 +976,8 @@ namespace FinanceiroLibrary.Parametros
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref retorno);
-                retorno = new TalberiaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoExcluir, retorno.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref retorno);
+                retorno = new OtimizaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoExcluir, retorno.Exception.Message));
             }
 
             return retorno;
@@ -988,9 +988,9 @@ namespace FinanceiroLibrary.Parametros
         /// Saves an existing <see cref="Parametro"/> object.
         /// </summary>
         /// <param name="businessObject">Busness Object</param>
-        public static TalberiaCoreSF.Mensagem TrySave(ref Parametro businessObject)
+        public static OtimizaCoreSF.Mensagem TrySave(ref Parametro businessObject)
         {
-            TalberiaCoreSF.Mensagem retorno = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
 
             try
             {
@@ -1001,7 +1001,7 @@ namespace FinanceiroLibrary.Parametros
             }
             catch (Exception ex)
             {
-                retorno = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
+                retorno = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
                 return retorno;
             }
 
@@ -1009,7 +1009,7 @@ namespace FinanceiroLibrary.Parametros
             {
                 if (!businessObject.IsValid)
                 {
-                    retorno = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    retorno = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
                     return retorno;
                 }
 
@@ -1018,8 +1018,8 @@ namespace FinanceiroLibrary.Parametros
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref retorno);
-                retorno = new TalberiaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoSalvar, retorno.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref retorno);
+                retorno = new OtimizaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.FalhaAoSalvar, retorno.Exception.Message));
             }
 
             return retorno;

@@ -5,9 +5,8 @@ using Csla;
 using Csla.Data;
 using Csla.Validation;
 using CoreLibrary;
-using TalberiaCoreSF;
-using ClientDeployment.Library;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 using PrincipalLibrary.Historicos;
 
 namespace FinanceiroLibrary.Parametros

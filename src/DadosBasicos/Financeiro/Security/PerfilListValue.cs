@@ -4,9 +4,8 @@ using Csla;
 using Csla.Data;
 using FinanceiroLibrary;
 using System.Data.SqlClient;
-using TalberiaCoreSF;
-using Talberia;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 using CoreLibrary;
 
 namespace FinanceiroLibrary.Security.Perfis

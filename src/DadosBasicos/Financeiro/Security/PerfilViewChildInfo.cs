@@ -4,10 +4,9 @@ using Csla;
 using Csla.Core;
 using Csla.Data;
 using System.Data.SqlClient;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using System.ComponentModel;
-using Talberia;
-using TalberiaCsla;
+using OtimizaCsla;
 using CoreLibrary;
 using PrincipalLibrary;
 

@@ -1,5 +1,4 @@
 using System;
-using FinanceiroLibrary.Fluxo.Oficial.Conta;
 using FinanceiroLibrary.Security.Perfis;
 using System.ComponentModel;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FinanceiroLibrary.Fluxo.Oficial.Conta;
 using System.Data.SqlClient;
 using System.ComponentModel;
 

@@ -5,7 +5,6 @@ using OtimizaCoreSF;
 using CoreLibrary;
 using Csla;
 using Csla.Validation;
-using Csla.Security;
 
 namespace FinanceiroLibrary.Usuarios
 {
