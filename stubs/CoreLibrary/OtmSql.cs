@@ -204,7 +204,11 @@ namespace CoreLibrary
             var errors = (SqlErrorCollection)typeof(SqlErrorCollection).GetConstructor(Flags, null, Type.EmptyTypes, null).Invoke(null);
             typeof(SqlErrorCollection).GetMethod("Add", Flags).Invoke(errors, new object[] { error });
             var create = typeof(SqlException).GetMethod("CreateException", Flags, null, new[] { typeof(SqlErrorCollection), typeof(string) }, null);
-            return (SqlException)create.Invoke(null, new object[] { errors, "10.0" });
+            var exception = (SqlException)create.Invoke(null, new object[] { errors, "10.0" });
+            if (exception.Message == ex.Message) return exception;
+            // Mono's SqlException adds its errors' texts to its own message, unless that is its placeholder text.
+            var ctor = typeof(SqlException).GetConstructor(Flags, null, new[] { typeof(string), typeof(SqlErrorCollection), typeof(Exception), typeof(Guid) }, null);
+            return (SqlException)ctor.Invoke(new object[] { "SQL Exception has occured.", errors, null, Guid.Empty });
         }
     }
 }

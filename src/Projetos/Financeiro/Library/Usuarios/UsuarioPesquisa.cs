@@ -169,8 +169,8 @@ namespace FinanceiroLibrary.Usuarios
             
             // Removendo a última concatenação de AND;
             String tempFilter = filter.ToString();
-            if (tempFilter != String.Empty && tempFilter.Substring(tempFilter.Length - 5, 5) == " AND ") tempFilter = tempFilter.Remove(tempFilter.Length - 5, 5);
-            if (tempFilter != String.Empty && tempFilter.Substring(tempFilter.Length - 5, 5) == " OR )") tempFilter = tempFilter.Remove(tempFilter.Length - 5, 4);
+            if (tempFilter != String.Empty && tempFilter.Substring(tempFilter.Length - 6, 6) == " AND\r\n") tempFilter = tempFilter.Remove(tempFilter.Length - 6, 6);
+            if (tempFilter != String.Empty && tempFilter.Substring(tempFilter.Length - 6, 6) == " OR\r\n)") tempFilter = tempFilter.Remove(tempFilter.Length - 6, 5);
 
 		    _filter = tempFilter;
             return _filter;

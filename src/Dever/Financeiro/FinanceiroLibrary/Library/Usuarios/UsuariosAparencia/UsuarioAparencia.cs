@@ -232,7 +232,7 @@ namespace FinanceiroLibrary.Usuarios.UsuariosAparencia
 
         private void FetchObject(SafeDataReader dr)
         {
-            if (!dr.Read())
+            if (!ReadData(dr))
                 throw new Csla.RowNotFoundException();
 
             try
