@@ -100,6 +100,8 @@ namespace FinanceiroLibrary.Tests
 
             perfil.Administrador = true;
             Assert.True(new ModuloPermissaoList(permissoes, perfil).SelectMany(m => m.ListaAcoes).All(a => a.PermiteAlterar));
+            ApplicationContext.User = new Principal(new UserIdentity("teste", modulos.First(m => m.Modulo == "Parâmetros").VisualizarPermissaoNome));
+            Assert.True(FinanceiroLibrary.Parametros.Parametro.CanGetObject());
 
             var linha = new UnidadeOrganizacionalPermissao();
             linha.ContaPermissaoList.Add(new ContaPermissao());

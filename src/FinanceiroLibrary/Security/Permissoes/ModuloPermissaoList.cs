@@ -558,7 +558,7 @@ namespace FinanceiroLibrary.Security.Permissoes
 
             _modulo = new ModuloPermissao(menu);
             _modulo.Modulo = "Parâmetros";
-            _modulo.VisualizarPermissaoNome = "ParametroViewGroup";
+            _modulo.VisualizarPermissaoNome = "Financeiro_ParametroViewGroup";
             _modulo.IncluirPermissaoNome = "Financeiro_ParametroAddGroup";
             _modulo.EditarPermissaoNome = "Financeiro_ParametroEditGroup";
             _modulo.ExcluirPermissaoNome = "";
