@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Security.Principal;
 using Csla;
+using FinanceiroLibrary.Contas;
 using FinanceiroLibrary.Usuarios;
 using FinanceiroLibrary.Usuarios.UsuariosAparencia;
+using FinanceiroLibrary.Usuarios.UsuariosDadosAdicionais;
 using FinanceiroLibrary.Usuarios.UsuariosPreferencia;
 using Xunit;
 
@@ -125,6 +127,36 @@ namespace FinanceiroLibrary.Tests
 
             Assert.True(UsuarioAparencia.TryDelete(id, "GridContas").Sucesso);
             Assert.Null(UsuarioAparencia.CarregarStreamDaAparencia("GridContas", "Padrão"));
+        }
+
+        [Fact]
+        public void ContasPadraoDoUsuario_SalvasComNomesListadasEExcluidas()
+        {
+            var usuarioId = Salvo(Unico("c"), "x").Id;
+            var pagamento = ContaTests.Salva(Unico("Pagar "));
+            var cobranca = ContaTests.Salva(Unico("Cobrar "), ContaTipoEnum.Cobranca);
+            UsuarioDadoAdicional dados;
+            Assert.True(UsuarioDadoAdicional.TryNew(out dados).Sucesso);
+            dados.UsuarioId = usuarioId;
+            dados.PagamentoIdPadrao = pagamento.Id;
+            dados.CobrancaIdPadrao = cobranca.Id;
+            Assert.True(UsuarioDadoAdicional.TrySave(ref dados).Sucesso);
+
+            UsuarioDadoAdicional lidos;
+            Assert.True(UsuarioDadoAdicional.TryGet(usuarioId, out lidos).Sucesso);
+            Assert.Equal(pagamento.ContaNome, lidos.PagamentoPadraoNome);
+            Assert.Equal(cobranca.ContaNome, lidos.CobrancaPadraoNome);
+            Assert.Equal("", lidos.RecebimentoPadraoNome);
+            lidos.RecebimentoIdPadrao = pagamento.Id;
+            Assert.True(UsuarioDadoAdicional.TrySave(ref lidos).Sucesso);
+
+            UsuarioDadoAdicionalViewListInfo lista;
+            Assert.True(UsuarioDadoAdicionalViewListInfo.TryGetByUsuarioId(usuarioId, out lista).Sucesso);
+            Assert.Equal(pagamento.Id, Assert.Single(lista).RecebimentoIdPadrao);
+            Assert.Equal(usuarioId, UsuarioDadoAdicionalViewListInfo.GetUsuarioId(string.Format("Id = '{0}'", usuarioId)));
+
+            Assert.Equal(1, UsuarioDadoAdicional.Delete(usuarioId));
+            Assert.False(UsuarioDadoAdicional.TryGet(usuarioId, out lidos).Sucesso);
         }
 
         [Fact]
