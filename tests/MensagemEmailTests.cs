@@ -8,13 +8,6 @@ namespace FinanceiroLibrary.Tests
 {
     public class MensagemEmailTests : Banco
     {
-        public static Guid NovoGrupo()
-        {
-            var id = Guid.NewGuid();
-            Sql("INSERT INTO Principal_GruposGerenciais (Id, Nome) VALUES (@p0, @p1)", id, Unico("Grupo "));
-            return id;
-        }
-
         private static MensagemEmail Nova(Guid grupoId, string nome)
         {
             MensagemEmail mensagem;
@@ -92,7 +85,7 @@ namespace FinanceiroLibrary.Tests
         [Fact]
         public void ListaDoGrupo_OrdenaPorNomeFiltraEPagina()
         {
-            var grupo = NovoGrupo();
+            var grupo = ParametroTests.NovoGrupo();
             var ids = new[] { "Cobrança", "Aviso", "Boas-vindas" }.Select(n => Salva(grupo, n).Id).ToList();
 
             Assert.Equal(new[] { "Aviso", "Boas-vindas", "Cobrança" }, MensagemViewListInfo.GetByGrupoGerencial(grupo).Select(m => m.Nome));
