@@ -169,7 +169,7 @@ namespace FinanceiroLibrary.Lancamentos.RetornaComBoletos
     /// Busca elemento na view através da propriedade id.
     /// </summary>
     /// <param name="id">id do elemento a ser procurado</param>
-    public RetornaComBoletosViewChildInfo FindBy(Int32 id)
+    public RetornaComBoletosViewChildInfo FindBy(Guid id)
     {
       foreach (RetornaComBoletosViewChildInfo item in this)
       {

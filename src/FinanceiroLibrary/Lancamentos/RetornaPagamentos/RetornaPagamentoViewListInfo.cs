@@ -160,7 +160,7 @@ namespace FinanceiroLibrary.RetornaPagamentos
 
     #region Extend Business Methods
 
-    public RetornarPagamentoViewChildInfo FindBy(int id)
+    public RetornarPagamentoViewChildInfo FindBy(Guid id)
     {
       foreach (var item in this)
       {
