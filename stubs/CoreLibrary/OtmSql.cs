@@ -35,6 +35,12 @@ namespace CoreLibrary
             }
             set { _principalConnections = value; }
         }
+
+        /// <summary>The Principal database, for the attribute-driven objects (CoreLibrary.Business.OtmBusinessBase).</summary>
+        public static Connector.OtmSqlConnector Principal
+        {
+            get { return new Connector.OtmSqlConnector(PrincipalConnections); }
+        }
     }
 
     public class OtmSqlConnection : IDisposable
@@ -89,6 +95,19 @@ namespace CoreLibrary
         public int ExecuteNonQuery()
         {
             return Run(c => c.ExecuteNonQuery());
+        }
+
+        /// <summary>Loads the rows into the table; with acceptChanges false they stay marked as added.</summary>
+        public int Fill(DataTable dataTable, bool acceptChanges)
+        {
+            var antes = dataTable.Rows.Count;
+            Run(c =>
+            {
+                using (var reader = c.ExecuteReader())
+                    dataTable.Load(reader, acceptChanges ? LoadOption.OverwriteChanges : LoadOption.Upsert);
+                return 0;
+            });
+            return dataTable.Rows.Count - antes;
         }
 
         /// <summary>The first column of the first row; a count comes back as Int32, as SQL Server returns it.</summary>

@@ -19,6 +19,12 @@ namespace Csla.Data
 
         public object this[string name] { get { return _reader[name]; } }
 
+        public int FieldCount { get { return _reader.FieldCount; } }
+
+        public string GetName(int i) { return _reader.GetName(i); }
+
+        public object GetValue(int i) { return _reader.GetValue(i); }
+
         private object Value(string name)
         {
             var value = _reader[name];

@@ -6,7 +6,7 @@ using System.Text;
 using Csla;
 using System.Collections.Generic;
 using System.Linq;
-using TalberiaCsla;
+using OtimizaCsla;
 using System.Globalization;
 
 #endregion

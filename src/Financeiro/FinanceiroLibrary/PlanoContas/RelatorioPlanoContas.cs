@@ -6,13 +6,9 @@ using System.ComponentModel.DataAnnotations;
 using System.Data.SqlClient;
 using Csla;
 using Csla.Validation;
-using Csla.Serialization;
-using Csla.Serialization.Mobile;
 using Csla.Data;
 
-using Otimiza;
 using OtimizaCsla;
-using OtimizaCsla.Validation.CommonRules;
 
 using CoreLibrary;
 

@@ -130,15 +130,15 @@ namespace FinanceiroLibrary.Contas.MultiplosLancamentos
 		/// mensagemAux = MultiplosLancamentos.TryNew(out testaCarregar);
 		/// </code></example>
 		/// </summary>
-		public static TalberiaCoreSF.Mensagem TryNew(out MultiplosLancamentos businessObject)
+		public static OtimizaCoreSF.Mensagem TryNew(out MultiplosLancamentos businessObject)
 		{
-            TalberiaCoreSF.Mensagem status = new TalberiaCoreSF.Mensagem(); businessObject = null;
+            OtimizaCoreSF.Mensagem status = new OtimizaCoreSF.Mensagem(); businessObject = null;
 			try
 			{
 				businessObject = MultiplosLancamentos.New();
 			}
 			catch(Exception ex)
-			{ TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref status); }
+			{ OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref status); }
 			return status;
 		}
 

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using OtimizaCoreSF;
 using Csla;
-using Csla.Security;
 using Csla.Data;
 using OtimizaCsla;
 using Mensagens;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using OtimizaCoreSF;
 using Csla;
-using Csla.Security;
 using Csla.Data;
 using OtimizaCsla;
 using Mensagens;

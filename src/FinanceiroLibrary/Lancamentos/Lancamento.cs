@@ -1,0 +1,454 @@
+using System;
+using System.ComponentModel;
+using CoreLibrary;
+using CoreLibrary.Business;
+using CoreLibrary.Connector;
+using Csla;
+using OtimizaCsla;
+
+namespace FinanceiroLibrary.Lancamentos
+{
+    /// <summary>
+    /// Lançamento financeiro: um crédito ou débito numa conta.
+    /// </summary>
+    [Serializable]
+    [Procedures(Add = "Financeiro_Lancamentos_Add", Get = "Financeiro_Lancamentos_Get", Update = "Financeiro_Lancamentos_Update", Delete = "Financeiro_Lancamentos_Delete"), View("Financeiro_Lancamentos_View")]
+    public class Lancamento : PrincipalLibrary.Historicos.HistoricoOtmBusinessBase<Lancamento>
+    {
+        #region Attributes
+
+        private Guid _id = Guid.NewGuid();
+        [DataObjectField(true, false), PrimaryKey, NotNotifyPropertyChange]
+        public Guid Id
+        {
+            get
+            {
+                return _id;
+            }
+            protected set
+            {
+                SetValue(value, ref _id, "Id");
+            }
+        }
+
+        private long _sequencia;
+        [OutputParameter(OutputParameterType.None), NotNotifyPropertyChange]
+        public long Sequencia
+        {
+            get
+            {
+                return _sequencia;
+            }
+            protected set
+            {
+                SetValue(value, ref _sequencia, "Sequencia");
+            }
+        }
+
+        private Guid _contaControleId = Guid.Empty;
+        [ValueRequired]
+        public Guid ContaControleId
+        {
+            get
+            {
+                return _contaControleId;
+            }
+            set
+            {
+                SetValue(value, ref _contaControleId, "ContaControleId");
+            }
+        }
+
+        private Guid _contaControleDestinoId = Guid.Empty;
+        public Guid ContaControleDestinoId
+        {
+            get
+            {
+                return _contaControleDestinoId;
+            }
+            set
+            {
+                SetValue(value, ref _contaControleDestinoId, "ContaControleDestinoId");
+            }
+        }
+
+        private string _lancamentoTipo = string.Empty;
+        [StringMaxLength(1), ValueRequired]
+        public string LancamentoTipoAbreviado
+        {
+            get
+            {
+                return _lancamentoTipo;
+            }
+            set
+            {
+                SetValue(value, ref _lancamentoTipo, true, "LancamentoTipoAbreviado");
+            }
+        }
+        [Ignore]
+        public LancamentoTipoEnum LancamentoTipo
+        {
+            get
+            {
+                return LancamentoTipoListValue.GetEnum(_lancamentoTipo);
+            }
+            set
+            {
+                LancamentoTipoAbreviado = LancamentoTipoListValue.GetCodigo(value);
+            }
+        }
+
+        private DateTime? _data = DateTime.Today;
+        [ValueRequired]
+        public DateTime? Data
+        {
+            get
+            {
+                return _data;
+            }
+            set
+            {
+                SetValue(value, ref _data, "Data");
+            }
+        }
+
+        private DateTime? _competenciaData;
+        public DateTime? CompetenciaData
+        {
+            get
+            {
+                return _competenciaData;
+            }
+            set
+            {
+                SetValue(value, ref _competenciaData, "CompetenciaData");
+            }
+        }
+
+        private string _descricao = string.Empty;
+        [StringMaxLength(255), ValueRequired]
+        public string Descricao
+        {
+            get
+            {
+                return _descricao;
+            }
+            set
+            {
+                SetValue(value, ref _descricao, true, "Descricao");
+            }
+        }
+
+        private bool _descricaoPadrao;
+        public bool DescricaoPadrao
+        {
+            get
+            {
+                return _descricaoPadrao;
+            }
+            set
+            {
+                SetValue(value, ref _descricaoPadrao, "DescricaoPadrao");
+            }
+        }
+
+        private string _referencia = string.Empty;
+        [StringMaxLength(50)]
+        public string Referencia
+        {
+            get
+            {
+                return _referencia;
+            }
+            set
+            {
+                SetValue(value, ref _referencia, true, "Referencia");
+            }
+        }
+
+        private string _observacoes = string.Empty;
+        public string Observacoes
+        {
+            get
+            {
+                return _observacoes;
+            }
+            set
+            {
+                SetValue(value, ref _observacoes, false, "Observacoes");
+            }
+        }
+
+        private Guid _documentoTipo = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid DocumentoTipo
+        {
+            get
+            {
+                return _documentoTipo;
+            }
+            set
+            {
+                SetValue(value, ref _documentoTipo, "DocumentoTipo");
+            }
+        }
+
+        private string _documentoNumero = string.Empty;
+        [StringMaxLength(50)]
+        public string DocumentoNumero
+        {
+            get
+            {
+                return _documentoNumero;
+            }
+            set
+            {
+                SetValue(value, ref _documentoNumero, true, "DocumentoNumero");
+            }
+        }
+
+        private decimal _valorBruto;
+        public decimal ValorBruto
+        {
+            get
+            {
+                return _valorBruto;
+            }
+            set
+            {
+                SetValue(value, ref _valorBruto, "ValorBruto");
+            }
+        }
+
+        private decimal _valor;
+        [GetOnly]
+        public decimal Valor
+        {
+            get
+            {
+                return _valor;
+            }
+            protected set
+            {
+                SetValue(value, ref _valor, "Valor");
+            }
+        }
+
+        private bool _valorPrevisto;
+        public bool ValorPrevisto
+        {
+            get
+            {
+                return _valorPrevisto;
+            }
+            set
+            {
+                SetValue(value, ref _valorPrevisto, "ValorPrevisto");
+            }
+        }
+
+        private Guid _planoContaId = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid PlanoContaId
+        {
+            get
+            {
+                return _planoContaId;
+            }
+            set
+            {
+                SetValue(value, ref _planoContaId, "PlanoContaId");
+            }
+        }
+
+        private Guid _centroCustoId = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid CentroCustoId
+        {
+            get
+            {
+                return _centroCustoId;
+            }
+            set
+            {
+                SetValue(value, ref _centroCustoId, "CentroCustoId");
+            }
+        }
+
+        private Guid _contatoId = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid ContatoId
+        {
+            get
+            {
+                return _contatoId;
+            }
+            set
+            {
+                SetValue(value, ref _contatoId, "ContatoId");
+            }
+        }
+
+        private Guid _contratoId = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid ContratoId
+        {
+            get
+            {
+                return _contratoId;
+            }
+            set
+            {
+                SetValue(value, ref _contratoId, "ContratoId");
+            }
+        }
+
+        private bool _verificado;
+        public bool Verificado
+        {
+            get
+            {
+                return _verificado;
+            }
+            set
+            {
+                SetValue(value, ref _verificado, "Verificado");
+            }
+        }
+
+        private bool _confirmado;
+        public bool Confirmado
+        {
+            get
+            {
+                return _confirmado;
+            }
+            set
+            {
+                SetValue(value, ref _confirmado, "Confirmado");
+            }
+        }
+
+        private bool _movimentacaoInterna;
+        public bool MovimentacaoInterna
+        {
+            get
+            {
+                return _movimentacaoInterna;
+            }
+            set
+            {
+                SetValue(value, ref _movimentacaoInterna, "MovimentacaoInterna");
+            }
+        }
+
+        private Guid _contaCapitalOrigemId = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid ContaCapitalOrigemId
+        {
+            get
+            {
+                return _contaCapitalOrigemId;
+            }
+            set
+            {
+                SetValue(value, ref _contaCapitalOrigemId, "ContaCapitalOrigemId");
+            }
+        }
+
+        private Guid _contaCapitalDestinoId = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid ContaCapitalDestinoId
+        {
+            get
+            {
+                return _contaCapitalDestinoId;
+            }
+            set
+            {
+                SetValue(value, ref _contaCapitalDestinoId, "ContaCapitalDestinoId");
+            }
+        }
+
+        private Guid _transferenciaNumero = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid TransferenciaNumero
+        {
+            get
+            {
+                return _transferenciaNumero;
+            }
+            set
+            {
+                SetValue(value, ref _transferenciaNumero, "TransferenciaNumero");
+            }
+        }
+
+        private string _motivoExclusao = string.Empty;
+        [StringMaxLength(255)]
+        public string MotivoExclusao
+        {
+            get
+            {
+                return _motivoExclusao;
+            }
+            set
+            {
+                SetValue(value, ref _motivoExclusao, true, "MotivoExclusao");
+            }
+        }
+
+        private bool _motivoExclusaoPadrao;
+        public bool MotivoExclusaoPadrao
+        {
+            get
+            {
+                return _motivoExclusaoPadrao;
+            }
+            set
+            {
+                SetValue(value, ref _motivoExclusaoPadrao, "MotivoExclusaoPadrao");
+            }
+        }
+
+        private bool _excluido;
+        [GetOnly, NotNotifyPropertyChange]
+        public bool Excluido
+        {
+            get
+            {
+                return _excluido;
+            }
+            protected set
+            {
+                SetValue(value, ref _excluido, "Excluido");
+            }
+        }
+        #endregion
+
+        #region Construtores
+        protected Lancamento() { }
+        #endregion
+
+        #region GetConnector
+        public override OtmSqlConnector GetConnector()
+        {
+            return CoreDatabase.Principal;
+        }
+        #endregion
+
+        #region GetIdValue
+        protected override object GetIdValue()
+        {
+            return _id;
+        }
+        #endregion
+
+        #region Regras de Negócio
+        protected override void AddBusinessRules()
+        {
+            ValidationRules.AddRule(Csla.Validation.CommonRules.DecimalMinValue, new Csla.Validation.CommonRules.DecimalMinValueRuleArgs("ValorBruto", 0.01m, "O valor do lançamento deve ser maior que zero"));
+        }
+        #endregion
+    }
+}

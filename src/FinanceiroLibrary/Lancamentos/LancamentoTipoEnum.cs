@@ -1,0 +1,1 @@
+namespace FinanceiroLibrary.Lancamentos { public enum LancamentoTipoEnum { Credito, Debito } }
