@@ -1,6 +1,7 @@
 // Stand-in for the maker's OtimizaCsla (also called TalberiaCsla): the filter text helpers, the search-filter
 // interface and the attributes that the library's classes use.
 using System;
+using System.Globalization;
 
 namespace OtimizaCsla
 {
@@ -12,11 +13,19 @@ namespace OtimizaCsla
             return value == null ? string.Empty : value.Replace("'", "''");
         }
 
-        /// <summary>string.Format with each argument made safe by Parse.</summary>
+        /// <summary>
+        /// string.Format with each argument made safe by Parse; dates are written as ISO 8601 and numbers with a point,
+        /// as the database reads them whatever the user's culture.
+        /// </summary>
         public static string Format(string format, params object[] args)
         {
             var parsed = new object[args.Length];
-            for (var i = 0; i < args.Length; i++) parsed[i] = Parse(Convert.ToString(args[i]));
+            for (var i = 0; i < args.Length; i++)
+            {
+                var texto = args[i] is DateTime ? ((DateTime)args[i]).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)
+                    : Convert.ToString(args[i], CultureInfo.InvariantCulture);
+                parsed[i] = Parse(texto);
+            }
             return string.Format(format, parsed);
         }
     }
