@@ -10,10 +10,10 @@ CREATE TABLE Financeiro_Lancamentos (
     LancamentoTipo CHAR(1) NOT NULL,
     Data DATETIME NOT NULL,
     CompetenciaData DATETIME NULL,
-    Descricao VARCHAR(255) NOT NULL,
+    Descricao VARCHAR(255) NOT NULL DEFAULT '',
     DescricaoPadrao TINYINT(1) NOT NULL DEFAULT 0,
     Referencia VARCHAR(50) NOT NULL DEFAULT '',
-    Observacoes TEXT NOT NULL,
+    Observacoes TEXT NOT NULL DEFAULT '',
     VerObservacoes TINYINT(1) NOT NULL DEFAULT 0,
     DocumentoTipo CHAR(36) NULL,
     DocumentoNumero VARCHAR(50) NOT NULL DEFAULT '',
@@ -57,6 +57,7 @@ CREATE TABLE Financeiro_Lancamentos (
     UltimaAlteracaoDataHora DATETIME NULL,
     UltimaAlteracaoUsuario VARCHAR(50) NOT NULL DEFAULT '',
     KEY IX_Financeiro_Lancamentos_ContaControleId_Data (ContaControleId, Data),
+    CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_Contas_ContaControleId FOREIGN KEY (ContaControleId) REFERENCES Financeiro_Contas (Id),
     CONSTRAINT FK_Financeiro_Lancamentos_Principal_Contatos FOREIGN KEY (ContatoId) REFERENCES Principal_Contatos (Id),
     CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_Contratos FOREIGN KEY (ContratoId) REFERENCES Financeiro_Contratos (Id),
     CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_CentrosCustos FOREIGN KEY (CentroCustoId) REFERENCES Financeiro_CentrosCustos (Id)
@@ -71,7 +72,7 @@ FROM Financeiro_Lancamentos l
 LEFT JOIN Principal_Contatos ct ON ct.Id = l.ContatoId
 LEFT JOIN Financeiro_Contratos c ON c.Id = l.ContratoId
 LEFT JOIN Financeiro_CentrosCustos cc ON cc.Id = l.CentroCustoId
-LEFT JOIN Financeiro_PlanosContas pc ON pc.Id = l.PlanoContaId;
+LEFT JOIN Financeiro_PlanoContas pc ON pc.Id = l.PlanoContaId;
 
 -- The descriptions used on entries; each with whether it is a standard one and whether all its entries are deleted.
 CREATE VIEW Financeiro_LancamentosDescricao_View AS

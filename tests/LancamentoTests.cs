@@ -11,7 +11,12 @@ namespace FinanceiroLibrary.Tests
 {
     public class LancamentoTests : Banco
     {
-        public static readonly Guid ContaId = Guid.NewGuid();
+        private readonly Guid ContaId;
+
+        public LancamentoTests()
+        {
+            ContaId = ContaTests.Salva(Unico("Caixa ")).Id;
+        }
 
         public static Lancamento Salvo(Guid contaId, LancamentoTipoEnum tipo, decimal valor, string descricao)
         {
