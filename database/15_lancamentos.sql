@@ -60,15 +60,56 @@ CREATE TABLE Financeiro_Lancamentos (
     CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_Contas_ContaControleId FOREIGN KEY (ContaControleId) REFERENCES Financeiro_Contas (Id),
     CONSTRAINT FK_Financeiro_Lancamentos_Principal_Contatos FOREIGN KEY (ContatoId) REFERENCES Principal_Contatos (Id),
     CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_Contratos FOREIGN KEY (ContratoId) REFERENCES Financeiro_Contratos (Id),
-    CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_CentrosCustos FOREIGN KEY (CentroCustoId) REFERENCES Financeiro_CentrosCustos (Id)
+    CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_CentrosCustos FOREIGN KEY (CentroCustoId) REFERENCES Financeiro_CentrosCustos (Id),
+    CONSTRAINT FK_Financeiro_Lancamentos_Financeiro_PlanoContas FOREIGN KEY (PlanoContaId) REFERENCES Financeiro_PlanoContas (Id)
+);
+
+-- Saved transfers between two accounts (Transferencia): what Transferir turns into a debit and a credit.
+CREATE TABLE Financeiro_Transferencias (
+    Id CHAR(36) NOT NULL PRIMARY KEY,
+    GrupoGerencialId CHAR(36) NOT NULL,
+    Nome VARCHAR(50) NOT NULL,
+    ContaDe CHAR(36) NOT NULL,
+    CentroCustoDeId CHAR(36) NULL,
+    PlanoContaDeId CHAR(36) NULL,
+    DescricaoDe VARCHAR(255) NOT NULL,
+    ContaPara CHAR(36) NOT NULL,
+    CentroCustoParaId CHAR(36) NULL,
+    PlanoContaParaId CHAR(36) NULL,
+    DescricaoPara VARCHAR(255) NOT NULL,
+    UnidadeOrganizacionalOrigem CHAR(36) NOT NULL,
+    UnidadeOrganizacionalDestino CHAR(36) NOT NULL,
+    RegistroVersao BINARY(8) NOT NULL,
+    CONSTRAINT IX_Financeiro_Transferencias_GrupoGerencial_Nome UNIQUE (GrupoGerencialId, Nome),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_Contas FOREIGN KEY (ContaDe) REFERENCES Financeiro_Contas (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_Contas1 FOREIGN KEY (ContaPara) REFERENCES Financeiro_Contas (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_CentrosCustos FOREIGN KEY (CentroCustoDeId) REFERENCES Financeiro_CentrosCustos (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_CentrosCustos1 FOREIGN KEY (CentroCustoParaId) REFERENCES Financeiro_CentrosCustos (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_PlanoContas FOREIGN KEY (PlanoContaDeId) REFERENCES Financeiro_PlanoContas (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_PlanoContas1 FOREIGN KEY (PlanoContaParaId) REFERENCES Financeiro_PlanoContas (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Principal_GruposGerenciais FOREIGN KEY (GrupoGerencialId) REFERENCES Principal_GruposGerenciais (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Principal_UnidadesOrganizacionais FOREIGN KEY (UnidadeOrganizacionalOrigem) REFERENCES Principal_UnidadesOrganizacionais (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Principal_UnidadesOrganizacionais1 FOREIGN KEY (UnidadeOrganizacionalDestino) REFERENCES Principal_UnidadesOrganizacionais (Id)
 );
 
 CREATE VIEW Financeiro_Lancamentos_View AS
 SELECT l.*, l.LancamentoTipo AS LancamentoTipoAbreviado,
+       cc1.ContaNome AS ContaControleNome, cc1.ContaTipo AS ContaControleTipo, cc1.ContaTipo AS ContaControleTipoAbreviado,
+       cc1.UnidadeOrganizacionalId, u.GrupoGerencialId, u.NomeRazaoSocial AS UnidadeOrganizacionalNomeRazaoSocial,
+       u.NomeIdentificacaoRapida AS UnidadeOrganizacionalNomeIdentificacaoRapida,
+       cd.ContaNome AS ContaControleDestinoNome, co.ContaNome AS ContaCapitalOrigemNome, cdst.ContaNome AS ContaCapitalDestinoNome,
+       dt.Nome AS DocumentoTipoNome, dt.EmitirBoleto AS FormaPagamentoEmitirBoleto,
        ct.CpfCnpj AS ContatoCpfCnpj, ct.NomeRazaoSocial AS ContatoNomeRazaoSocial, ct.NomeFantasia AS ContatoNomeFantasia,
        ct.Municipio AS ContatoMunicipio, ct.UF AS ContatoUf, c.Numero AS ContratoNumero,
-       cc.Nome AS CentroCustoNome, pc.Nome AS PlanoContaNome
+       cc.Nome AS CentroCustoNome, cc.Codigo AS CentroCustoCodigo, cc.Nivel AS CentroCustoNivel,
+       pc.Nome AS PlanoContaNome, pc.Codigo AS PlanoContaCodigo, pc.Nivel AS PlanoContaNivel
 FROM Financeiro_Lancamentos l
+JOIN Financeiro_Contas cc1 ON cc1.Id = l.ContaControleId
+JOIN Principal_UnidadesOrganizacionais u ON u.Id = cc1.UnidadeOrganizacionalId
+LEFT JOIN Financeiro_Contas cd ON cd.Id = l.ContaControleDestinoId
+LEFT JOIN Financeiro_Contas co ON co.Id = l.ContaCapitalOrigemId
+LEFT JOIN Financeiro_Contas cdst ON cdst.Id = l.ContaCapitalDestinoId
+LEFT JOIN Financeiro_DocumentosTipos dt ON dt.Id = l.DocumentoTipo
 LEFT JOIN Principal_Contatos ct ON ct.Id = l.ContatoId
 LEFT JOIN Financeiro_Contratos c ON c.Id = l.ContratoId
 LEFT JOIN Financeiro_CentrosCustos cc ON cc.Id = l.CentroCustoId
@@ -152,6 +193,85 @@ BEGIN
     FROM Financeiro_Lancamentos l
     WHERE l.Descricao = Descricao AND l.Id <> LancamentoIdDesconsiderado AND l.Excluido = 0 AND l.PlanoContaId IS NOT NULL
     ORDER BY l.Sequencia DESC LIMIT 1;
+END //
+
+CREATE PROCEDURE Financeiro_Transferencias_Get(IN Id CHAR(36))
+BEGIN
+    SELECT t.Id, t.GrupoGerencialId, t.Nome, t.ContaDe, t.CentroCustoDeId, t.PlanoContaDeId, t.DescricaoDe, t.ContaPara,
+           t.CentroCustoParaId, t.PlanoContaParaId, t.DescricaoPara, t.RegistroVersao, t.UnidadeOrganizacionalOrigem,
+           t.UnidadeOrganizacionalDestino
+    FROM Financeiro_Transferencias t WHERE t.Id = Id;
+END //
+
+CREATE PROCEDURE Financeiro_Transferencias_Add(IN Id CHAR(36), IN GrupoGerencialId CHAR(36), IN Nome VARCHAR(50),
+    IN ContaDe CHAR(36), IN CentroCustoDeId CHAR(36), IN PlanoContaDeId CHAR(36), IN DescricaoDe VARCHAR(255),
+    IN ContaPara CHAR(36), IN CentroCustoParaId CHAR(36), IN PlanoContaParaId CHAR(36), IN DescricaoPara VARCHAR(255),
+    IN UnidadeOrganizacionalOrigem CHAR(36), IN UnidadeOrganizacionalDestino CHAR(36), OUT NewRegistroVersao BINARY(8))
+BEGIN
+    SET NewRegistroVersao = UNHEX(LPAD(HEX(UUID_SHORT()), 16, '0'));
+    INSERT INTO Financeiro_Transferencias (Id, GrupoGerencialId, Nome, ContaDe, CentroCustoDeId, PlanoContaDeId, DescricaoDe,
+        ContaPara, CentroCustoParaId, PlanoContaParaId, DescricaoPara, UnidadeOrganizacionalOrigem,
+        UnidadeOrganizacionalDestino, RegistroVersao)
+    VALUES (Id, GrupoGerencialId, Nome, ContaDe, CentroCustoDeId, PlanoContaDeId, DescricaoDe, ContaPara, CentroCustoParaId,
+        PlanoContaParaId, DescricaoPara, UnidadeOrganizacionalOrigem, UnidadeOrganizacionalDestino, NewRegistroVersao);
+END //
+
+CREATE PROCEDURE Financeiro_Transferencias_Update(IN Id CHAR(36), IN GrupoGerencialId CHAR(36), IN Nome VARCHAR(50),
+    IN ContaDe CHAR(36), IN CentroCustoDeId CHAR(36), IN PlanoContaDeId CHAR(36), IN DescricaoDe VARCHAR(255),
+    IN ContaPara CHAR(36), IN CentroCustoParaId CHAR(36), IN PlanoContaParaId CHAR(36), IN DescricaoPara VARCHAR(255),
+    IN UnidadeOrganizacionalOrigem CHAR(36), IN UnidadeOrganizacionalDestino CHAR(36), IN RegistroVersao BINARY(8),
+    OUT NewRegistroVersao BINARY(8))
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM Financeiro_Transferencias t WHERE t.Id = Id AND t.RegistroVersao = RegistroVersao) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'A transferência foi alterada ou excluída por outro usuário.';
+    END IF;
+    SET NewRegistroVersao = UNHEX(LPAD(HEX(UUID_SHORT()), 16, '0'));
+    UPDATE Financeiro_Transferencias t
+    SET t.GrupoGerencialId = GrupoGerencialId, t.Nome = Nome, t.ContaDe = ContaDe, t.CentroCustoDeId = CentroCustoDeId,
+        t.PlanoContaDeId = PlanoContaDeId, t.DescricaoDe = DescricaoDe, t.ContaPara = ContaPara,
+        t.CentroCustoParaId = CentroCustoParaId, t.PlanoContaParaId = PlanoContaParaId, t.DescricaoPara = DescricaoPara,
+        t.UnidadeOrganizacionalOrigem = UnidadeOrganizacionalOrigem,
+        t.UnidadeOrganizacionalDestino = UnidadeOrganizacionalDestino, t.RegistroVersao = NewRegistroVersao
+    WHERE t.Id = Id;
+END //
+
+CREATE PROCEDURE Financeiro_Transferencias_Delete(IN Id CHAR(36))
+BEGIN
+    DELETE t FROM Financeiro_Transferencias t WHERE t.Id = Id;
+END //
+
+-- The chart-of-accounts report: per plan account (Id, ParentId, Codigo, Nome, ContaTipo, Nivel) one column per month
+-- of the period (MM/yyyy) with its credits less its debits, by competence (or, without one, the entry's date) or by date,
+-- gross or net, of the accounts of the units whose name contains the filter (empty: all units).
+CREATE PROCEDURE Financeiro_Relatorio_PlanoContas(IN DataInicio DATETIME, IN DataTermino DATETIME,
+    IN ApuracaoPorCompetencia TINYINT(1), IN UtilizarValorBruto TINYINT(1), IN UnidadeOrganizacionalNome VARCHAR(255))
+BEGIN
+    DECLARE mes DATE DEFAULT DATE_FORMAT(DataInicio, '%Y-%m-01');
+    DECLARE colunas TEXT DEFAULT '';
+    DROP TEMPORARY TABLE IF EXISTS Financeiro_Relatorio_PlanoContas_Valores;
+    CREATE TEMPORARY TABLE Financeiro_Relatorio_PlanoContas_Valores AS
+    SELECT m.PlanoContaId, DATE_FORMAT(m.Apuracao, '%Y-%m') AS Mes, m.Valor
+    FROM (SELECT l.PlanoContaId, IF(ApuracaoPorCompetencia, COALESCE(l.CompetenciaData, l.Data), l.Data) AS Apuracao,
+                 IF(l.LancamentoTipo = 'C', 1, -1) * IF(UtilizarValorBruto, l.ValorBruto, l.Valor) AS Valor
+          FROM Financeiro_Lancamentos l
+          JOIN Financeiro_Contas c ON c.Id = l.ContaControleId
+          JOIN Principal_UnidadesOrganizacionais u ON u.Id = c.UnidadeOrganizacionalId
+          WHERE l.Excluido = 0 AND l.PlanoContaId IS NOT NULL
+            AND (COALESCE(UnidadeOrganizacionalNome, '') = '' OR u.NomeRazaoSocial LIKE CONCAT('%', UnidadeOrganizacionalNome, '%')
+                 OR u.NomeFantasia LIKE CONCAT('%', UnidadeOrganizacionalNome, '%'))) m
+    WHERE m.Apuracao >= DATE(DataInicio) AND m.Apuracao < DATE(DataTermino) + INTERVAL 1 DAY;
+    WHILE mes <= DataTermino DO
+        SET colunas = CONCAT(colunas, ', CAST(COALESCE(SUM(CASE WHEN v.Mes = ''', DATE_FORMAT(mes, '%Y-%m'),
+            ''' THEN v.Valor END), 0) AS DECIMAL(18,2)) AS `', DATE_FORMAT(mes, '%m/%Y'), '`');
+        SET mes = mes + INTERVAL 1 MONTH;
+    END WHILE;
+    SET @Financeiro_Relatorio_PlanoContas = CONCAT('SELECT p.Id, p.ParentId, p.Codigo, p.Nome, p.ContaTipo, p.Nivel', colunas,
+        ' FROM Financeiro_PlanoContas p LEFT JOIN Financeiro_Relatorio_PlanoContas_Valores v ON v.PlanoContaId = p.Id',
+        ' GROUP BY p.Id, p.ParentId, p.Codigo, p.Nome, p.ContaTipo, p.Nivel ORDER BY p.Codigo');
+    PREPARE relatorio FROM @Financeiro_Relatorio_PlanoContas;
+    EXECUTE relatorio;
+    DEALLOCATE PREPARE relatorio;
+    DROP TEMPORARY TABLE Financeiro_Relatorio_PlanoContas_Valores;
 END //
 
 DELIMITER ;

@@ -18,14 +18,15 @@ namespace FinanceiroLibrary.Tests
             ContaId = ContaTests.Salva(Unico("Caixa ")).Id;
         }
 
-        public static Lancamento Salvo(Guid contaId, LancamentoTipoEnum tipo, decimal valor, string descricao)
+        public static Lancamento Salvo(Guid contaId, LancamentoTipoEnum tipo, decimal valor, string descricao, DateTime? data = null, Guid? planoContaId = null)
         {
             var lancamento = Lancamento.New();
             lancamento.ContaControleId = contaId;
             lancamento.LancamentoTipo = tipo;
             lancamento.ValorBruto = valor;
-            lancamento.Data = new DateTime(2026, 2, 10);
+            lancamento.Data = data ?? new DateTime(2026, 2, 10);
             lancamento.Descricao = descricao;
+            lancamento.PlanoContaId = planoContaId ?? Guid.Empty;
             var mensagem = Lancamento.TrySave(ref lancamento);
             Assert.True(mensagem.Sucesso, mensagem.Descricao);
             return lancamento;

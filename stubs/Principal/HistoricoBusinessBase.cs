@@ -58,6 +58,12 @@ namespace PrincipalLibrary.Historicos
             }
         }
 
+        /// <summary>The object was deleted: writes the history entries noted for it.</summary>
+        protected void NotifyDeleted()
+        {
+            NotifyUpdated();
+        }
+
         /// <summary>The object's current state is the stored one: no history entry is left to write.</summary>
         protected void StoreFields()
         {

@@ -16,6 +16,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         private string _nomeRazaoSocial = string.Empty;
         private string _nomeFantasia = string.Empty;
         private Guid _grupoGerencialId;
+        private bool _ativo;
 
         private UnidadeOrganizacional() { }
 
@@ -23,6 +24,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         public string NomeRazaoSocial { get { return _nomeRazaoSocial; } }
         public string NomeFantasia { get { return _nomeFantasia; } }
         public Guid GrupoGerencialId { get { return _grupoGerencialId; } }
+        public bool Ativo { get { return _ativo; } }
 
         /// <summary>The trade name, or the company name when the unit has none.</summary>
         public string NomeFantasiaOuRazaoSocial
@@ -41,6 +43,12 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         {
             UnidadeOrganizacional unidade;
             return TryGet(id, out unidade).Sucesso ? unidade.NomeFantasiaOuRazaoSocial : string.Empty;
+        }
+
+        /// <summary>The unit's trade name (or company name); empty when there is no such unit.</summary>
+        public static string ObterNome(Guid id)
+        {
+            return ObterNomeFantasia(id);
         }
 
         protected override object GetIdValue() { return _id; }
@@ -75,7 +83,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                 using (var cm = cn.CreateCommand())
                 {
                     cm.CommandType = CommandType.Text;
-                    cm.CommandText = "SELECT Id, NomeRazaoSocial, NomeFantasia, GrupoGerencialId FROM dbo.Principal_UnidadesOrganizacionais WHERE Id = @Id";
+                    cm.CommandText = "SELECT Id, NomeRazaoSocial, NomeFantasia, GrupoGerencialId, Ativo FROM dbo.Principal_UnidadesOrganizacionais WHERE Id = @Id";
                     cm.Parameters.AddWithValue("@Id", id);
                     using (var dr = new SafeDataReader(cm.ExecuteReader()))
                     {
@@ -84,6 +92,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                         _nomeRazaoSocial = dr.GetString("NomeRazaoSocial");
                         _nomeFantasia = dr.GetString("NomeFantasia");
                         _grupoGerencialId = dr.GetGuid("GrupoGerencialId");
+                        _ativo = dr.GetBoolean("Ativo");
                     }
                 }
             }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using CoreLibrary;
 using CoreLibrary.Business;
 using CoreLibrary.Connector;
 using Csla;
+using FinanceiroLibrary.Contas;
+using OtimizaCoreSF;
 using OtimizaCsla;
 
 namespace FinanceiroLibrary.Lancamentos
@@ -56,6 +59,28 @@ namespace FinanceiroLibrary.Lancamentos
             set
             {
                 SetValue(value, ref _contaControleId, "ContaControleId");
+            }
+        }
+
+        private string _contaControleTipo = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string ContaControleTipoAbreviado
+        {
+            get
+            {
+                return _contaControleTipo;
+            }
+            protected set
+            {
+                SetValue(value, ref _contaControleTipo, true, "ContaControleTipoAbreviado");
+            }
+        }
+        [Ignore]
+        public ContaTipoEnum ContaControleTipo
+        {
+            get
+            {
+                return ContaTipoListValue.GetEnum(_contaControleTipo);
             }
         }
 
@@ -441,6 +466,21 @@ namespace FinanceiroLibrary.Lancamentos
         protected override object GetIdValue()
         {
             return _id;
+        }
+        #endregion
+
+        #region Select
+        /// <summary>
+        /// Os lançamentos (não excluídos) gerados por uma medição; sem verTodosLancamentos, só os das contas que o usuário pode ver.
+        /// </summary>
+        public static Mensagem GetByMedicao(Guid medicaoId, out List<Lancamento> lancamentos, bool verTodosLancamentos)
+        {
+            Mensagem mensagem = TrySelect(out lancamentos, "MedicaoId = ? AND Excluido = 0", medicaoId);
+            if (mensagem.Sucesso && !verTodosLancamentos)
+            {
+                lancamentos.RemoveAll(lancamento => !Conta.CanGetObject(lancamento.ContaControleId));
+            }
+            return mensagem;
         }
         #endregion
 

@@ -2,17 +2,12 @@ using System;
 using Csla.Core;
 using Csla;
 using FinanceiroLibrary.Contas;
-using Csla.Serialization;
 using Csla.Data;
-using Csla.Properties;
 using System.ComponentModel;
 using CoreLibrary.Business;
-using CoreLibrary.DataAccess;
-using CoreLibrary.Error;
-using Talberia.Utilitarios;
 using Mensagens;
 using System.ComponentModel.DataAnnotations;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 
 namespace FinanceiroLibrary.Lancamentos
 {
@@ -244,7 +239,7 @@ namespace FinanceiroLibrary.Lancamentos
         /// </summary>
         /// <param name="businessObject">Bussiness object to save</param>
         /// <returns></returns>
-        public static TalberiaCoreSF.Mensagem TrySave(ref LancamentoAtualizarSaldo businessObject)
+        public static OtimizaCoreSF.Mensagem TrySave(ref LancamentoAtualizarSaldo businessObject)
         {
             Mensagem mensagem = new Mensagem();
             try

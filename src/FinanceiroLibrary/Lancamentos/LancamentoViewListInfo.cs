@@ -1,8 +1,8 @@
 namespace FinanceiroLibrary.Lancamentos
 {
     using CoreLibrary;
-    using TalberiaCoreSF;
-    using TalberiaCsla;
+    using OtimizaCoreSF;
+    using OtimizaCsla;
     using System;
     using System.Data;
 
@@ -108,7 +108,7 @@ namespace FinanceiroLibrary.Lancamentos
         {
             this.RaiseListChangedEvents = false;
 
-            using (OtmSqlConnection cn = new OtmSqlConnection(CoreLibrary.Database.PrincipalConnections))
+            using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
             {
                 try
                 {
@@ -462,7 +462,7 @@ namespace FinanceiroLibrary.Lancamentos
             protected override void DataPortal_Execute()
             {
                 //abrindo a conexão com o banco de dados
-                using (OtmSqlConnection cn = new OtmSqlConnection(CoreLibrary.Database.PrincipalConnections))
+                using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
                 {
                     try
                     {
@@ -517,7 +517,7 @@ namespace FinanceiroLibrary.Lancamentos
             protected override void DataPortal_Execute()
             {
                 //abrindo a conexão com o banco de dados
-                using (OtmSqlConnection cn = new OtmSqlConnection(CoreLibrary.Database.PrincipalConnections))
+                using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
                 {
                     try
                     {

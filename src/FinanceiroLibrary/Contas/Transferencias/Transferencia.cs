@@ -643,6 +643,8 @@ namespace FinanceiroLibrary.Contas.Transferencias
         {
           CheckDataBaseRules(ex);
         }
+        //Controle de revisões ("Concorrencia")
+        _registroVersao = (Byte[])cm.Parameters["@NewRegistroVersao"].Value;
       }
     }
 

@@ -2,11 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
-using Talberia.Utilitario.Library.Tipos;
 
 using Csla;
 using Csla.Data;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using CoreLibrary;
 using FinanceiroLibrary.Lancamentos;
 
