@@ -1,6 +1,7 @@
 // Stand-in for the maker's OtimizaCoreSF (also called TalberiaCoreSF): the Mensagem that the Try* methods return,
 // ExceptionHandlerBlock that turns an exception into one, and the framework's message texts.
 using System;
+using System.Collections.Generic;
 using Csla;
 using Csla.Validation;
 
@@ -39,6 +40,21 @@ namespace OtimizaCoreSF
         public Exception Exception { get; private set; }
         public bool Sucesso { get { return MensagemTipo != MensagemTipoEnum.ERRO; } }
         public string StackTrace { get { return Exception == null ? null : Exception.StackTrace; } }
+
+        /// <summary>The number of the text in the maker's message catalogue, for the texts the callers test by number; else 0.</summary>
+        public int Codigo
+        {
+            get
+            {
+                int codigo;
+                return Descricao != null && Codigos.TryGetValue(Descricao, out codigo) ? codigo : 0;
+            }
+        }
+
+        private static readonly Dictionary<string, int> Codigos = new Dictionary<string, int>
+        {
+            { Mensagens.MensagemAlerta.OcorrenciaJaProcessadaNoBoleto, 2071 }
+        };
 
         public override string ToString() { return Descricao; }
     }

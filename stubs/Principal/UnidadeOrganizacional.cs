@@ -16,6 +16,15 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         private string _nomeRazaoSocial = string.Empty;
         private string _nomeFantasia = string.Empty;
         private Guid _grupoGerencialId;
+        private string _cpfCnpj = string.Empty;
+        private byte[] _logomarca;
+        private string _logradouro = string.Empty;
+        private string _numero = string.Empty;
+        private string _complemento = string.Empty;
+        private string _bairro = string.Empty;
+        private string _municipio = string.Empty;
+        private string _uf = string.Empty;
+        private string _cep = string.Empty;
 
         private UnidadeOrganizacional() { }
 
@@ -23,6 +32,15 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         public string NomeRazaoSocial { get { return _nomeRazaoSocial; } }
         public string NomeFantasia { get { return _nomeFantasia; } }
         public Guid GrupoGerencialId { get { return _grupoGerencialId; } }
+        public string CpfCnpj { get { return _cpfCnpj; } }
+        public byte[] Logomarca { get { return _logomarca; } }
+        public string Logradouro { get { return _logradouro; } }
+        public string Numero { get { return _numero; } }
+        public string Complemento { get { return _complemento; } }
+        public string Bairro { get { return _bairro; } }
+        public string Municipio { get { return _municipio; } }
+        public string Uf { get { return _uf; } }
+        public string Cep { get { return _cep; } }
 
         /// <summary>The trade name, or the company name when the unit has none.</summary>
         public string NomeFantasiaOuRazaoSocial
@@ -75,7 +93,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                 using (var cm = cn.CreateCommand())
                 {
                     cm.CommandType = CommandType.Text;
-                    cm.CommandText = "SELECT Id, NomeRazaoSocial, NomeFantasia, GrupoGerencialId FROM dbo.Principal_UnidadesOrganizacionais WHERE Id = @Id";
+                    cm.CommandText = "SELECT * FROM dbo.Principal_UnidadesOrganizacionais WHERE Id = @Id";
                     cm.Parameters.AddWithValue("@Id", id);
                     using (var dr = new SafeDataReader(cm.ExecuteReader()))
                     {
@@ -84,6 +102,15 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                         _nomeRazaoSocial = dr.GetString("NomeRazaoSocial");
                         _nomeFantasia = dr.GetString("NomeFantasia");
                         _grupoGerencialId = dr.GetGuid("GrupoGerencialId");
+                        _cpfCnpj = dr.GetString("CpfCnpj");
+                        _logomarca = dr["Logomarca"] as byte[];
+                        _logradouro = dr.GetString("Logradouro");
+                        _numero = dr.GetString("Numero");
+                        _complemento = dr.GetString("Complemento");
+                        _bairro = dr.GetString("Bairro");
+                        _municipio = dr.GetString("Municipio");
+                        _uf = dr.GetString("Uf");
+                        _cep = dr.GetString("Cep");
                     }
                 }
             }

@@ -2,7 +2,8 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using CoreLibrary;
-using CoreLibrary.Business;
+using CytatorSqlConnection = CoreLibrary.OtmSqlConnection;
+using CytatorSqlCommand = CoreLibrary.OtmSqlCommand;
 using Csla;
 using Csla.Data;
 using Csla.Validation;
@@ -15,8 +16,8 @@ using FinanceiroLibrary.Contas.ContasCobranca;
 using FinanceiroLibrary.Lancamentos;
 using FinanceiroLibrary.LancamentosBoleto;
 using Mensagens;
-using TalberiaCoreSF;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 using PrincipalLibrary.Historicos;
 using UtilLibrary;
 using E_System = System;
@@ -1833,7 +1834,7 @@ namespace FinanceiroLibrary.Boletos
 
         protected override void DataPortal_DeleteSelf()
         {
-            DataPortal_Delete(new Criteria(_id));
+            DataPortal_Delete(new DeleteCriteria(_id));
         }
 
         private void DataPortal_Delete(DeleteCriteria criteria)

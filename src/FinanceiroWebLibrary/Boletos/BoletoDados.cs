@@ -4,9 +4,7 @@ namespace FinanceiroLibrary.Boletos
     using FinanceiroLibrary.LancamentosBoleto;
     using FinanceiroLibrary.LancamentosNfse;
     using Mensagens;
-    using Talberia.Csla.Library;
-    using Talberia.Csla.LibraryBase;
-    using TalberiaCoreSF;
+    using OtimizaCoreSF;
     using PrincipalLibrary.Contatos;
     using PrincipalLibrary.UnidadesOrganizacionais;
     using System;

@@ -4,9 +4,7 @@ using Csla;
 
 using UtilLibrary;
 using Otimiza;
-using ConnectionDAO = Otimiza.DataObject.Connection;
 using Csla.Core;
-using Otimiza.Core;
 
 namespace FinanceiroLibrary.Boletos
 {

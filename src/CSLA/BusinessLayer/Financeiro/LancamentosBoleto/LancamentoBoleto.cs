@@ -162,7 +162,7 @@ namespace FinanceiroLibrary.LancamentosBoleto
 
         private void FetchObject(SafeDataReader dr)
         {
-            if (!dr.Read())
+            if (!ReadData(dr))
                 throw new RowNotFoundException();
 
             try

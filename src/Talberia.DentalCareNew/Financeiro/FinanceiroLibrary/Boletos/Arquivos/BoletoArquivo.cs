@@ -5,9 +5,11 @@ using Csla;
 using Csla.Data;
 using Csla.Validation;
 using CoreLibrary;
+using CytatorSqlConnection = CoreLibrary.OtmSqlConnection;
+using CytatorSqlCommand = CoreLibrary.OtmSqlCommand;
 using Mensagens;
-using TalberiaCoreSF;
-using TalberiaCsla;
+using OtimizaCoreSF;
+using OtimizaCsla;
 using System.IO;
 
 namespace FinanceiroLibrary.Boletos.Arquivos
@@ -356,7 +358,7 @@ namespace FinanceiroLibrary.Boletos.Arquivos
 
         private void FetchObject(SafeDataReader dr)
         {
-            if (!dr.Read()) throw new RowNotFoundException();
+            if (!ReadData(dr)) throw new RowNotFoundException();
 
             try
             {

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Csla;
 using Csla.Data;
-using TalberiaCsla;
+using OtimizaCsla;
 
 namespace FinanceiroLibrary.Boletos.Arquivos
 {

@@ -4,7 +4,8 @@ using System.Data;
 using CoreLibrary;
 using Csla;
 using Csla.Data;
-using TalberiaCsla;
+using OtimizaCsla;
+using TalberiaCoreSF = OtimizaCoreSF;
 
 namespace FinanceiroLibrary.Boletos.Arquivos
 {

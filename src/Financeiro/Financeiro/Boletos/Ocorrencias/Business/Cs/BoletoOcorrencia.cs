@@ -10,7 +10,9 @@ using Csla.Validation;
 
 using Mensagens;
 using CoreLibrary;
-using TalberiaCoreSF;
+using CytatorSqlConnection = CoreLibrary.OtmSqlConnection;
+using CytatorSqlCommand = CoreLibrary.OtmSqlCommand;
+using OtimizaCoreSF;
 
 namespace FinanceiroLibrary.Boletos.Ocorrencias
 {
