@@ -25,6 +25,9 @@ namespace PrincipalLibrary.Security
 
         /// <summary>The roles (permission names) the user holds.</summary>
         public string[] Roles { get { return _roles; } }
+
+        /// <summary>The management group the user works in.</summary>
+        public Guid GrupoGerencialId { get; set; }
     }
 
     [Serializable]

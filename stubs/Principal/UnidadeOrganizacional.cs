@@ -25,6 +25,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         private string _municipio = string.Empty;
         private string _uf = string.Empty;
         private string _cep = string.Empty;
+        private bool _ativo;
 
         private UnidadeOrganizacional() { }
 
@@ -41,6 +42,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         public string Municipio { get { return _municipio; } }
         public string Uf { get { return _uf; } }
         public string Cep { get { return _cep; } }
+        public bool Ativo { get { return _ativo; } }
 
         /// <summary>The trade name, or the company name when the unit has none.</summary>
         public string NomeFantasiaOuRazaoSocial
@@ -59,6 +61,12 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
         {
             UnidadeOrganizacional unidade;
             return TryGet(id, out unidade).Sucesso ? unidade.NomeFantasiaOuRazaoSocial : string.Empty;
+        }
+
+        /// <summary>The unit's trade name (or company name); empty when there is no such unit.</summary>
+        public static string ObterNome(Guid id)
+        {
+            return ObterNomeFantasia(id);
         }
 
         protected override object GetIdValue() { return _id; }
@@ -111,6 +119,7 @@ namespace PrincipalLibrary.UnidadesOrganizacionais
                         _municipio = dr.GetString("Municipio");
                         _uf = dr.GetString("Uf");
                         _cep = dr.GetString("Cep");
+                        _ativo = dr.GetBoolean("Ativo");
                     }
                 }
             }
