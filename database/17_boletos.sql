@@ -127,6 +127,50 @@ FROM Financeiro_BoletosArquivos a;
 CREATE VIEW Financeiro_BoletosOcorrencias_View AS
 SELECT o.* FROM Financeiro_BoletosOcorrencias o;
 
+-- The links of entries and boletos, with the boleto's data and the entry's. AdicionalCobranca is the entry's text as a
+-- value; no entry is marked as a duplicate payment (the return's duplicate check reports it), so PagamentoDuplicado is 0.
+CREATE VIEW Financeiro_LancamentosBoletos_View AS
+SELECT lb.Id, l.Sequencia AS SequenciaLancamento, lb.LancamentoId, lb.BoletoId, b.Id AS IdBoleto,
+       b.ContaBancariaId, b.ClienteId, b.NumeroDocumento, b.NossoNumero, b.Moeda, b.ValorDocumento, b.Especie,
+       b.DocumentoData, b.Emitido, b.EmitidoDataHora, b.LimiteDescontoData, b.VencimentoData, b.DiasBaixaDevolucao,
+       b.DiasProtesto, b.PercentualDesconto, b.PercentualMultaAtraso, b.PercentualJurosDiaAtraso,
+       b.InstrucaoCobranca1, b.InstrucaoCobranca2, b.InstrucaoCobranca3, b.InstrucoesCaixa, b.MensagemReciboSacado,
+       b.Pago, b.PagoData, b.ValorPago, b.ValorJurosPago, b.ValorMultaPago, b.ValorTaxaCobranca, b.BaixaGerada,
+       b.BaixaGeradaDataHora, b.Baixado, b.BaixadoDataHora, b.BaixadoMotivo, b.SituacaoCodigo, b.SituacaoDescricao,
+       b.SituacaoData, b.Impresso, b.ImpressoDataHora, b.RemessaPendente, b.RemessaGerada, b.RemessaGeradaDataHora,
+       b.EmailEnviado, b.EmailEnviadoDataHora, b.Registrado, l.Valor AS ValorLiquidoLancamento,
+       CAST(NULLIF(l.AdicionalCobranca, '') AS DECIMAL(18,2)) AS AdicionalCobranca,
+       l.ValorBruto AS ValorBrutoLancamento, l.Data AS DataLancamento, l.DocumentoNumero, l.Descricao,
+       l.LancamentoTipo, l.Referencia, 0 AS PagamentoDuplicado
+FROM Financeiro_LancamentosBoletos lb
+JOIN Financeiro_Boletos b ON b.Id = lb.BoletoId
+JOIN Financeiro_Lancamentos l ON l.Id = lb.LancamentoId;
+
+-- The NFS-e of each entry, with the note's and its RPS's data (Fiscal_Nfse) and the entry's.
+CREATE VIEW Financeiro_LancamentosNfse_View AS
+SELECT ln.Id, l.Sequencia AS SequenciaLancamento, ln.LancamentoId, ln.NfseId, n.UnidadeOrganizacionalId,
+       n.RpsLoteId, n.NfseNumero, n.RpsSerie, n.RpsNumero, n.NfseNumeroAbreviado, n.NfseCodigoVerificacao,
+       n.NfseDataEmissao, n.NfseSubstituida, n.OrgaoGeradorCodigoMunicipio, n.OrgaoGeradorUf, n.Competencia,
+       n.OutrasInformacoes, n.AliquotaPis, n.AliquotaIss, n.AliquotaCofins, n.AliquotaCsll, n.AliquotaIr,
+       n.RpsIdTag, n.RpsTipo, n.RpsStatus, n.RpsGeradoDataHora, n.RpsDataEmissao, n.DataVencimento,
+       n.CodigoNaturezaOperacao, n.CodigoRegimeEspecialTributacao, n.OptanteSimplesNacional, n.RpsSubstituidoSerie,
+       n.IncentivadorCultural, n.RpsSubstituidoNumero, n.RpsSubstituidoTipo, n.ValorServicos, n.ValorDeducoes,
+       n.ValorPis, n.ValorCofins, n.ValorInss, n.ValorIr, n.ValorCsll, n.IssRetido, n.ValorIss, n.OutrasRetencoes,
+       n.BaseCalculo, n.ValorLiquidoNfse, n.ValorIssRetido, n.DescontoCondicionado, n.DescontoIncondicionado,
+       n.CodigoCnae, n.CodigoTributacaoMunicipio, n.CodigoItemListaServico, n.Discriminacao,
+       n.ServicoCodigoMunicipio, n.ServicoMunicipio, n.ServicoUf, n.PrestadorCnpj, n.PrestadorInscricaoMunicipal,
+       n.TomadorCpfCnpj, n.TomadorInscricaoMunicipal, n.TomadorRazaoSocial, n.TomadorEndereco, n.TomadorNumero,
+       n.TomadorComplemento, n.TomadorBairro, n.TomadorMunicipio, n.TomadorUf, n.TomadorCodigoMunicipio,
+       n.TomadorCep, n.TomadorEmail, n.TomadorTelefone, n.IntermediarioRazaoSocial, n.IntermediarioCpfCnpj,
+       n.IntermediarioInscricaoMunicipal, n.ConstrucaoCivilCodigoObra, n.ConstrucaoCivilArt, n.MensagemRetorno,
+       n.StatusRegistro, n.NfseImportada, l.Data, l.DocumentoNumero, l.Descricao, l.ValorBruto, l.Valor,
+       CAST(NULLIF(l.AdicionalCobranca, '') AS DECIMAL(18,2)) AS AdicionalCobranca, l.ContaControleId, c.ContaTipo,
+       c.ContaNome, l.LancamentoTipo, l.NumeroPedido, l.ValorDescontos
+FROM Financeiro_LancamentosNfse ln
+JOIN Fiscal_Nfse n ON n.Id = ln.NfseId
+JOIN Financeiro_Lancamentos l ON l.Id = ln.LancamentoId
+JOIN Financeiro_Contas c ON c.Id = l.ContaControleId;
+
 DELIMITER //
 
 CREATE PROCEDURE Financeiro_Boletos_Get(IN Id CHAR(36))

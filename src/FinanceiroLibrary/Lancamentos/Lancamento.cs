@@ -16,7 +16,7 @@ namespace FinanceiroLibrary.Lancamentos
     /// </summary>
     [Serializable]
     [Procedures(Add = "Financeiro_Lancamentos_Add", Get = "Financeiro_Lancamentos_Get", Update = "Financeiro_Lancamentos_Update", Delete = "Financeiro_Lancamentos_Delete"), View("Financeiro_Lancamentos_View")]
-    public class Lancamento : PrincipalLibrary.Historicos.HistoricoOtmBusinessBase<Lancamento>
+    public partial class Lancamento : PrincipalLibrary.Historicos.HistoricoOtmBusinessBase<Lancamento>
     {
         #region Attributes
 

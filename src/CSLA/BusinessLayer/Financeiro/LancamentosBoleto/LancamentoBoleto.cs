@@ -434,7 +434,7 @@ namespace FinanceiroLibrary.LancamentosBoleto
             {
                 ExceptionHandlerBlock.CatchDeleteBlock(ex, ref mensagem);
 
-                mensagem = new Mensagem(MensagemErro.FalhaAoExcluir + mensagem.Exception.Message);
+                mensagem = new Mensagem(string.Format(MensagemErro.FalhaAoExcluir, mensagem.Exception.Message));
             }
 
             return mensagem;
@@ -473,7 +473,7 @@ namespace FinanceiroLibrary.LancamentosBoleto
             {
                 ExceptionHandlerBlock.CatchSaveBlock(ex, ref mensagem);
 
-                mensagem = new Mensagem(MensagemErro.FalhaAoSalvar + mensagem.Exception.Message);
+                mensagem = new Mensagem(string.Format(MensagemErro.FalhaAoSalvar, mensagem.Exception.Message));
             }
 
             return mensagem;

@@ -176,7 +176,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             if (_genericFilter != string.Empty)
             {
                 filter.Append("(");
-                filter.Append(string.Format("SituacaoCodigo LIKE '%{0}%' OR\r\n", EscapeSql(_genericFilter)));
+                filter.Append(string.Format("OcorrenciaCodigo LIKE '%{0}%' OR\r\n", EscapeSql(_genericFilter)));
                 filter.Append(string.Format("OcorrenciaDescricao LIKE '%{0}%' OR\r\n", EscapeSql(_genericFilter)));
                 filter.Append(string.Format("ArquivoRetornoPasta LIKE '%{0}%' OR\r\n", EscapeSql(_genericFilter)));
                 filter.Append(string.Format("ArquivoRetornoNome LIKE '%{0}%' OR\r\n", EscapeSql(_genericFilter)));
