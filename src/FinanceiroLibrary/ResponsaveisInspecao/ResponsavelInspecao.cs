@@ -6,9 +6,9 @@ using Csla.Data;
 using Csla.Validation;
 using CoreLibrary;
 using PrincipalLibrary.Historicos;
-using Talberia;
-using TalberiaCsla;
-using TalberiaCsla.Validation;
+using Otimiza;
+using OtimizaCsla;
+using OtimizaCsla.Validation;
 
 namespace FinanceiroLibrary.ResponsaveisInspecao
 {
@@ -968,9 +968,9 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
 
         #region Métodos customizaveis
 
-        public static TalberiaCoreSF.Mensagem TryGet(Guid id, out ResponsavelInspecao businessObject, bool verificarHasData)
+        public static OtimizaCoreSF.Mensagem TryGet(Guid id, out ResponsavelInspecao businessObject, bool verificarHasData)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
 
             businessObject = null;
 
@@ -980,28 +980,28 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return mensagem;
             }
 
             if (verificarHasData)
                 if (!businessObject.HasData)
                 {
-                    mensagem = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemErroSF.RegistroNaoEncontrado, businessObject.GetType().Name));
+                    mensagem = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.RegistroNaoEncontrado, businessObject.GetType().Name));
                     return mensagem;
                 }
 
             return mensagem;
         }
 
-        public static TalberiaCoreSF.Mensagem TryGet(Guid id, out ResponsavelInspecao businessObject)
+        public static OtimizaCoreSF.Mensagem TryGet(Guid id, out ResponsavelInspecao businessObject)
         {
             return TryGet(id, out businessObject, true);
         }
 
-        public static TalberiaCoreSF.Mensagem TryNew(Guid id, out ResponsavelInspecao businessObject)
+        public static OtimizaCoreSF.Mensagem TryNew(Guid id, out ResponsavelInspecao businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
             try
@@ -1010,15 +1010,15 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchNewBlock(ex, ref mensagem);
             }
 
             return mensagem;
         }
 
-        public static TalberiaCoreSF.Mensagem TryDelete(Guid id)
+        public static OtimizaCoreSF.Mensagem TryDelete(Guid id)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
 
             try
             {
@@ -1026,15 +1026,15 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref mensagem);
-                mensagem = new TalberiaCoreSF.Mensagem(string.Format (Mensagens.MensagemErro.FalhaAoExcluir, mensagem.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchDeleteBlock(ex, ref mensagem);
+                mensagem = new OtimizaCoreSF.Mensagem(string.Format (Mensagens.MensagemErro.FalhaAoExcluir, mensagem.Exception.Message));
             }
             return mensagem;
         }
 
-        public static TalberiaCoreSF.Mensagem TrySave(ref ResponsavelInspecao businessObject)
+        public static OtimizaCoreSF.Mensagem TrySave(ref ResponsavelInspecao businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
 
             try
             {
@@ -1043,7 +1043,7 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
             }
             catch (Exception ex)
             {
-                mensagem = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
+                mensagem = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemDefeitoSF.ArgumentoNulo, ex.StackTrace));
                 return mensagem;
             }
 
@@ -1051,7 +1051,7 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
             {
                 if (!businessObject.IsValid)
                 {
-                    mensagem = new TalberiaCoreSF.Mensagem(string.Format(TalberiaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    mensagem = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
                     return mensagem;
                 }
 
@@ -1060,8 +1060,8 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref mensagem);
-                mensagem = new TalberiaCoreSF.Mensagem(string.Format (Mensagens.MensagemErro.FalhaAoSalvar, mensagem.Exception.Message));
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchSaveBlock(ex, ref mensagem);
+                mensagem = new OtimizaCoreSF.Mensagem(string.Format (Mensagens.MensagemErro.FalhaAoSalvar, mensagem.Exception.Message));
             }
 
             return mensagem;

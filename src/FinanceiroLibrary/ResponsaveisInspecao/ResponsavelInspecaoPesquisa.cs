@@ -2,12 +2,10 @@
 using System;
 using System.Globalization;
 using Otimiza;
-using Otimiza.Data;
 using Csla;
 using Csla.Core;
 using Csla.Data;
 using OtimizaCsla;
-using DynamicExpresso;
 
 namespace FinanceiroLibrary.ResponsaveisInspecao
 {

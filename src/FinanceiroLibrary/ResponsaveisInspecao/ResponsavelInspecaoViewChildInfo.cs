@@ -1,8 +1,6 @@
 #pragma warning disable 1591
 using System;
 using Otimiza;
-using DynamicExpresso;
-using Otimiza.Data;
 
 using Csla;
 using Csla.Data;

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Csla;
 using System.Text;
-using TalberiaCsla;
+using OtimizaCsla;
 
 namespace FinanceiroLibrary.ContatosTipos
 {

@@ -1,6 +1,5 @@
 using Csla;
 using Csla.Validation;
-using PrincipalLibrary.ContasContabeis;
 
 
 namespace FinanceiroLibrary.ContatosTipos

@@ -3,7 +3,7 @@ using Csla;
 using System.Data;
 using CoreLibrary;
 using System.Data.SqlClient;
-using TalberiaCoreSF;
+using Csla.Data;
 
 namespace FinanceiroLibrary.ContatosTipos
 {

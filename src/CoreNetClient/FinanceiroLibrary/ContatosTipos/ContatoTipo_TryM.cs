@@ -1,7 +1,6 @@
 using System;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using Mensagens;
-using PrincipalLibrary.EmpresasConfiguracoes;
 
 namespace FinanceiroLibrary.ContatosTipos
 {

@@ -5,10 +5,7 @@ using Csla.Data;
 using Csla.Validation;
 using Otimiza;
 using CoreLibrary;
-using Otimiza.Csla;
 using Mensagens;
-using OtimizaAttributes;
-using PrincipalInterfaces;
 using PrincipalLibrary.Historicos;
 
 namespace FinanceiroLibrary.ResponsaveisInspecao.Funcoes
@@ -538,7 +535,7 @@ namespace FinanceiroLibrary.ResponsaveisInspecao.Funcoes
 			{
 				throw new Csla.DatabaseValidationException(string.Format(MensagemRestricao.IX_Principal_Funcoes_Nome, _nome));
 			}
-			else if (ex.Message.Contains("FK_Principal_ResponsaveisInspecao_SIVPP_Funcoes"))
+			else if (ex.Message.Contains("FK_Principal_ResponsaveisInspecao_Principal_Funcoes"))
 			{
 				throw new Csla.DatabaseValidationException(string.Format(MensagemRestricao.FK_Principal_ResponsaveisInspecao_Principal_Funcoes_Exclusao, _nome));
 			}

@@ -1,5 +1,4 @@
 using System;
-using OtimizaAttributes;
 using Csla.Data;
 
 namespace FinanceiroLibrary.ResponsaveisInspecao.Funcoes

@@ -1,7 +1,6 @@
 using System;
 using Csla;
 using System.Data.SqlTypes;
-using PrincipalInterfaces;
 
 namespace FinanceiroLibrary.ResponsaveisInspecao.Funcoes
 {
