@@ -35,6 +35,12 @@ namespace CoreLibrary
             }
             set { _principalConnections = value; }
         }
+
+        /// <summary>The Principal database, for the attribute-driven objects (CoreLibrary.Business.OtmBusinessBase).</summary>
+        public static Connector.OtmSqlConnector Principal
+        {
+            get { return new Connector.OtmSqlConnector(PrincipalConnections); }
+        }
     }
 
     public class OtmSqlConnection : IDisposable
@@ -89,6 +95,19 @@ namespace CoreLibrary
         public int ExecuteNonQuery()
         {
             return Run(c => c.ExecuteNonQuery());
+        }
+
+        /// <summary>Loads the rows into the table; with acceptChanges false they stay marked as added.</summary>
+        public int Fill(DataTable dataTable, bool acceptChanges)
+        {
+            var antes = dataTable.Rows.Count;
+            Run(c =>
+            {
+                using (var reader = c.ExecuteReader())
+                    dataTable.Load(reader, acceptChanges ? LoadOption.OverwriteChanges : LoadOption.Upsert);
+                return 0;
+            });
+            return dataTable.Rows.Count - antes;
         }
 
         /// <summary>The first column of the first row; a count comes back as Int32, as SQL Server returns it.</summary>
@@ -204,7 +223,11 @@ namespace CoreLibrary
             var errors = (SqlErrorCollection)typeof(SqlErrorCollection).GetConstructor(Flags, null, Type.EmptyTypes, null).Invoke(null);
             typeof(SqlErrorCollection).GetMethod("Add", Flags).Invoke(errors, new object[] { error });
             var create = typeof(SqlException).GetMethod("CreateException", Flags, null, new[] { typeof(SqlErrorCollection), typeof(string) }, null);
-            return (SqlException)create.Invoke(null, new object[] { errors, "10.0" });
+            var exception = (SqlException)create.Invoke(null, new object[] { errors, "10.0" });
+            if (exception.Message == ex.Message) return exception;
+            // Mono's SqlException adds its errors' texts to its own message, unless that is its placeholder text.
+            var ctor = typeof(SqlException).GetConstructor(Flags, null, new[] { typeof(string), typeof(SqlErrorCollection), typeof(Exception), typeof(Guid) }, null);
+            return (SqlException)ctor.Invoke(new object[] { "SQL Exception has occured.", errors, null, Guid.Empty });
         }
     }
 }
