@@ -1,5 +1,6 @@
 using System;
 using Csla;
+using Csla.Data;
 using System.Data;
 using CoreLibrary;
 using PrincipalLibrary.UnidadesOrganizacionais;
@@ -63,9 +64,9 @@ namespace FinanceiroLibrary.Graficos.GraficoPagamentoRecebimento
             }
         }
 
-        public static TalberiaCoreSF.Mensagem TryGet(DateTime dataInicio, DateTime dataFim, string contas, out GraficoPagamentoRecebimentoListInfo businessObject)
+        public static OtimizaCoreSF.Mensagem TryGet(DateTime dataInicio, DateTime dataFim, string contas, out GraficoPagamentoRecebimentoListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
+            OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
             businessObject = null;
             try
             {
@@ -73,7 +74,7 @@ namespace FinanceiroLibrary.Graficos.GraficoPagamentoRecebimento
             }
             catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
+                OtimizaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
         }
