@@ -3,9 +3,9 @@ using System.Data;
 using System.Data.SqlClient;
 using Csla;
 using Csla.Data;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
+using TalberiaCsla = OtimizaCsla;
 using CoreLibrary;
-using Util.Library.BLL;
 
 namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCriacaoLancamentos
 {

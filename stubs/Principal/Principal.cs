@@ -1,6 +1,6 @@
 // Stand-in for PrincipalLibrary.Security.Principal and UserIdentity of the maker's Principal module: the signed-in user
 // of the thread (Csla.ApplicationContext.User) and the roles it holds. The host program signs in by setting
-// ApplicationContext.User = new Principal(new UserIdentity(login, roles)).
+// ApplicationContext.User = new Principal(new UserIdentity(login, roles) { GrupoGerencialId = group }).
 using System;
 using System.Security.Principal;
 using Csla;
@@ -25,6 +25,9 @@ namespace PrincipalLibrary.Security
 
         /// <summary>The roles (permission names) the user holds.</summary>
         public string[] Roles { get { return _roles; } }
+
+        /// <summary>The management group the user works in.</summary>
+        public Guid GrupoGerencialId { get; set; }
     }
 
     [Serializable]

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Otimiza.Seguranca;
 using Csla;
 using Csla.Data;
 using Csla.Validation;
@@ -8,7 +7,6 @@ using System.Security.Principal;
 using FinanceiroLibrary.ConciliacaoBancaria;
 using CoreLibrary;
 using System.Data.SqlClient;
-using FinanceiroLibrary.ConciliacaoBancaria.ConciliacoesBancarias_Agendamentos;
 using OtimizaCsla;
 using PrincipalLibrary.Historicos;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using CoreLibrary;
 using System.Data.SqlClient;
-using Otimiza.Seguranca;
 using Csla;
 using Csla.Validation;
 using System.Data.Common;
@@ -13,7 +12,6 @@ using System.Globalization;
 using System.Security.Principal;
 using System.Data.SqlTypes;
 using FinanceiroLibrary.ConciliacaoBancaria;
-using FinanceiroLibrary.ConciliacaoBancaria.ConciliacoesBancarias_Agendamentos;
 
 namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
 {

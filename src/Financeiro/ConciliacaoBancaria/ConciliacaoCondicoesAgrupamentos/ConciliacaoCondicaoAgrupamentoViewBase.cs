@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Otimiza.Seguranca;
 using Csla;
 using Csla.Data;
 using Csla.Validation;
@@ -10,12 +9,8 @@ using System.Data;
 using CoreLibrary;
 using System.Data.Common;
 using System.Data.SqlTypes;
-using PrincipalLibrary.ParametrosFinanceiroNamespace;
-using ClientDeployment.Library;
 using PrincipalLibrary;
-using PrincipalLibrary.GruposGerenciaisNamespace;
 using FinanceiroLibrary.ConciliacaoBancaria;
-using FinanceiroLibrary.ConciliacaoBancaria.ConciliacoesBancarias_Agendamentos;
 
 namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
 {

@@ -2,9 +2,10 @@ using System;
 using System.Linq;
 using System.Data;
 using Csla;
-using Csla.Security;
 using Csla.Data;
 using CoreLibrary;
+using TalberiaCsla = OtimizaCsla;
+using TalberiaCoreSF = OtimizaCoreSF;
 
 namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
 {

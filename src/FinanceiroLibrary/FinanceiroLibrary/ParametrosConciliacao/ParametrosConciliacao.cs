@@ -8,7 +8,6 @@ using System.Data;
 using System.Data.SqlClient;
 using PrincipalLibrary.Historicos;
 using CoreLibrary;
-using Util.Library;
 using OtimizaCoreSF;
 using PrincipalLibrary;
 using Mensagens;
@@ -376,7 +375,7 @@ namespace FinanceiroLibrary.ParametrosConciliacao
 
         protected override void DataPortal_DeleteSelf()
         {
-            DataPortal_Delete(new Criteria(_id));
+            DataPortal_Delete(new DeleteCriteria(_id));
         }
 
         [Serializable]

@@ -473,7 +473,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
 
 		protected override void DataPortal_DeleteSelf()
 		{
-			DataPortal_Delete(new Criteria(_id));
+			DataPortal_Delete(new DeleteCriteria(_id));
 		}
 		
 		#endregion
@@ -603,7 +603,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
 			}
 			catch (Exception ex)
 			{
-				ExceptionHandlerBlock.CatchGetBlock(ex, out retorno);
+				ExceptionHandlerBlock.CatchGetBlock(ex, ref retorno);
 				return retorno;
 			}
 
@@ -630,7 +630,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
 			}
 			catch (Exception ex)
 			{
-				ExceptionHandlerBlock.CatchNewBlock(ex, out retorno);
+				ExceptionHandlerBlock.CatchNewBlock(ex, ref retorno);
 			}
 			return retorno;
 		}
@@ -644,7 +644,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
 			}
 			catch (Exception ex)
 			{
-				ExceptionHandlerBlock.CatchDeleteBlock(ex, out retorno);
+				ExceptionHandlerBlock.CatchDeleteBlock(ex, ref retorno);
 
 				retorno = new Mensagem(String.Format(MensagemErro.FalhaAoExcluir, retorno.Exception.Message));
 			}
@@ -680,7 +680,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
 			}
 			catch (Exception ex)
 			{
-				ExceptionHandlerBlock.CatchSaveBlock(ex, out retorno);
+				ExceptionHandlerBlock.CatchSaveBlock(ex, ref retorno);
 
 				retorno = new Mensagem(String.Format(MensagemErro.FalhaAoSalvar, retorno.Exception.Message));
 			}

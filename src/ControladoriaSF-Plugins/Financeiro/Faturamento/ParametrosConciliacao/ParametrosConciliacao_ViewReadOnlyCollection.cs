@@ -6,8 +6,10 @@ using System.Security.Principal;
 using CoreLibrary;
 using Csla;
 using Csla.Data;
-using TalberiaCsla;
-using TalberiaCoreSF;
+using OtimizaCsla;
+using OtimizaCoreSF;
+using CytatorSqlConnection = CoreLibrary.OtmSqlConnection;
+using CytatorSqlCommand = CoreLibrary.OtmSqlCommand;
 
 namespace FinanceiroLibrary.ParametrosConciliacao
 {

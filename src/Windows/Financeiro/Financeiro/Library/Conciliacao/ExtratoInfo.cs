@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 
 using CoreLibrary;
-using CoreLibrary.Business;
-using CoreLibrary.DataAccess;
 
 using System.Windows.Forms;
 using FinanceiroLibrary.Lancamentos;
-using Otimiza.Validation;
 
 namespace FinanceiroLibrary.ConciliacaoBancaria
 {
