@@ -3,20 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using OtimizaCoreSF;
-using OtimizaWindows.Utils;
 using System.Security.Cryptography;
 
-using OtimizaWindows.Boleto;
 
 using CoreLibrary.Business;
 using CoreLibrary.DataAccess;
 using CoreLibrary;
 
 using OfxLibrary.Entities;
-using ClientDeployment.Library;
 using OfxLibrary;
-using OfxLibrary.FileHandlers;
-using OtimizaCore;
 using System.ComponentModel;
 using PrincipalLibrary;
 using FinanceiroLibrary.Lancamentos;
