@@ -143,17 +143,18 @@ CREATE PROCEDURE Financeiro_Lancamentos_Add(IN Id CHAR(36), OUT Sequencia BIGINT
     IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36), IN ContratoId CHAR(36),
     IN Verificado TINYINT(1), IN Confirmado TINYINT(1), IN MovimentacaoInterna TINYINT(1),
     IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
-    IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1))
+    IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
 BEGIN
     INSERT INTO Financeiro_Lancamentos (Id, ContaControleId, ContaControleDestinoId, LancamentoTipo, Data, CompetenciaData,
         Descricao, DescricaoPadrao, Referencia, Observacoes, DocumentoTipo, DocumentoNumero, ValorBruto, Valor,
         ValorPrevisto, PlanoContaId, CentroCustoId, ContatoId, ContratoId, Verificado, Confirmado, MovimentacaoInterna,
         ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao, MotivoExclusaoPadrao,
-        EntradaDataHora, UltimaAlteracaoDataHora)
+        ConciliacaoTransacaoHash, EntradaDataHora, UltimaAlteracaoDataHora)
     VALUES (Id, ContaControleId, ContaControleDestinoId, LancamentoTipoAbreviado, Data, CompetenciaData, Descricao,
         DescricaoPadrao, Referencia, Observacoes, DocumentoTipo, DocumentoNumero, ValorBruto, ValorBruto, ValorPrevisto,
         PlanoContaId, CentroCustoId, ContatoId, ContratoId, Verificado, Confirmado, MovimentacaoInterna,
-        ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao, MotivoExclusaoPadrao, NOW(), NOW());
+        ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao, MotivoExclusaoPadrao,
+        ConciliacaoTransacaoHash, NOW(), NOW());
     SELECT l.Sequencia INTO Sequencia FROM Financeiro_Lancamentos l WHERE l.Id = Id;
 END //
 
@@ -164,7 +165,7 @@ CREATE PROCEDURE Financeiro_Lancamentos_Update(IN Id CHAR(36), OUT Sequencia BIG
     IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36), IN ContratoId CHAR(36),
     IN Verificado TINYINT(1), IN Confirmado TINYINT(1), IN MovimentacaoInterna TINYINT(1),
     IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
-    IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1))
+    IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
 BEGIN
     UPDATE Financeiro_Lancamentos l SET l.ContaControleId = ContaControleId, l.ContaControleDestinoId = ContaControleDestinoId,
         l.LancamentoTipo = LancamentoTipoAbreviado, l.Data = Data, l.CompetenciaData = CompetenciaData,
@@ -175,7 +176,8 @@ BEGIN
         l.ContatoId = ContatoId, l.ContratoId = ContratoId, l.Verificado = Verificado, l.Confirmado = Confirmado,
         l.MovimentacaoInterna = MovimentacaoInterna, l.ContaCapitalOrigemId = ContaCapitalOrigemId,
         l.ContaCapitalDestinoId = ContaCapitalDestinoId, l.TransferenciaNumero = TransferenciaNumero,
-        l.MotivoExclusao = MotivoExclusao, l.MotivoExclusaoPadrao = MotivoExclusaoPadrao, l.UltimaAlteracaoDataHora = NOW()
+        l.MotivoExclusao = MotivoExclusao, l.MotivoExclusaoPadrao = MotivoExclusaoPadrao,
+        l.ConciliacaoTransacaoHash = ConciliacaoTransacaoHash, l.UltimaAlteracaoDataHora = NOW()
     WHERE l.Id = Id;
     SELECT l.Sequencia INTO Sequencia FROM Financeiro_Lancamentos l WHERE l.Id = Id;
 END //

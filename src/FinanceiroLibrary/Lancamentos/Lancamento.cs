@@ -34,9 +34,9 @@ namespace FinanceiroLibrary.Lancamentos
             }
         }
 
-        private long _sequencia;
+        private int _sequencia;
         [OutputParameter(OutputParameterType.None), NotNotifyPropertyChange]
-        public long Sequencia
+        public int Sequencia
         {
             get
             {
@@ -449,6 +449,238 @@ namespace FinanceiroLibrary.Lancamentos
                 SetValue(value, ref _excluido, "Excluido");
             }
         }
+
+        private string _banco = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string Banco
+        {
+            get
+            {
+                return _banco;
+            }
+            protected set
+            {
+                SetValue(value, ref _banco, true, "Banco");
+            }
+        }
+
+        private string _agencia = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string Agencia
+        {
+            get
+            {
+                return _agencia;
+            }
+            protected set
+            {
+                SetValue(value, ref _agencia, true, "Agencia");
+            }
+        }
+
+        private string _conta = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string Conta
+        {
+            get
+            {
+                return _conta;
+            }
+            protected set
+            {
+                SetValue(value, ref _conta, true, "Conta");
+            }
+        }
+
+        private string _chequeNumero = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string ChequeNumero
+        {
+            get
+            {
+                return _chequeNumero;
+            }
+            protected set
+            {
+                SetValue(value, ref _chequeNumero, true, "ChequeNumero");
+            }
+        }
+
+        private string _notaFiscalNumero = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string NotaFiscalNumero
+        {
+            get
+            {
+                return _notaFiscalNumero;
+            }
+            protected set
+            {
+                SetValue(value, ref _notaFiscalNumero, true, "NotaFiscalNumero");
+            }
+        }
+
+        private string _numeroPedido = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string NumeroPedido
+        {
+            get
+            {
+                return _numeroPedido;
+            }
+            protected set
+            {
+                SetValue(value, ref _numeroPedido, true, "NumeroPedido");
+            }
+        }
+
+        private string _informacaoFaturamento = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string InformacaoFaturamento
+        {
+            get
+            {
+                return _informacaoFaturamento;
+            }
+            protected set
+            {
+                SetValue(value, ref _informacaoFaturamento, true, "InformacaoFaturamento");
+            }
+        }
+
+        private string _contaControleNome = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string ContaControleNome
+        {
+            get
+            {
+                return _contaControleNome;
+            }
+            protected set
+            {
+                SetValue(value, ref _contaControleNome, true, "ContaControleNome");
+            }
+        }
+
+        private string _contaCapitalDestinoNome = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string ContaCapitalDestinoNome
+        {
+            get
+            {
+                return _contaCapitalDestinoNome;
+            }
+            protected set
+            {
+                SetValue(value, ref _contaCapitalDestinoNome, true, "ContaCapitalDestinoNome");
+            }
+        }
+
+        private string _documentoTipoNome = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string DocumentoTipoNome
+        {
+            get
+            {
+                return _documentoTipoNome;
+            }
+            protected set
+            {
+                SetValue(value, ref _documentoTipoNome, true, "DocumentoTipoNome");
+            }
+        }
+
+        private string _contatoCpfCnpj = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string ContatoCpfCnpj
+        {
+            get
+            {
+                return _contatoCpfCnpj;
+            }
+            protected set
+            {
+                SetValue(value, ref _contatoCpfCnpj, true, "ContatoCpfCnpj");
+            }
+        }
+
+        private string _contatoNomeRazaoSocial = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string ContatoNomeRazaoSocial
+        {
+            get
+            {
+                return _contatoNomeRazaoSocial;
+            }
+            protected set
+            {
+                SetValue(value, ref _contatoNomeRazaoSocial, true, "ContatoNomeRazaoSocial");
+            }
+        }
+
+        private string _contratoNumero = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string ContratoNumero
+        {
+            get
+            {
+                return _contratoNumero;
+            }
+            protected set
+            {
+                SetValue(value, ref _contratoNumero, true, "ContratoNumero");
+            }
+        }
+
+        private string _planoContaNome = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string PlanoContaNome
+        {
+            get
+            {
+                return _planoContaNome;
+            }
+            protected set
+            {
+                SetValue(value, ref _planoContaNome, true, "PlanoContaNome");
+            }
+        }
+
+        private string _centroCustoNome = string.Empty;
+        [GetOnly, NotNotifyPropertyChange]
+        public string CentroCustoNome
+        {
+            get
+            {
+                return _centroCustoNome;
+            }
+            protected set
+            {
+                SetValue(value, ref _centroCustoNome, true, "CentroCustoNome");
+            }
+        }
+        [Ignore]
+        public string ContaControleTipoDescricao
+        {
+            get
+            {
+                return ContaTipoListValue.GetValor(_contaControleTipo);
+            }
+        }
+
+        private string _conciliacaoTransacaoHash = string.Empty;
+        [StringMaxLength(255)]
+        public string ConciliacaoTransacaoHash
+        {
+            get
+            {
+                return _conciliacaoTransacaoHash;
+            }
+            set
+            {
+                SetValue(value, ref _conciliacaoTransacaoHash, true, "ConciliacaoTransacaoHash");
+            }
+        }
         #endregion
 
         #region Construtores
@@ -478,7 +710,7 @@ namespace FinanceiroLibrary.Lancamentos
             Mensagem mensagem = TrySelect(out lancamentos, "MedicaoId = ? AND Excluido = 0", medicaoId);
             if (mensagem.Sucesso && !verTodosLancamentos)
             {
-                lancamentos.RemoveAll(lancamento => !Conta.CanGetObject(lancamento.ContaControleId));
+                lancamentos.RemoveAll(lancamento => !Contas.Conta.CanGetObject(lancamento.ContaControleId));
             }
             return mensagem;
         }

@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 
 
 using CoreLibrary.Business;
-using CoreLibrary.DataAccess;
 using CoreLibrary;
 
 using OfxLibrary.Entities;
@@ -15,7 +14,6 @@ using OfxLibrary;
 using System.ComponentModel;
 using PrincipalLibrary;
 using FinanceiroLibrary.Lancamentos;
-using OtimizaCoreSF.Base;
 using FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos;
 using FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCriacaoLancamentos;
 using FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras;
