@@ -461,7 +461,7 @@ public static OtimizaCoreSF.Mensagem TryGetCount(string filter, out int count)
 		}
 public static IndicacaoViewListInfo GetByNome(string nome)
 			{
-				return Get(string.Format(" NomeRazaoSocial = '{0}' ", (nome ?? string.Empty).Replace("'", "''")));
+				return Get(string.Format(" Nome_RazaoSocial = '{0}' ", (nome ?? string.Empty).Replace("'", "''")));
 			}
 	}
 }

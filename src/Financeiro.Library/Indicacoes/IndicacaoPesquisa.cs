@@ -4,7 +4,8 @@ using System.Text;
 using Csla;
 using System.Data.SqlClient;
 using CoreLibrary;
-using TalberiaCsla;
+using OtimizaCsla;
+using TalberiaCsla = OtimizaCsla;
 using System.ComponentModel.DataAnnotations;
 
 namespace FinanceiroLibrary.Indicacoes

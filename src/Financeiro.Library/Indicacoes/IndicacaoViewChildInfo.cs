@@ -1,3 +1,4 @@
+using Talberia = Otimiza;
 using System;
 using System.Text;
 using System.Data.SqlClient;

@@ -2,21 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TalberiaCsla;
+using OtimizaCsla;
 using System.Data;
 using System.ComponentModel.DataAnnotations;
-using CoreLibrary.Type;
 using System.Globalization;
-using TalberiaCsla.Security;
-using CoreLibrary.Serialization;
-using PrincipalLibrary.Nota;
-using CoreLibrary.Authorization;
 using Csla;
-using FinanceiroLibrary.Medicoes.Exception;
-using CoreLibrary.Principal;
 using FinanceiroLibrary.ItensServicosVinculados;
-using FinanceiroLibrary.UnidadesOrganizacionais;
-using PrincipalLibrary.Servicos;
 
 namespace FinanceiroLibrary.Medicoes
 {

@@ -2,17 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TalberiaCsla;
+using OtimizaCsla;
 using System.ComponentModel.DataAnnotations;
-using CoreLibrary.Type;
 using System.Globalization;
-using TalberiaCsla.Security;
-using CoreLibrary.Serialization;
-using PrincipalLibrary.Nota;
-using CoreLibrary.Authorization;
 using FinanceiroLibrary.Contas;
-using CoreLibrary.Business;
-using FinanceiroLibrary.Medicoes.Exception;
 
 namespace FinanceiroLibrary.Medicoes
 {

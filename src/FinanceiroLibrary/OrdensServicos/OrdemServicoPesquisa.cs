@@ -1,4 +1,5 @@
 using System;
+using TalberiaCsla = OtimizaCsla;
 
 
 namespace FinanceiroLibrary.OrdensServicos

@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using TalberiaCsla = OtimizaCsla;
+using TalberiaCoreSF = OtimizaCoreSF;
 
 
 namespace FinanceiroLibrary.OrdensServicos

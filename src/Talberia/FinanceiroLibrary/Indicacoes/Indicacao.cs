@@ -3,11 +3,15 @@ using System.Linq;
 using System.Text;
 using Csla;
 using Csla.Data;
-using TalberiaCsla.Validation;
+using OtimizaCsla.Validation;
 using CoreLibrary;
 using PrincipalLibrary;
 using PrincipalLibrary.Historicos;
 using Mensagens;
+using Talberia = Otimiza;
+using TalberiaCoreSF = OtimizaCoreSF;
+using CytatorSqlConnection = CoreLibrary.OtmSqlConnection;
+using CytatorSqlCommand = CoreLibrary.OtmSqlCommand;
 
 namespace FinanceiroLibrary.Indicacoes
 {
@@ -809,6 +813,7 @@ namespace FinanceiroLibrary.Indicacoes
                 this._comissaoValor = dr.GetDecimal("ComissaoValor");
                 this._pagamentoFatura = dr.GetBoolean("PagamentoFatura");
                 this._situacao = dr.GetBoolean("Situacao");
+                this._comissaoTipo = ComissaoListValue.GetEnum(this.ComissaoTipoString);
             }
             catch (Exception ex)
             {
@@ -1049,7 +1054,7 @@ namespace FinanceiroLibrary.Indicacoes
 
         protected override void DataPortal_DeleteSelf()
         {
-            base.DataPortal_Delete(new Criteria(_id));
+            DataPortal_Delete(new DeleteCriteria(_id));
         }
 
         [Serializable()]

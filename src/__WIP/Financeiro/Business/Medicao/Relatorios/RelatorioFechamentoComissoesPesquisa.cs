@@ -6,7 +6,8 @@ using System.Text;
 using Csla;
 using Csla.Data;
 
-using TalberiaCsla;
+using OtimizaCsla;
+using TalberiaCsla = OtimizaCsla;
 
 using FinanceiroLibrary.Contas;
 
