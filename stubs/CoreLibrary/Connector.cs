@@ -2,6 +2,9 @@
 // business object (CoreLibrary.Business.OtmBusinessBase<T>) to its procedures and view, and OtmSqlConnector, the
 // database an object works on. Written from how the library's classes use them.
 using System;
+using System.Collections.Generic;
+using System.Data;
+using Csla.Data;
 
 namespace CoreLibrary.Connector
 {
@@ -59,5 +62,31 @@ namespace CoreLibrary.Connector
         public string ConnectionString { get; private set; }
 
         public OtmSqlConnection CreateConnection() { return new OtmSqlConnection(ConnectionString); }
+
+        /// <summary>The rows of the procedure, called with the parameters, each as a T whose properties take the columns of their names.</summary>
+        public List<T> ProcedureQuery<T>(string procedureName, Core.OtmSqlSchemaParameterCollection parameters) where T : new()
+        {
+            var lista = new List<T>();
+            using (var cn = CreateConnection())
+            {
+                cn.Open();
+                using (var cm = cn.CreateCommand())
+                {
+                    cm.CommandType = CommandType.StoredProcedure;
+                    cm.CommandText = procedureName;
+                    foreach (var p in parameters) cm.Parameters.AddWithValue(p.Key, p.Value ?? DBNull.Value);
+                    using (var dr = new SafeDataReader(cm.ExecuteReader()))
+                    {
+                        while (dr.Read())
+                        {
+                            var obj = new T();
+                            Business.Mapeamento.Ler(obj, dr);
+                            lista.Add(obj);
+                        }
+                    }
+                }
+            }
+            return lista;
+        }
     }
 }

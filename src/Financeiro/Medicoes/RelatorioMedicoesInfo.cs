@@ -4,12 +4,10 @@ using CoreLibrary.Business;
 using CoreLibrary.Connector;
 using CoreLibrary.Serialization;
 using System.Data;
-using CoreLibrary.Type;
 using FinanceiroLibrary.ItensServicosVinculados;
 using FinanceiroLibrary.Contas;
 using System.ComponentModel;
 using FinanceiroLibrary.Lancamentos;
-using TalberiaCsla.Data;
 
 namespace FinanceiroLibrary.Medicoes
 {

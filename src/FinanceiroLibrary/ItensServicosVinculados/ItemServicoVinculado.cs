@@ -2,15 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using TalberiaCoreSF;
+using OtimizaCoreSF;
 using CoreLibrary.Business;
 using Csla;
 using CoreLibrary;
 using PrincipalLibrary.Historicos;
 using CoreLibrary.Connector;
 using FinanceiroLibrary.TiposServico;
-using FinanceiroLibrary.ParametrosCsla;
-using FinanceiroLibrary.ObjetosNegocios;
+using Connector = CoreLibrary.Connector;
+using Business = CoreLibrary.Business;
+using TalberiaCsla = OtimizaCsla;
 
 namespace FinanceiroLibrary.ItensServicosVinculados
 {

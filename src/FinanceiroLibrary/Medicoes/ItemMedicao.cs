@@ -5,12 +5,11 @@ using CoreLibrary.Connector;
 using System.ComponentModel;
 using System.Collections.Generic;
 using CoreLibrary.Connector.Core;
-using TalberiaCoreSF;
-using Talberia;
+using OtimizaCoreSF;
+using Otimiza;
 using Csla;
-using TalberiaCsla;
+using OtimizaCsla;
 using FinanceiroLibrary.Lancamentos;
-using FinanceiroLibrary.Natureza;
 using FinanceiroLibrary.PlanosContas;
 using FinanceiroLibrary.ItensServicosVinculados;
 

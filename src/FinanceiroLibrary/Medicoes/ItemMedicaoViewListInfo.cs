@@ -1,7 +1,7 @@
 namespace FinanceiroLibrary.Medicoes
 {
-    using TalberiaCoreSF;
-    using TalberiaCsla;
+    using OtimizaCoreSF;
+    using OtimizaCsla;
     using System;
 
     [Serializable]

@@ -5,12 +5,11 @@ using CoreLibrary.Connector;
 using System.ComponentModel;
 using System.Collections.Generic;
 using CoreLibrary.Connector.Core;
-using TalberiaCoreSF;
-using Talberia;
+using OtimizaCoreSF;
+using Otimiza;
 using Csla;
-using TalberiaCsla;
+using OtimizaCsla;
 using FinanceiroLibrary.Lancamentos;
-using FinanceiroLibrary.Natureza;
 using FinanceiroLibrary.PlanosContas;
 using FinanceiroLibrary.Contratos;
 
@@ -721,7 +720,7 @@ namespace FinanceiroLibrary.Medicoes
                 parameters.Add("@Status", StatusMedicaoListValue.GetCodigo(status));
                     
 
-                motivosCancelamento = Connector.ProcedureQuery<MotivoCancelamentoItem>("Servicos_Medicoes_GetMotivosCancelamento", parameters);
+                motivosCancelamento = CoreDatabase.Principal.ProcedureQuery<MotivoCancelamentoItem>("Servicos_Medicoes_GetMotivosCancelamento", parameters);
             }
             catch (Exception erro)
             {

@@ -8,10 +8,8 @@ using System.Drawing;
 
 using Csla;
 using CoreLibrary;
-using CoreLibrary.Business.Core;
 using OtimizaCoreSF;
 using OtimizaCsla;
-using Util.Library;
 using Mensagens;
 using Otimiza.DataExtension;
 using Otimiza;
