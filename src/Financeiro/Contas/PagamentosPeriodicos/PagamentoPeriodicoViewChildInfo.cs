@@ -4,26 +4,12 @@ using System.Windows.Forms;
 using System.Security.Principal;
 using System.Data;
 using System.ComponentModel;
-using Talberia;
-using Talberia.Column;
-using Talberia.Code128;
 using Csla;
 using Csla.Data;
-using Csla.Rules;
-using Csla.Security;
-using Csla.Rules.CommonRules;
 using PrincipalLibrary;
 using UtilLibrary;
-using FinanceiroLibrary.Tabelas.Bancos;
 using FinanceiroLibrary.Tabelas.Competencias;
-using FinanceiroLibrary.Cadastros.FormasDePagamento;
-using FinanceiroLibrary.Cadastros.LocaisDeCobranca;
-using FinanceiroLibrary.Receita;
-using FinanceiroLibrary.Receita.Carteiras;
 using FinanceiroLibrary.Boletos;
-using FinanceiroLibrary.Boletos.BoletosConfiguracoes;
-using FinanceiroLibrary.Lancamentos.ContasArquivosRetornos;
-using Boleto.Net;
 
 namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
 {

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Csla.Validation;
 using System.Data.SqlTypes;
-using CoreLibrary.Dynamic;
 using Mensagens;
 using OtimizaCoreSF;
 using PrincipalLibrary.Historicos;
@@ -541,7 +540,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
         [RunLocal]
         protected override void DataPortal_Create()
         {
-            _competencia = Tabelas.Competencias.CompetenciaListValue.Get(PeriodoPagamento)[0].Key;                
+            _competencia = Tabelas.Competencias.CompetenciaListValue.Get(PeriodoPagamento)[1].Key;                
 
             ValidationRules.CheckRules();
         }

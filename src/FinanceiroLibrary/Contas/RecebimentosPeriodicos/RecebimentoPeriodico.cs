@@ -14,15 +14,12 @@ using CoreLibrary;
 using CoreLibrary.Business;
 using Csla;
 using Csla.Validation;
-using Csla.Security;
 using Csla.Data;
-using Csla.Reflection;
 using FinanceiroLibrary;
 using FinanceiroLibrary.Contratos;
 using FinanceiroLibrary.CentrosCustos;
 using FinanceiroLibrary.Tabelas.DocumentosTipos;
 using FinanceiroLibrary.Lancamentos;
-using FinanceiroLibrary.Contratos.ContratosStatus;
 using FinanceiroLibrary.PlanosContas;
 using FinanceiroLibrary.Contas;
 using FinanceiroLibrary.Tabelas.Competencias;
@@ -580,7 +577,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
         [RunLocal]
         protected override void DataPortal_Create()
         {
-            _competencia = CompetenciaListValue.Get("M")[0].Key;
+            _competencia = CompetenciaListValue.Get("M")[1].Key;
             ValidationRules.CheckRules();
         }
         #endregion

@@ -6,7 +6,7 @@ using Csla.Core;
 using Csla.Data;
 using Csla.Validation;
 using CoreLibrary;
-using OtimizaCoreSF = OtimizaCoreSF;
+using OtimizaCoreSF;
 using System.Drawing;
 using OtimizaCsla.HistoryLogging;
 

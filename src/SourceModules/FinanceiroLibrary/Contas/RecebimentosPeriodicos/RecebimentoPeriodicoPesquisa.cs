@@ -8,9 +8,6 @@ using Csla;
 using Csla.Validation;
 using Csla.Data;
 using System.Collections.Generic;
-using Talberia.Reflection;
-using CoreLibrary.Base;
-using DynamicExpresso;
 using System.Globalization;
 using System.Web.Security;
 

@@ -5,9 +5,6 @@ using System.Security.Permissions;
 using Csla;
 using Csla.Validation;
 using Csla.Data;
-using Talberia.Reflection;
-using CoreLibrary.Base;
-using DynamicExpresso;
 using System.Web.Security;
 
 namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos

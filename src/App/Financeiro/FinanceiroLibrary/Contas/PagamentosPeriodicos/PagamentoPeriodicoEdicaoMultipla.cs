@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using CoreLibrary;
-using TalberiaCoreSF;
-using TalberiaCsla.HistoryLogging;
+using OtimizaCoreSF;
+using OtimizaCsla.HistoryLogging;
 using Csla;
 using Csla.Validation;
 using Mensagens;
-using TalberiaCsla;
 
 namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
 {
