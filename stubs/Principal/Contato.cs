@@ -1,5 +1,5 @@
-// Stand-in for PrincipalLibrary.Contatos.Contato of the maker's Principal module: a contact (client or supplier) read
-// from its table Principal_Contatos (stubs/database/), or a new one filled in by the caller (not saved here).
+// Stand-in for PrincipalLibrary.Contatos.Contato of the maker's Principal module: a contact (client or supplier) and
+// its name, read from its table Principal_Contatos (stubs/database/), or a new one filled in by the caller (not saved here).
 using System;
 using System.Data;
 using CoreLibrary;
@@ -47,6 +47,22 @@ namespace PrincipalLibrary.Contatos
                 Email = string.Empty, Logradouro = string.Empty, Numero = string.Empty, Complemento = string.Empty,
                 Bairro = string.Empty, Municipio = string.Empty, UF = string.Empty, Cep = string.Empty
             };
+        }
+
+        /// <summary>The contact's name (company name); empty when there is no such contact.</summary>
+        public static string ObterNome(Guid id)
+        {
+            using (var cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
+            {
+                cn.Open();
+                using (var cm = cn.CreateCommand())
+                {
+                    cm.CommandType = CommandType.Text;
+                    cm.CommandText = "SELECT NomeRazaoSocial FROM dbo.Principal_Contatos WHERE Id = @Id";
+                    cm.Parameters.AddWithValue("@Id", id);
+                    return Convert.ToString(cm.ExecuteScalar()) ?? string.Empty;
+                }
+            }
         }
 
         public static Mensagem TryGet(Guid id, out Contato contato)
