@@ -35,7 +35,8 @@ namespace BoletoNet
             var writer = new StreamWriter(arquivo, Encoding.ASCII, 1024, true);
             var hoje = DateTime.Today.ToString("ddMMyy");
             Linha(writer, "0", "1REMESSA01COBRANCA", Texto(cedente.Codigo, 20), Texto(cedente.Nome, 30),
-                Numero(banco.Codigo, 3), Texto(banco.Nome, 15), hoje, Numero(numeroArquivoRemessa, 7), Texto(numeroConvenio, 10));
+                Numero(banco.Codigo, 3), Texto(banco.Nome, 15), hoje, Numero(numeroArquivoRemessa, 7), Texto(numeroConvenio, 10),
+                Texto(cedente.ContaBancaria.Agencia, 5));
             var sequencia = 1;
             foreach (var boleto in boletos)
             {

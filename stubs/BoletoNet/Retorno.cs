@@ -1,6 +1,6 @@
 // Stand-in for Boleto.Net's return files, written from how the library calls them: the detail of a CNAB 400 return
 // (DetalheRetorno), the T and U segments of a CNAB 240 return and the 240 file's header. They hold the values the
-// library reads; reading a bank's return file into them is not done here.
+// library reads; ArquivoRetorno.cs reads the stand-in's return file into them.
 using System;
 using System.Collections.Generic;
 
@@ -81,7 +81,7 @@ namespace BoletoNet
         public SegmentoU SegmentoU { get; set; }
     }
 
-    public class ArquivoRetornoCNAB240
+    public partial class ArquivoRetornoCNAB240
     {
         public string AgenciaHeader { get; set; }
         public string CodigoCedenteHeader { get; set; }

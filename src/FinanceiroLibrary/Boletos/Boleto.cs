@@ -2219,7 +2219,7 @@ namespace FinanceiroLibrary.Boletos
             {
                 if (arquivo.ToLower().EndsWith(".rem"))
                 {
-                    nomeArquivo = arquivo.Replace(diretorio + "\\", string.Empty);
+                    nomeArquivo = arquivo.Replace(diretorio + Path.DirectorySeparatorChar, string.Empty);
                     if (nomeArquivo.Substring(0, 6) == "CB" + DateTime.Today.ToString("ddMM")
                         && Convert.ToInt32(nomeArquivo.Substring(6, 2)) >= numero)
                     {
@@ -2248,7 +2248,7 @@ namespace FinanceiroLibrary.Boletos
             {
                 if (arquivo.ToLower().Contains(".rm"))
                 {
-                    nomeArquivo = arquivo.Replace(diretorio + "\\", string.Empty);
+                    nomeArquivo = arquivo.Replace(diretorio + Path.DirectorySeparatorChar, string.Empty);
                     int numero;
                     if (nomeArquivo.Substring(0, 8) == prefixo && int.TryParse(nomeArquivo.Substring(11, 1), out numero))
                     {
@@ -2285,7 +2285,7 @@ namespace FinanceiroLibrary.Boletos
             {
                 if (arquivo.ToLower().EndsWith(".crm"))
                 {
-                    nomeArquivo = arquivo.Replace(diretorio + "\\", string.Empty);
+                    nomeArquivo = arquivo.Replace(diretorio + Path.DirectorySeparatorChar, string.Empty);
                     if (nomeArquivo.Substring(0, 8) == prefixo)
                     {
                         proximoArquivo = prefixo + ".RM2";
@@ -2933,7 +2933,7 @@ namespace FinanceiroLibrary.Boletos
                     mensagem = Lancamento.GerarLancamentoDeComplementoDeBoleto(lancamentosDoBoleto, boleto);
                     if (string.Format(MensagemAlerta.BoletoPagoComValorInferior, boleto.NossoNumero).Contains(mensagem.Descricao))
                     {
-                        boletosValorInferior.Append(boleto.NossoNumero + ", ");
+                        boletosValorInferior.Append(boleto.NumeroDocumento + ", ");
                     }
                     else if (!mensagem.Sucesso && !string.Format(MensagemAlerta.BoletoPagoComValorInferior, boleto.NossoNumero).Contains(mensagem.Descricao))
                     {
@@ -3128,6 +3128,7 @@ namespace FinanceiroLibrary.Boletos
                 if (!string.IsNullOrEmpty(conta.DescricaoPadraoTarifa.Trim()))
                     descricaoPadrao = conta.DescricaoPadraoTarifa.Trim();
 
+                dataOcorrencia = dataOcorrencia.AddDays(1);
                 foreach (TarifaBoleto tarifa in listTarifas.Values)
                 {
                     string descricao = descricaoPadrao.Replace("{DescricaoTarifa}", tarifa.TipoTarifa.ToUpper());
@@ -3137,7 +3138,6 @@ namespace FinanceiroLibrary.Boletos
                         arquivoRetornoNome, Environment.NewLine, Environment.NewLine, ConverterListaDeDocumentosComTarifaParaString(tarifa.ListNumerosDocumento));
                     string filtroObservacoes = string.Format("TARIFA/CUSTA GERADA A PARTIR DO PROCESSAMENTO DO ARQUIVO DE RETORNO: {0}%", arquivoRetornoNome);
 
-                    dataOcorrencia = dataOcorrencia.AddDays(1);
                     DateTime dataLancamento = CalcularDiaUtil(dataOcorrencia);
 
                     List<Lancamento> lancamentosExistentes;
