@@ -39,7 +39,7 @@ CREATE TABLE Financeiro_Lancamentos (
     Agencia VARCHAR(50) NOT NULL DEFAULT '',
     Conta VARCHAR(50) NOT NULL DEFAULT '',
     ChequeNumero VARCHAR(50) NOT NULL DEFAULT '',
-    AdicionalCobranca VARCHAR(255) NOT NULL DEFAULT '',
+    AdicionalCobranca DECIMAL(18,2) NOT NULL DEFAULT 0,
     CobrancaProximoContatoData DATETIME NULL,
     CobrancaSituacao VARCHAR(255) NOT NULL DEFAULT '',
     NumeroRenegociacoes INT NOT NULL DEFAULT 0,

@@ -127,8 +127,7 @@ FROM Financeiro_BoletosArquivos a;
 CREATE VIEW Financeiro_BoletosOcorrencias_View AS
 SELECT o.* FROM Financeiro_BoletosOcorrencias o;
 
--- The links of entries and boletos, with the boleto's data and the entry's. AdicionalCobranca is the entry's text as a
--- value; no entry is marked as a duplicate payment (the return's duplicate check reports it), so PagamentoDuplicado is 0.
+-- The links of entries and boletos, with the boleto's data and the entry's. No entry is marked as a duplicate payment (the return's duplicate check reports it), so PagamentoDuplicado is 0.
 CREATE VIEW Financeiro_LancamentosBoletos_View AS
 SELECT lb.Id, l.Sequencia AS SequenciaLancamento, lb.LancamentoId, lb.BoletoId, b.Id AS IdBoleto,
        b.ContaBancariaId, b.ClienteId, b.NumeroDocumento, b.NossoNumero, b.Moeda, b.ValorDocumento, b.Especie,
@@ -139,7 +138,7 @@ SELECT lb.Id, l.Sequencia AS SequenciaLancamento, lb.LancamentoId, lb.BoletoId, 
        b.BaixaGeradaDataHora, b.Baixado, b.BaixadoDataHora, b.BaixadoMotivo, b.SituacaoCodigo, b.SituacaoDescricao,
        b.SituacaoData, b.Impresso, b.ImpressoDataHora, b.RemessaPendente, b.RemessaGerada, b.RemessaGeradaDataHora,
        b.EmailEnviado, b.EmailEnviadoDataHora, b.Registrado, l.Valor AS ValorLiquidoLancamento,
-       CAST(NULLIF(l.AdicionalCobranca, '') AS DECIMAL(18,2)) AS AdicionalCobranca,
+       l.AdicionalCobranca,
        l.ValorBruto AS ValorBrutoLancamento, l.Data AS DataLancamento, l.DocumentoNumero, l.Descricao,
        l.LancamentoTipo, l.Referencia, 0 AS PagamentoDuplicado
 FROM Financeiro_LancamentosBoletos lb
@@ -164,7 +163,7 @@ SELECT ln.Id, l.Sequencia AS SequenciaLancamento, ln.LancamentoId, ln.NfseId, n.
        n.TomadorCep, n.TomadorEmail, n.TomadorTelefone, n.IntermediarioRazaoSocial, n.IntermediarioCpfCnpj,
        n.IntermediarioInscricaoMunicipal, n.ConstrucaoCivilCodigoObra, n.ConstrucaoCivilArt, n.MensagemRetorno,
        n.StatusRegistro, n.NfseImportada, l.Data, l.DocumentoNumero, l.Descricao, l.ValorBruto, l.Valor,
-       CAST(NULLIF(l.AdicionalCobranca, '') AS DECIMAL(18,2)) AS AdicionalCobranca, l.ContaControleId, c.ContaTipo,
+       l.AdicionalCobranca, l.ContaControleId, c.ContaTipo,
        c.ContaNome, l.LancamentoTipo, l.NumeroPedido, l.ValorDescontos
 FROM Financeiro_LancamentosNfse ln
 JOIN Fiscal_Nfse n ON n.Id = ln.NfseId
