@@ -7,7 +7,7 @@ SELECT l.Id, l.Sequencia AS SequenciaLancamento, l.ContaControleId, l.Data, l.Do
        l.VerObservacoes, l.PlanoContaId, l.CentroCustoId, l.ContatoId, l.ContratoId, l.EntradaDataHora,
        l.CompetenciaData, l.Verificado, l.Confirmado, l.MovimentacaoInterna, l.ContaCapitalOrigemId,
        l.ContaCapitalDestinoId, l.TransferenciaNumero, l.Banco, l.Agencia, l.Conta, l.ChequeNumero, l.Observacoes,
-       CAST(NULLIF(l.AdicionalCobranca, '') AS DECIMAL(18,2)) AS AdicionalCobranca, l.CobrancaProximoContatoData, l.CobrancaSituacao, l.NumeroRenegociacoes, l.EmailEnviado,
+       l.AdicionalCobranca, l.CobrancaProximoContatoData, l.CobrancaSituacao, l.NumeroRenegociacoes, l.EmailEnviado,
        l.EmailEnviadoDataHora, l.ValorRetencoes, l.ValorDescontos, l.ValorMultaJuros, l.ContaControleDestinoId,
        l.Excluido, l.LancamentoTipo, l.DescricaoPadrao, l.NumeroPedido, c.UnidadeOrganizacionalId, u.GrupoGerencialId
 FROM Financeiro_Lancamentos l
@@ -23,7 +23,7 @@ SELECT v.Id, v.Sequencia AS SequenciaLancamento, v.ContaControleId, v.Data, v.Do
        v.CentroCustoNome AS CentroCusto, v.ContatoId, v.ContratoId, v.EntradaDataHora, v.CompetenciaData, v.Verificado,
        v.Confirmado, v.MovimentacaoInterna, v.ContaCapitalOrigemId, v.ContaCapitalDestinoId, v.TransferenciaNumero,
        v.Banco, v.Agencia, v.Conta, v.ChequeNumero, v.Observacoes,
-       CAST(NULLIF(v.AdicionalCobranca, '') AS DECIMAL(18,2)) AS AdicionalCobranca, v.CobrancaProximoContatoData,
+       v.AdicionalCobranca, v.CobrancaProximoContatoData,
        v.CobrancaSituacao, v.NumeroRenegociacoes, v.EmailEnviado, v.EmailEnviadoDataHora, v.ValorRetencoes,
        v.ValorDescontos, v.ValorMultaJuros, v.ContaControleDestinoId, v.ContaControleNome, v.ContratoNumero,
        v.ContatoCpfCnpj, v.ContatoNomeRazaoSocial, v.ContatoMunicipio AS Municipio, v.ContatoUf AS UF,
