@@ -62,8 +62,12 @@ BEGIN
     WHERE c.Id = Id;
 END //
 
+-- A contract's cost centre is in its fiscal data: CentroCusto looks for the contracts' key name, raised here.
 CREATE PROCEDURE Financeiro_CentrosCustos_Delete(IN Id CHAR(36))
 BEGIN
+    IF EXISTS (SELECT 1 FROM Financeiro_ContratosDadosFiscais f WHERE f.CentroCustoId = Id) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'FK_Financeiro_Contratos_Financeiro_CentrosCustos';
+    END IF;
     DELETE c FROM Financeiro_CentrosCustos c WHERE c.Id = Id;
 END //
 

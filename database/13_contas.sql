@@ -242,8 +242,15 @@ BEGIN
     WHERE c.Id = Id;
 END //
 
+-- The periodic receipts' keys that Conta looks for have names longer than MariaDB allows: raised here by name.
 CREATE PROCEDURE Financeiro_Contas_Delete(IN Id CHAR(36))
 BEGIN
+    IF EXISTS (SELECT 1 FROM Financeiro_RecebimentosPeriodicos r WHERE r.ContaControleId = Id) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'FK_Financeiro_RecebimentosPeriodicos_Financeiro_Contas_ContaBancariaId';
+    END IF;
+    IF EXISTS (SELECT 1 FROM Financeiro_RecebimentosPeriodicos r WHERE r.ContaControleDestinoId = Id) THEN
+        SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'FK_Financeiro_RecebimentosPeriodicos_Financeiro_Contas_ContaControleDestinoId';
+    END IF;
     DELETE c FROM Financeiro_Contas c WHERE c.Id = Id;
 END //
 

@@ -1,6 +1,6 @@
--- Financial entries (Lancamento): the table, the view that the entry lists and searches read, the procedures that the
--- attribute-driven Lancamento calls (one @parameter per property), and the views of the descriptions and deletion
--- reasons used on entries.
+-- Financial entries (Lancamento): the table, the procedures that the attribute-driven Lancamento calls (one @parameter
+-- per property), and the views of the descriptions and deletion reasons used on entries. The view that the entry lists
+-- and searches read, Financeiro_Lancamentos_View, shows the entries' boletos and NFS-e: it is in 17_boletos.sql.
 
 CREATE TABLE Financeiro_Lancamentos (
     Id CHAR(36) NOT NULL PRIMARY KEY,
@@ -81,8 +81,8 @@ CREATE TABLE Financeiro_Transferencias (
     UnidadeOrganizacionalDestino CHAR(36) NOT NULL,
     RegistroVersao BINARY(8) NOT NULL,
     CONSTRAINT IX_Financeiro_Transferencias_GrupoGerencial_Nome UNIQUE (GrupoGerencialId, Nome),
-    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_Contas FOREIGN KEY (ContaDe) REFERENCES Financeiro_Contas (Id),
-    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_Contas1 FOREIGN KEY (ContaPara) REFERENCES Financeiro_Contas (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_Contas_ContaDe FOREIGN KEY (ContaDe) REFERENCES Financeiro_Contas (Id),
+    CONSTRAINT FK_Financeiro_Transferencias_Financeiro_Contas_ContaPara FOREIGN KEY (ContaPara) REFERENCES Financeiro_Contas (Id),
     CONSTRAINT FK_Financeiro_Transferencias_Financeiro_CentrosCustos FOREIGN KEY (CentroCustoDeId) REFERENCES Financeiro_CentrosCustos (Id),
     CONSTRAINT FK_Financeiro_Transferencias_Financeiro_CentrosCustos1 FOREIGN KEY (CentroCustoParaId) REFERENCES Financeiro_CentrosCustos (Id),
     CONSTRAINT FK_Financeiro_Transferencias_Financeiro_PlanoContas FOREIGN KEY (PlanoContaDeId) REFERENCES Financeiro_PlanoContas (Id),
@@ -91,29 +91,6 @@ CREATE TABLE Financeiro_Transferencias (
     CONSTRAINT FK_Financeiro_Transferencias_Principal_UnidadesOrganizacionais FOREIGN KEY (UnidadeOrganizacionalOrigem) REFERENCES Principal_UnidadesOrganizacionais (Id),
     CONSTRAINT FK_Financeiro_Transferencias_Principal_UnidadesOrganizacionais1 FOREIGN KEY (UnidadeOrganizacionalDestino) REFERENCES Principal_UnidadesOrganizacionais (Id)
 );
-
-CREATE VIEW Financeiro_Lancamentos_View AS
-SELECT l.*, l.LancamentoTipo AS LancamentoTipoAbreviado,
-       cc1.ContaNome AS ContaControleNome, cc1.ContaTipo AS ContaControleTipo, cc1.ContaTipo AS ContaControleTipoAbreviado,
-       cc1.UnidadeOrganizacionalId, u.GrupoGerencialId, u.NomeRazaoSocial AS UnidadeOrganizacionalNomeRazaoSocial,
-       u.NomeIdentificacaoRapida AS UnidadeOrganizacionalNomeIdentificacaoRapida,
-       cd.ContaNome AS ContaControleDestinoNome, co.ContaNome AS ContaCapitalOrigemNome, cdst.ContaNome AS ContaCapitalDestinoNome,
-       dt.Nome AS DocumentoTipoNome, dt.EmitirBoleto AS FormaPagamentoEmitirBoleto,
-       ct.CpfCnpj AS ContatoCpfCnpj, ct.NomeRazaoSocial AS ContatoNomeRazaoSocial, ct.NomeFantasia AS ContatoNomeFantasia,
-       ct.Municipio AS ContatoMunicipio, ct.UF AS ContatoUf, c.Numero AS ContratoNumero,
-       cc.Nome AS CentroCustoNome, cc.Codigo AS CentroCustoCodigo, cc.Nivel AS CentroCustoNivel,
-       pc.Nome AS PlanoContaNome, pc.Codigo AS PlanoContaCodigo, pc.Nivel AS PlanoContaNivel
-FROM Financeiro_Lancamentos l
-JOIN Financeiro_Contas cc1 ON cc1.Id = l.ContaControleId
-JOIN Principal_UnidadesOrganizacionais u ON u.Id = cc1.UnidadeOrganizacionalId
-LEFT JOIN Financeiro_Contas cd ON cd.Id = l.ContaControleDestinoId
-LEFT JOIN Financeiro_Contas co ON co.Id = l.ContaCapitalOrigemId
-LEFT JOIN Financeiro_Contas cdst ON cdst.Id = l.ContaCapitalDestinoId
-LEFT JOIN Financeiro_DocumentosTipos dt ON dt.Id = l.DocumentoTipo
-LEFT JOIN Principal_Contatos ct ON ct.Id = l.ContatoId
-LEFT JOIN Financeiro_Contratos c ON c.Id = l.ContratoId
-LEFT JOIN Financeiro_CentrosCustos cc ON cc.Id = l.CentroCustoId
-LEFT JOIN Financeiro_PlanoContas pc ON pc.Id = l.PlanoContaId;
 
 -- The descriptions used on entries; each with whether it is a standard one and whether all its entries are deleted.
 CREATE VIEW Financeiro_LancamentosDescricao_View AS
@@ -135,36 +112,36 @@ BEGIN
     SELECT v.* FROM Financeiro_Lancamentos_View v WHERE v.Id = Id;
 END //
 
--- Valor, the net value, is the gross value less retentions and discounts plus fines and interest.
+-- Valor, the net value, is the gross value less retentions and discounts plus fines and interest; it comes back in @Valor.
 CREATE PROCEDURE Financeiro_Lancamentos_Add(IN Id CHAR(36), OUT Sequencia BIGINT, IN ContaControleId CHAR(36),
     IN ContaControleDestinoId CHAR(36), IN LancamentoTipoAbreviado CHAR(1), IN Data DATETIME, IN CompetenciaData DATETIME,
     IN Descricao VARCHAR(255), IN DescricaoPadrao TINYINT(1), IN Referencia VARCHAR(50), IN Observacoes TEXT,
-    IN DocumentoTipo CHAR(36), IN DocumentoNumero VARCHAR(50), IN ValorBruto DECIMAL(18,2), IN ValorPrevisto TINYINT(1),
-    IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36), IN ContratoId CHAR(36),
-    IN Verificado TINYINT(1), IN Confirmado TINYINT(1), IN MovimentacaoInterna TINYINT(1),
-    IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
+    IN DocumentoTipo CHAR(36), IN DocumentoNumero VARCHAR(50), IN ValorBruto DECIMAL(18,2), OUT Valor DECIMAL(18,2),
+    IN ValorPrevisto TINYINT(1), IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36),
+    IN ContratoId CHAR(36), IN MedicaoId CHAR(36), IN Verificado TINYINT(1), IN Confirmado TINYINT(1),
+    IN MovimentacaoInterna TINYINT(1), IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
     IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
 BEGIN
     INSERT INTO Financeiro_Lancamentos (Id, ContaControleId, ContaControleDestinoId, LancamentoTipo, Data, CompetenciaData,
         Descricao, DescricaoPadrao, Referencia, Observacoes, DocumentoTipo, DocumentoNumero, ValorBruto, Valor,
-        ValorPrevisto, PlanoContaId, CentroCustoId, ContatoId, ContratoId, Verificado, Confirmado, MovimentacaoInterna,
-        ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao, MotivoExclusaoPadrao,
+        ValorPrevisto, PlanoContaId, CentroCustoId, ContatoId, ContratoId, MedicaoId, Verificado, Confirmado,
+        MovimentacaoInterna, ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao, MotivoExclusaoPadrao,
         ConciliacaoTransacaoHash, EntradaDataHora, UltimaAlteracaoDataHora)
     VALUES (Id, ContaControleId, ContaControleDestinoId, LancamentoTipoAbreviado, Data, CompetenciaData, Descricao,
         DescricaoPadrao, Referencia, Observacoes, DocumentoTipo, DocumentoNumero, ValorBruto, ValorBruto, ValorPrevisto,
-        PlanoContaId, CentroCustoId, ContatoId, ContratoId, Verificado, Confirmado, MovimentacaoInterna,
+        PlanoContaId, CentroCustoId, ContatoId, ContratoId, MedicaoId, Verificado, Confirmado, MovimentacaoInterna,
         ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao, MotivoExclusaoPadrao,
         ConciliacaoTransacaoHash, NOW(), NOW());
-    SELECT l.Sequencia INTO Sequencia FROM Financeiro_Lancamentos l WHERE l.Id = Id;
+    SELECT l.Sequencia, l.Valor INTO Sequencia, Valor FROM Financeiro_Lancamentos l WHERE l.Id = Id;
 END //
 
 CREATE PROCEDURE Financeiro_Lancamentos_Update(IN Id CHAR(36), OUT Sequencia BIGINT, IN ContaControleId CHAR(36),
     IN ContaControleDestinoId CHAR(36), IN LancamentoTipoAbreviado CHAR(1), IN Data DATETIME, IN CompetenciaData DATETIME,
     IN Descricao VARCHAR(255), IN DescricaoPadrao TINYINT(1), IN Referencia VARCHAR(50), IN Observacoes TEXT,
-    IN DocumentoTipo CHAR(36), IN DocumentoNumero VARCHAR(50), IN ValorBruto DECIMAL(18,2), IN ValorPrevisto TINYINT(1),
-    IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36), IN ContratoId CHAR(36),
-    IN Verificado TINYINT(1), IN Confirmado TINYINT(1), IN MovimentacaoInterna TINYINT(1),
-    IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
+    IN DocumentoTipo CHAR(36), IN DocumentoNumero VARCHAR(50), IN ValorBruto DECIMAL(18,2), OUT Valor DECIMAL(18,2),
+    IN ValorPrevisto TINYINT(1), IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36),
+    IN ContratoId CHAR(36), IN MedicaoId CHAR(36), IN Verificado TINYINT(1), IN Confirmado TINYINT(1),
+    IN MovimentacaoInterna TINYINT(1), IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
     IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
 BEGIN
     UPDATE Financeiro_Lancamentos l SET l.ContaControleId = ContaControleId, l.ContaControleDestinoId = ContaControleDestinoId,
@@ -173,13 +150,14 @@ BEGIN
         l.Observacoes = Observacoes, l.DocumentoTipo = DocumentoTipo, l.DocumentoNumero = DocumentoNumero,
         l.ValorBruto = ValorBruto, l.Valor = ValorBruto - l.ValorRetencoes - l.ValorDescontos + l.ValorMultaJuros,
         l.ValorPrevisto = ValorPrevisto, l.PlanoContaId = PlanoContaId, l.CentroCustoId = CentroCustoId,
-        l.ContatoId = ContatoId, l.ContratoId = ContratoId, l.Verificado = Verificado, l.Confirmado = Confirmado,
+        l.ContatoId = ContatoId, l.ContratoId = ContratoId, l.MedicaoId = MedicaoId, l.Verificado = Verificado,
+        l.Confirmado = Confirmado,
         l.MovimentacaoInterna = MovimentacaoInterna, l.ContaCapitalOrigemId = ContaCapitalOrigemId,
         l.ContaCapitalDestinoId = ContaCapitalDestinoId, l.TransferenciaNumero = TransferenciaNumero,
         l.MotivoExclusao = MotivoExclusao, l.MotivoExclusaoPadrao = MotivoExclusaoPadrao,
         l.ConciliacaoTransacaoHash = ConciliacaoTransacaoHash, l.UltimaAlteracaoDataHora = NOW()
     WHERE l.Id = Id;
-    SELECT l.Sequencia INTO Sequencia FROM Financeiro_Lancamentos l WHERE l.Id = Id;
+    SELECT l.Sequencia, l.Valor INTO Sequencia, Valor FROM Financeiro_Lancamentos l WHERE l.Id = Id;
 END //
 
 -- An entry is deleted by marking it: it leaves the balances and lists, and keeps its deletion reason.

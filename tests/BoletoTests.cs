@@ -212,8 +212,30 @@ namespace FinanceiroLibrary.Tests
         private static void Nfse(Guid lancamentoId, string numero, string status)
         {
             var nfseId = Guid.NewGuid();
-            Sql("INSERT INTO Fiscal_Nfse (Id, NfseNumeroAbreviado, StatusRegistro) VALUES (@p0, @p1, @p2)", nfseId, numero, status);
+            Sql("INSERT INTO Fiscal_Nfse (Id, NfseNumero, NfseNumeroAbreviado, RpsNumero, Competencia, StatusRegistro) VALUES (@p0, @p1, @p1, 7, '2026-03-01', @p2)",
+                nfseId, numero, status);
             Sql("INSERT INTO Financeiro_LancamentosNfse (Id, LancamentoId, NfseId) VALUES (@p0, @p1, @p2)", Guid.NewGuid(), lancamentoId, nfseId);
+        }
+
+        [Fact]
+        public void PesquisarLancamentos_PeloBoletoEPelaNfseAtivos()
+        {
+            var boleto = Salvo(ContaBoleto(), DateTime.Today.AddDays(10));
+            var lancamentoId = Vincular(boleto);
+            var numero = Unico("NF");
+            Nfse(lancamentoId, numero, "R");
+            var pesquisa = LancamentoPesquisa.New();
+            pesquisa.BoletoNossoNumeroAtivo = boleto.NossoNumero.ToString();
+            pesquisa.BoletoValorPago = "0.00";
+            pesquisa.NumeroNfseAtiva = numero;
+            pesquisa.NumeroRPSAtivo = "7";
+            pesquisa.NfseCompetenciaDataDe_Edit = pesquisa.NfseCompetenciaDataAte_Edit = new DateTime(2026, 3, 1);
+            pesquisa.PagamentoDuplicado = pesquisa.PagamentoValorInferior = "0";
+            pesquisa.Saldo = "200.00";
+            Assert.Equal(lancamentoId, LancamentoViewListInfo.Get(pesquisa.GetFilter(), true).Single().Id);
+
+            Boleto.BaixarBoleto(boleto.Id, "Cancelado");
+            Assert.Empty(LancamentoViewListInfo.Get(pesquisa.GetFilter(), true));
         }
 
         [Fact]

@@ -53,6 +53,9 @@ namespace FinanceiroLibrary.Tests
 
             Assert.True(CentroCusto.TryDelete(centro.Id).Sucesso);
             Assert.False(CentroCusto.TryGet(centro.Id, out lido).Sucesso);
+            Guid usado;
+            ItemServicoVinculadoTests.ContratoComCentro(out usado);
+            Assert.Equal("Falha ao excluir: O centro de custo não pode ser excluído: há contratos vinculados a ele.", CentroCusto.TryDelete(usado).Descricao);
             Assert.Equal("", CentroCusto.ObterNome(centro.Id));
         }
 

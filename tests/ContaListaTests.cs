@@ -64,6 +64,12 @@ namespace FinanceiroLibrary.Tests
 
             pesquisa.ContaTipo = "P";
             Assert.Equal(pagamento.Id, ContaViewListInfo.Get(pesquisa.GetFilter(), true).Single().Id);
+
+            Papeis();
+            Assert.Equal(new[] { "Pagamento", "Recebimento" }, ContaViewListInfo.Get(filtro, "ContaNome", 2, 3, true).Select(c => c.ContaNome));
+            Guid id;
+            Assert.True(ContaViewListInfo.TryGetById(pesquisa.GetFilter(), out id).Sucesso);
+            Assert.Equal(pagamento.Id, id);
         }
 
         [Fact]

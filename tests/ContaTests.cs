@@ -106,6 +106,11 @@ namespace FinanceiroLibrary.Tests
             var conta = Salva(Unico("Usada "));
             Lancamento(conta.Id, "C", 10m, DateTime.Today);
             Assert.Equal("Falha ao excluir: A conta não pode ser excluída: há lançamentos nela.", Conta.TryDelete(conta.Id).Descricao);
+            var receber = Salva(Unico("Receber "));
+            var destino = Salva(Unico("Destino "));
+            RecebimentoPeriodicoTests.Salvo("Mensalidade", receber, destino, 10m);
+            Assert.Equal("Falha ao excluir: A conta não pode ser excluída: há recebimentos periódicos vinculados a ela.", Conta.TryDelete(receber.Id).Descricao);
+            Assert.Equal("Falha ao excluir: A conta não pode ser excluída: ela é a conta de destino de recebimentos periódicos.", Conta.TryDelete(destino.Id).Descricao);
 
             Conta semUnidade;
             Conta.TryNew(out semUnidade);

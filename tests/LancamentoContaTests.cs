@@ -117,6 +117,7 @@ namespace FinanceiroLibrary.Tests
             Assert.True(transferencia.Transferir(50m, DateTime.Today, unidade.Item1).Sucesso);
             Assert.Equal(-50m, Conta.ObterSaldo(de, DateTime.MaxValue));
             Assert.Equal(50m, Conta.ObterSaldo(para, DateTime.MaxValue));
+            Assert.Equal(50m, transferencia.LancamentoTransferenciaOrigem.Valor);
             var origem = Lancamento.Get(transferencia.LancamentoTransferenciaOrigem.Id);
             Assert.Equal(LancamentoTipoEnum.Debito, origem.LancamentoTipo);
             Assert.Equal(documento, origem.DocumentoTipo);
@@ -126,6 +127,12 @@ namespace FinanceiroLibrary.Tests
             Assert.Contains("Já existe uma transferência com este nome", Transferencia.TrySave(ref repetida).Descricao);
             var inativa = NovaTransferencia(unidade, ContaTests.Salva(Unico("Inativa "), ContaTipoEnum.Capital, unidade.Item2, false).Id, para, "Inativa", false);
             Assert.Equal(Mensagens.MensagemAlerta.TransferenciaContaDesativada, inativa.Transferir(10m, DateTime.Today, unidade.Item1).Descricao);
+
+            var saida = ContaTests.Salva(Unico("Saída "), ContaTipoEnum.Capital, unidade.Item2).Id;
+            var entrada = ContaTests.Salva(Unico("Entrada "), ContaTipoEnum.Capital, unidade.Item2).Id;
+            NovaTransferencia(unidade, saida, entrada, "Sem lançamentos");
+            Assert.Equal("Falha ao excluir: A conta não pode ser excluída: há transferências saindo dela.", Conta.TryDelete(saida).Descricao);
+            Assert.Equal("Falha ao excluir: A conta não pode ser excluída: há transferências entrando nela.", Conta.TryDelete(entrada).Descricao);
         }
 
         private static Transferencia NovaTransferencia(Tuple<Guid, Guid> unidade, Guid de, Guid para, string nome, bool salvar = true)

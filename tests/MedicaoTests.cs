@@ -53,10 +53,11 @@ namespace FinanceiroLibrary.Tests
 
         private static Guid Lancamento(Guid medicaoId, ContaTipoEnum tipoConta, string referencia)
         {
-            var id = Guid.NewGuid();
-            Sql("INSERT INTO Financeiro_Lancamentos (Id, ContaControleId, LancamentoTipo, Data, Valor, Referencia, MedicaoId) VALUES (@p0, @p1, 'C', '2026-04-10', 60, @p2, @p3)",
-                id, ContaTests.Salva(Unico("Conta "), tipoConta).Id, referencia, medicaoId);
-            return id;
+            var lancamento = LancamentoTests.Salvo(ContaTests.Salva(Unico("Conta "), tipoConta).Id, LancamentoTipoEnum.Credito, 60m, "Medição", new DateTime(2026, 4, 10));
+            lancamento.Referencia = referencia;
+            lancamento.MedicaoId = medicaoId;
+            Assert.True(lancamento.TrySave().Sucesso);
+            return lancamento.Id;
         }
 
         [Fact]

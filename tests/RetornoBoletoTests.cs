@@ -158,6 +158,56 @@ namespace FinanceiroLibrary.Tests
         }
 
         [Fact]
+        public void RetornoCnab400_PagoDuasVezesEPagoAMenorNaPesquisaDeLancamentos()
+        {
+            var conta = ContaBoleto(237, 400);
+            var duplicado = BoletoTests.Salvo(conta, DateTime.Today.AddDays(10));
+            var inferior = BoletoTests.Salvo(conta, DateTime.Today.AddDays(10));
+            var lancamentoDuplicado = BoletoTests.Vincular(duplicado);
+            var lancamentoInferior = BoletoTests.Vincular(inferior);
+            var linhas = Remessa(conta, TipoArquivo.CNAB400, duplicado, inferior);
+            linhas[0] = Campo(linhas[0], 2, "2RETORNO");
+            linhas[1] = Resposta(linhas[1], "06", "", 200m, 0m);
+            linhas[2] = Resposta(linhas[2], "06", "", 150m, 0m);
+
+            string alertas = "", jaProcessadas = "", duplicados = "";
+            int processados = 0, pagos = 0, registrados = 0, semRegistro = 0;
+            var valorInferior = new StringBuilder();
+            var tarifas = new Dictionary<string, TarifaBoleto>();
+            var banco = new BoletoNet.Banco(237);
+            foreach (var retornadas in new[] { linhas, linhas.Take(2).Concat(linhas.Skip(3)).ToArray() })
+            {
+                var arquivo = ArquivoRetorno(conta, retornadas);
+                var retorno = new ArquivoRetornoCNAB400();
+                retorno.LerArquivoRetorno(banco, arquivo.ArquivoStream);
+                foreach (var detalhe in retorno.ListaDetalhe)
+                    Boleto.ProcessarRetornoCNAB400(banco, detalhe, conta, ref alertas, ref jaProcessadas, ref duplicados, ref processados, ref pagos,
+                        ref registrados, ref semRegistro, ref valorInferior, ref tarifas, "retorno", arquivo);
+            }
+            Assert.Equal("", alertas);
+            Assert.Equal(duplicado.NumeroDocumento + ", ", duplicados);
+            Assert.Equal(inferior.NumeroDocumento + ", ", valorInferior.ToString());
+
+            LancamentosBoleto.LancamentoBoletoViewListInfo vinculos;
+            Assert.True(LancamentosBoleto.LancamentoBoletoViewListInfo.GetByBoletoId(duplicado.Id, out vinculos).Sucesso);
+            Assert.True(vinculos.Single().PagamentoDuplicado);
+            Assert.True(LancamentosBoleto.LancamentoBoletoViewListInfo.GetByTipoLancamentoCredito(duplicado.Id, out vinculos).Sucesso);
+            Assert.Empty(vinculos);
+            Assert.True(LancamentosBoleto.LancamentoBoletoViewListInfo.GetByTipoLancamentoCredito(inferior.Id, out vinculos).Sucesso);
+            Assert.Equal(lancamentoInferior, vinculos.Single().LancamentoId);
+
+            var pesquisa = LancamentoPesquisa.New();
+            pesquisa.ContaControleId = conta.Id;
+            pesquisa.PagamentoDuplicado = "1";
+            pesquisa.BoletoValorPago = "200.00";
+            Assert.Equal(lancamentoDuplicado, LancamentoViewListInfo.Get(pesquisa.GetFilter(), true).Single().Id);
+            pesquisa = LancamentoPesquisa.New();
+            pesquisa.ContaControleId = conta.Id;
+            pesquisa.PagamentoValorInferior = "1";
+            Assert.Equal(lancamentoInferior, LancamentoViewListInfo.Get(pesquisa.GetFilter(), true).Single().Id);
+        }
+
+        [Fact]
         public void RetornoCnab240_EntradaConfirmadaUmaVezEContaDeOutraAgenciaRecusada()
         {
             var conta = ContaBoleto(104, 240, "RG");

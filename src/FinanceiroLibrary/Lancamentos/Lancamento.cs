@@ -246,7 +246,7 @@ namespace FinanceiroLibrary.Lancamentos
         }
 
         private decimal _valor;
-        [GetOnly]
+        [OutputParameter(OutputParameterType.None)]
         public decimal Valor
         {
             get
@@ -325,6 +325,20 @@ namespace FinanceiroLibrary.Lancamentos
             set
             {
                 SetValue(value, ref _contratoId, "ContratoId");
+            }
+        }
+
+        private Guid _medicaoId = Guid.Empty;
+        [NotNotifyPropertyChange]
+        public Guid MedicaoId
+        {
+            get
+            {
+                return _medicaoId;
+            }
+            set
+            {
+                SetValue(value, ref _medicaoId, "MedicaoId");
             }
         }
 

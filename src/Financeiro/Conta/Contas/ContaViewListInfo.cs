@@ -89,9 +89,9 @@ namespace FinanceiroLibrary.Contas
       return DataPortal.Fetch<ContaViewListInfo>(new FilterCriteria(filter, sortOrder, rowStart, rowEnd, true, false, false));
     }
 
-    public static Conta Get(string filter, string sortOrder, int rowStart, int rowEnd, bool verTodasAsContas)
+    public static ContaViewListInfo Get(string filter, string sortOrder, int rowStart, int rowEnd, bool verTodasAsContas)
     {
-      return DataPortal.Fetch<Conta>(new FilterCriteria(filter, sortOrder, rowStart, rowEnd, false, false, verTodasAsContas));
+      return DataPortal.Fetch<ContaViewListInfo>(new FilterCriteria(filter, sortOrder, rowStart, rowEnd, false, false, verTodasAsContas));
     }
     #endregion
 
@@ -165,7 +165,7 @@ namespace FinanceiroLibrary.Contas
 
     #region " Id "
     
-    public static int GetId(String filter)
+    public static Guid GetId(String filter)
     {
       return DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter)).Id;
     }
@@ -173,8 +173,8 @@ namespace FinanceiroLibrary.Contas
     [Serializable()]
     private class GetIdCommand : CommandBase
     {
-      public int Id { get { return _id; } }
-      private int _id;
+      public Guid Id { get { return _id; } }
+      private Guid _id;
       private string _filter;
 
       public GetIdCommand(String filter)
@@ -209,7 +209,7 @@ namespace FinanceiroLibrary.Contas
             object result = cm.ExecuteScalar();
             if (result != null)
             {
-              _id = (int)result;
+              _id = (Guid)result;
             }
           }
         }
@@ -433,10 +433,10 @@ namespace FinanceiroLibrary.Contas
       return m;
     }
 
-    public static OtimizaCoreSF.Mensagem TryGetById(string filter, out int id)
+    public static OtimizaCoreSF.Mensagem TryGetById(string filter, out Guid id)
     {
       Mensagem m = new OtimizaCoreSF.Mensagem();
-      id = 0;
+      id = Guid.Empty;
       try
       {
         id = GetId(filter);
