@@ -17,12 +17,6 @@ CREATE TABLE Financeiro_Usuarios (
     CONSTRAINT IX_Usuarios_Nome UNIQUE (Nome)
 );
 
-CREATE VIEW Financeiro_Usuarios_View AS
-SELECT u.Id, u.GrupoGerencialId, u.Perfil, u.Nome, p.Nome AS NomePerfil, u.NomeCompleto, u.Email, u.Descricao,
-       u.DataCriacao, u.UltimaVisita, u.Ativo, u.ContadorLogin
-FROM Financeiro_Usuarios u
-LEFT JOIN Financeiro_Perfis p ON p.Id = u.Perfil;
-
 CREATE TABLE Financeiro_UsuariosAparencia (
     Id CHAR(36) NOT NULL PRIMARY KEY,
     UsuarioId CHAR(36) NOT NULL,

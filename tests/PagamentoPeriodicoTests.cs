@@ -35,12 +35,14 @@ namespace FinanceiroLibrary.Tests
             var destino = ContaTests.Salva(Unico("Fornecedor "));
             PagamentoPeriodico pagamento;
             Assert.True(PagamentoPeriodico.TryNew(out pagamento).Sucesso);
-            Assert.Equal("MA", pagamento.Competencia);
+            Assert.Equal("", pagamento.Competencia);
             Assert.False(pagamento.IsValid);
             pagamento.ContaControleId = conta.Id;
             pagamento.ContaControleDestinoId = destino.Id;
             pagamento.Descricao = " Aluguel ";
             pagamento.ValorBruto = 1200m;
+            Assert.False(pagamento.IsValid);
+            pagamento.Competencia = "MA";
             Assert.True(pagamento.IsValid, pagamento.BrokenRulesCollection.ToString());
             pagamento.ContatoId = ContatoId;
             pagamento.PeriodoPagamento = "A";
@@ -85,6 +87,7 @@ namespace FinanceiroLibrary.Tests
             fantasma.ContaControleDestinoId = conta.Id;
             fantasma.Descricao = "Sem tipo";
             fantasma.ValorBruto = 1m;
+            fantasma.Competencia = "MA";
             fantasma.DocumentoTipo = Guid.NewGuid();
             var mensagem = PagamentoPeriodico.TrySave(ref fantasma);
             Assert.Equal("Falha ao salvar: O tipo de documento informado no pagamento periódico não existe.", mensagem.Descricao);

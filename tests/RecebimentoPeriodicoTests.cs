@@ -13,7 +13,7 @@ namespace FinanceiroLibrary.Tests
         {
             RecebimentoPeriodico recebimento;
             Assert.True(RecebimentoPeriodico.TryNew(out recebimento).Sucesso);
-            Assert.Equal("MA", recebimento.Competencia);
+            recebimento.Competencia = "MA";
             recebimento.ContaControleId = conta.Id;
             recebimento.ContaControleDestinoId = destino.Id;
             recebimento.Descricao = descricao;

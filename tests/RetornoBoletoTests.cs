@@ -152,9 +152,9 @@ namespace FinanceiroLibrary.Tests
             Papeis(pagamento.Id);
             var pesquisa = RetornaPagamentoPesquisa.New();
             pesquisa.ContaControleId = pagamento.Id;
-            var dataTarifa = Boleto.CalcularDiaUtil(DateTime.Today.AddDays(1));
-            Assert.Equal(new[] { 1.1m, 2.5m }, RetornaPagamentoViewListInfo.Get(pesquisa.GetFilter(), "Valor")
-                .Select(t => { Assert.Equal(dataTarifa, t.Data); return t.Valor; }));
+            // Each tariff is launched a day after the one before, on a working day: the payment's first, then the rejection's.
+            Assert.Equal(new[] { Tuple.Create(1.1m, Boleto.CalcularDiaUtil(DateTime.Today.AddDays(2))), Tuple.Create(2.5m, Boleto.CalcularDiaUtil(DateTime.Today.AddDays(1))) },
+                RetornaPagamentoViewListInfo.Get(pesquisa.GetFilter(), "Valor").Select(t => Tuple.Create(t.Valor, (DateTime)t.Data)));
         }
 
         [Fact]

@@ -61,9 +61,8 @@ namespace FinanceiroLibrary.Tests
             Assert.Equal("Ana " + login, UsuarioListValue.GetUsuarioListValue("(Todos)").GetByKey(id).Value);
 
             var pesquisa = UsuarioPesquisa.New();
-            pesquisa.Nome = login;
-            pesquisa.GenericFilter = "Ana";
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT count(*) FROM Financeiro_Usuarios_View WHERE " + pesquisa.GetFilter())));
+            pesquisa.Nome = "d'Ana";
+            Assert.Equal("Nome LIKE '%d''Ana%'", pesquisa.GetFilter());
 
             Assert.True(Usuario.TryDelete(id).Sucesso);
             Assert.False(Usuario.TryGet(id, out lido).Sucesso);

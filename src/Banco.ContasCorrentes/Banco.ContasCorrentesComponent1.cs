@@ -13,6 +13,9 @@ using Mensagens;
 using OtimizaCoreSF;
 using OtimizaCsla;
 using PrincipalLibrary;
+using FiscalLibrary;
+using DynamicExpresso;
+using Otimiza;
 namespace FinanceiroLibrary.ParametrosData
 {
     #region ParametroData

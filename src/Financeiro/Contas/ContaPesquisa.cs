@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 using System.Text;
+using FiscalLibrary;
 using OtimizaCsla;
 
 namespace FinanceiroLibrary.Contas

@@ -6,6 +6,7 @@ using OtimizaCsla;
 using System.Data;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
+using CoreLibrary.Serialization;
 using Csla;
 using FinanceiroLibrary.ItensServicosVinculados;
 

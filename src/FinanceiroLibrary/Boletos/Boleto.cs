@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using CoreLibrary;
+using CoreLibrary.Business;
 using CytatorSqlConnection = CoreLibrary.OtmSqlConnection;
 using CytatorSqlCommand = CoreLibrary.OtmSqlCommand;
 using Csla;
@@ -3128,7 +3129,6 @@ namespace FinanceiroLibrary.Boletos
                 if (!string.IsNullOrEmpty(conta.DescricaoPadraoTarifa.Trim()))
                     descricaoPadrao = conta.DescricaoPadraoTarifa.Trim();
 
-                dataOcorrencia = dataOcorrencia.AddDays(1);
                 foreach (TarifaBoleto tarifa in listTarifas.Values)
                 {
                     string descricao = descricaoPadrao.Replace("{DescricaoTarifa}", tarifa.TipoTarifa.ToUpper());
@@ -3138,6 +3138,7 @@ namespace FinanceiroLibrary.Boletos
                         arquivoRetornoNome, Environment.NewLine, Environment.NewLine, ConverterListaDeDocumentosComTarifaParaString(tarifa.ListNumerosDocumento));
                     string filtroObservacoes = string.Format("TARIFA/CUSTA GERADA A PARTIR DO PROCESSAMENTO DO ARQUIVO DE RETORNO: {0}%", arquivoRetornoNome);
 
+                    dataOcorrencia = dataOcorrencia.AddDays(1);
                     DateTime dataLancamento = CalcularDiaUtil(dataOcorrencia);
 
                     List<Lancamento> lancamentosExistentes;

@@ -5,7 +5,9 @@ using System.Text;
 using OtimizaCsla;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
+using CoreLibrary.Serialization;
 using FinanceiroLibrary.Contas;
+using CoreLibrary.Business;
 
 namespace FinanceiroLibrary.Medicoes
 {

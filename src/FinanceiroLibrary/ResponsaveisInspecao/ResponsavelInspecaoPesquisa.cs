@@ -6,6 +6,7 @@ using Csla;
 using Csla.Core;
 using Csla.Data;
 using OtimizaCsla;
+using DynamicExpresso;
 
 namespace FinanceiroLibrary.ResponsaveisInspecao
 {

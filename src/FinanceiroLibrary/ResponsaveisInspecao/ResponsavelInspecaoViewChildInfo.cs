@@ -1,6 +1,7 @@
 #pragma warning disable 1591
 using System;
 using Otimiza;
+using DynamicExpresso;
 
 using Csla;
 using Csla.Data;

@@ -5,7 +5,9 @@ using Csla;
 using System.Data;
 using System.Data.SqlClient;
 using Csla.Data;
+using Otimiza;
 using CoreLibrary;
+using FiscalLibrary;
 
 using Csla.Validation;
 

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using Csla;
 using Csla.Data;
+using Otimiza;
 using OtimizaCoreSF;
 using CoreLibrary;
 

@@ -6,6 +6,8 @@ using Csla.Data;
 using System.Data;
 using CoreLibrary;
 using PrincipalLibrary;
+using FiscalLibrary;
+using OfxLibrary;
 using OtimizaCoreSF;
 using PrincipalLibrary.UnidadesOrganizacionais;
 

@@ -3,6 +3,7 @@ using Csla;
 using System.Data;
 using CoreLibrary;
 using System.Data.SqlClient;
+using OtimizaCoreSF;
 using Csla.Data;
 
 namespace FinanceiroLibrary.ContatosTipos

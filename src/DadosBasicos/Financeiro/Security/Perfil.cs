@@ -8,6 +8,7 @@ using Csla.Data;
 using Csla.Validation;
 using FinanceiroLibrary;
 using System.Data.SqlClient;
+using Otimiza;
 using OtimizaCoreSF;
 using OtimizaCsla;
 using CoreLibrary;

@@ -4,6 +4,7 @@ using Csla;
 using Csla.Data;
 using FinanceiroLibrary;
 using System.Data.SqlClient;
+using Otimiza;
 using OtimizaCoreSF;
 using OtimizaCsla;
 using CoreLibrary;

@@ -6,6 +6,7 @@ using Csla.Data;
 using System.Data.SqlClient;
 using OtimizaCoreSF;
 using System.ComponentModel;
+using Otimiza;
 using OtimizaCsla;
 using CoreLibrary;
 using PrincipalLibrary;

@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using Csla;
 using Csla.Data;
+using Otimiza;
 namespace FinanceiroLibrary.Contas
 {
 	[Serializable()]

@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using OtimizaCsla;
+using OtimizaCoreSF;
 using CoreLibrary;
 using Csla;
 using Csla.Data;

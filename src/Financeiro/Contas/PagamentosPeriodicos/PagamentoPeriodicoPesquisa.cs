@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Security.Principal;
 using System.Windows.Forms;
+using Otimiza;
 using Csla;
 using Csla.Data;
 using PrincipalLibrary;

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Security.Principal;
 using System.Data;
 using System.ComponentModel;
+using Otimiza;
 using Csla;
 using Csla.Data;
 using PrincipalLibrary;

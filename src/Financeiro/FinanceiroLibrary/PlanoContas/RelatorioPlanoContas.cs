@@ -7,6 +7,7 @@ using System.Data.SqlClient;
 using Csla;
 using Csla.Validation;
 using Csla.Data;
+using Otimiza;
 
 using OtimizaCsla;
 

@@ -6,6 +6,7 @@ using Mensagens;
 using Csla;
 using Csla.Validation;
 using Csla.Data;
+using Otimiza;
 using CoreLibrary;
 using PrincipalLibrary;
 using PrincipalLibrary.Historicos;

@@ -540,7 +540,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
         [RunLocal]
         protected override void DataPortal_Create()
         {
-            _competencia = Tabelas.Competencias.CompetenciaListValue.Get(PeriodoPagamento)[1].Key;                
+            _competencia = Tabelas.Competencias.CompetenciaListValue.Get(PeriodoPagamento)[0].Key;                
 
             ValidationRules.CheckRules();
         }

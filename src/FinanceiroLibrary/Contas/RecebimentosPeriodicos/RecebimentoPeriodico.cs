@@ -577,7 +577,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
         [RunLocal]
         protected override void DataPortal_Create()
         {
-            _competencia = CompetenciaListValue.Get("M")[1].Key;
+            _competencia = CompetenciaListValue.Get("M")[0].Key;
             ValidationRules.CheckRules();
         }
         #endregion

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Text;
 using System.Security.Principal;
 using System.Security;
+using System.Transactions;
 using Csla;
 using Csla.Data;
 using Csla.Validation;

@@ -1,4 +1,5 @@
 using System;
+using FinanceiroLibrary.Fluxo.Oficial.Conta;
 using FinanceiroLibrary.Security.Perfis;
 using System.ComponentModel;
 

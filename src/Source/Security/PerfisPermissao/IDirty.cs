@@ -1,4 +1,4 @@
-namespace FinanceiroLibrary.Security.PerfisPermissao
+namespace FinanceiroLibrary.Fluxo.Oficial.Conta
 {
     /// <summary>
     /// Linha de permissão editada em tela que ainda não foi gravada no banco de dados

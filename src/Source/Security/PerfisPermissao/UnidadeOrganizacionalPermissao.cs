@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using FinanceiroLibrary.Fluxo.Oficial.Conta;
 using System.Data.SqlClient;
 using System.ComponentModel;
 

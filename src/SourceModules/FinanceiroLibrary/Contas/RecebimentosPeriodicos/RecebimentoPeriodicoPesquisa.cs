@@ -8,6 +8,7 @@ using Csla;
 using Csla.Validation;
 using Csla.Data;
 using System.Collections.Generic;
+using DynamicExpresso;
 using System.Globalization;
 using System.Web.Security;
 

@@ -7,6 +7,7 @@ using System.Security.Permissions;
 using Csla;
 using Csla.Validation;
 using Csla.Data;
+using DynamicExpresso;
 using System.Web.Security;
 
 namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos

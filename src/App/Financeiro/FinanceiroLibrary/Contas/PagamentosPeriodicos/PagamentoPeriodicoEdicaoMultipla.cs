@@ -8,6 +8,7 @@ using OtimizaCsla.HistoryLogging;
 using Csla;
 using Csla.Validation;
 using Mensagens;
+using OtimizaCsla;
 
 namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using CoreLibrary;
+using CoreLibrary.Business;
 
 using System.Windows.Forms;
 using FinanceiroLibrary.Lancamentos;
