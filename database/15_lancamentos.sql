@@ -119,14 +119,14 @@ CREATE PROCEDURE Financeiro_Lancamentos_Add(IN Id CHAR(36), OUT Sequencia BIGINT
     IN DocumentoTipo CHAR(36), IN DocumentoNumero VARCHAR(50), IN ValorBruto DECIMAL(18,2), OUT Valor DECIMAL(18,2),
     IN ValorPrevisto TINYINT(1), IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36),
     IN ContratoId CHAR(36), IN MedicaoId CHAR(36), IN Verificado TINYINT(1), IN Confirmado TINYINT(1),
-    IN MovimentacaoInterna TINYINT(1), IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
-    IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
+    IN MovimentacaoInterna TINYINT(1), IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36),
+    IN TransferenciaNumero CHAR(36), IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
 BEGIN
     INSERT INTO Financeiro_Lancamentos (Id, ContaControleId, ContaControleDestinoId, LancamentoTipo, Data, CompetenciaData,
         Descricao, DescricaoPadrao, Referencia, Observacoes, DocumentoTipo, DocumentoNumero, ValorBruto, Valor,
         ValorPrevisto, PlanoContaId, CentroCustoId, ContatoId, ContratoId, MedicaoId, Verificado, Confirmado,
-        MovimentacaoInterna, ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao, MotivoExclusaoPadrao,
-        ConciliacaoTransacaoHash, EntradaDataHora, UltimaAlteracaoDataHora)
+        MovimentacaoInterna, ContaCapitalOrigemId, ContaCapitalDestinoId, TransferenciaNumero, MotivoExclusao,
+        MotivoExclusaoPadrao, ConciliacaoTransacaoHash, EntradaDataHora, UltimaAlteracaoDataHora)
     VALUES (Id, ContaControleId, ContaControleDestinoId, LancamentoTipoAbreviado, Data, CompetenciaData, Descricao,
         DescricaoPadrao, Referencia, Observacoes, DocumentoTipo, DocumentoNumero, ValorBruto, ValorBruto, ValorPrevisto,
         PlanoContaId, CentroCustoId, ContatoId, ContratoId, MedicaoId, Verificado, Confirmado, MovimentacaoInterna,
@@ -141,8 +141,8 @@ CREATE PROCEDURE Financeiro_Lancamentos_Update(IN Id CHAR(36), OUT Sequencia BIG
     IN DocumentoTipo CHAR(36), IN DocumentoNumero VARCHAR(50), IN ValorBruto DECIMAL(18,2), OUT Valor DECIMAL(18,2),
     IN ValorPrevisto TINYINT(1), IN PlanoContaId CHAR(36), IN CentroCustoId CHAR(36), IN ContatoId CHAR(36),
     IN ContratoId CHAR(36), IN MedicaoId CHAR(36), IN Verificado TINYINT(1), IN Confirmado TINYINT(1),
-    IN MovimentacaoInterna TINYINT(1), IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36), IN TransferenciaNumero CHAR(36),
-    IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
+    IN MovimentacaoInterna TINYINT(1), IN ContaCapitalOrigemId CHAR(36), IN ContaCapitalDestinoId CHAR(36),
+    IN TransferenciaNumero CHAR(36), IN MotivoExclusao VARCHAR(255), IN MotivoExclusaoPadrao TINYINT(1), IN ConciliacaoTransacaoHash VARCHAR(255))
 BEGIN
     UPDATE Financeiro_Lancamentos l SET l.ContaControleId = ContaControleId, l.ContaControleDestinoId = ContaControleDestinoId,
         l.LancamentoTipo = LancamentoTipoAbreviado, l.Data = Data, l.CompetenciaData = CompetenciaData,
@@ -151,8 +151,7 @@ BEGIN
         l.ValorBruto = ValorBruto, l.Valor = ValorBruto - l.ValorRetencoes - l.ValorDescontos + l.ValorMultaJuros,
         l.ValorPrevisto = ValorPrevisto, l.PlanoContaId = PlanoContaId, l.CentroCustoId = CentroCustoId,
         l.ContatoId = ContatoId, l.ContratoId = ContratoId, l.MedicaoId = MedicaoId, l.Verificado = Verificado,
-        l.Confirmado = Confirmado,
-        l.MovimentacaoInterna = MovimentacaoInterna, l.ContaCapitalOrigemId = ContaCapitalOrigemId,
+        l.Confirmado = Confirmado, l.MovimentacaoInterna = MovimentacaoInterna, l.ContaCapitalOrigemId = ContaCapitalOrigemId,
         l.ContaCapitalDestinoId = ContaCapitalDestinoId, l.TransferenciaNumero = TransferenciaNumero,
         l.MotivoExclusao = MotivoExclusao, l.MotivoExclusaoPadrao = MotivoExclusaoPadrao,
         l.ConciliacaoTransacaoHash = ConciliacaoTransacaoHash, l.UltimaAlteracaoDataHora = NOW()

@@ -127,52 +127,9 @@ FROM Financeiro_BoletosArquivos a;
 CREATE VIEW Financeiro_BoletosOcorrencias_View AS
 SELECT o.* FROM Financeiro_BoletosOcorrencias o;
 
--- The entries, as their lists and searches read them: the names of what they point at, the entry's active boleto (not
--- baixado, linked to it; the last one) and what it was paid, the entry's active NFS-e (not cancelled; the last one),
--- whether a boleto of the entry was paid twice (PagamentoDuplicado) or paid less than its entries' values
--- (PagamentoValorInferior), and the entry's balance (Saldo), its value as the other entry lists read it. The return
--- writes an occurrence with its description for each payment of a boleto, which starts with LIQUIDAÇÃO, so a boleto
--- paid twice has two such occurrences.
-CREATE VIEW Financeiro_Lancamentos_View AS
-SELECT l.*, l.LancamentoTipo AS LancamentoTipoAbreviado,
-       cc1.ContaNome AS ContaControleNome, cc1.ContaTipo AS ContaControleTipo, cc1.ContaTipo AS ContaControleTipoAbreviado,
-       cc1.UnidadeOrganizacionalId, u.GrupoGerencialId, u.NomeRazaoSocial AS UnidadeOrganizacionalNomeRazaoSocial,
-       u.NomeIdentificacaoRapida AS UnidadeOrganizacionalNomeIdentificacaoRapida,
-       cd.ContaNome AS ContaControleDestinoNome, co.ContaNome AS ContaCapitalOrigemNome, cdst.ContaNome AS ContaCapitalDestinoNome,
-       dt.Nome AS DocumentoTipoNome, dt.EmitirBoleto AS FormaPagamentoEmitirBoleto,
-       ct.CpfCnpj AS ContatoCpfCnpj, ct.NomeRazaoSocial AS ContatoNomeRazaoSocial, ct.NomeFantasia AS ContatoNomeFantasia,
-       ct.Municipio AS ContatoMunicipio, ct.UF AS ContatoUf, c.Numero AS ContratoNumero,
-       cc.Nome AS CentroCustoNome, cc.Codigo AS CentroCustoCodigo, cc.Nivel AS CentroCustoNivel,
-       pc.Nome AS PlanoContaNome, pc.Codigo AS PlanoContaCodigo, pc.Nivel AS PlanoContaNivel,
-       ba.NossoNumero AS BoletoNossoNumeroAtivo, ba.ValorPago AS BoletoValorPago,
-       na.NfseNumero AS NumeroNfseAtiva, na.RpsNumero AS NumeroRPSAtivo, na.Competencia AS NfseCompetencia,
-       EXISTS (SELECT 1 FROM Financeiro_LancamentosBoletos lb
-               JOIN Financeiro_BoletosOcorrencias o ON o.BoletoId = lb.BoletoId AND o.OcorrenciaDescricao LIKE 'LIQUIDAÇÃO%'
-               WHERE lb.LancamentoId = l.Id GROUP BY o.BoletoId HAVING COUNT(*) > 1) AS PagamentoDuplicado,
-       EXISTS (SELECT 1 FROM Financeiro_LancamentosBoletos lb JOIN Financeiro_Boletos b ON b.Id = lb.BoletoId
-               WHERE lb.LancamentoId = l.Id AND b.Pago = 1
-                 AND b.ValorPago < (SELECT SUM(l2.Valor) FROM Financeiro_LancamentosBoletos lb2
-                                    JOIN Financeiro_Lancamentos l2 ON l2.Id = lb2.LancamentoId WHERE lb2.BoletoId = b.Id))
-           AS PagamentoValorInferior,
-       l.Valor AS Saldo
-FROM Financeiro_Lancamentos l
-JOIN Financeiro_Contas cc1 ON cc1.Id = l.ContaControleId
-JOIN Principal_UnidadesOrganizacionais u ON u.Id = cc1.UnidadeOrganizacionalId
-LEFT JOIN Financeiro_Contas cd ON cd.Id = l.ContaControleDestinoId
-LEFT JOIN Financeiro_Contas co ON co.Id = l.ContaCapitalOrigemId
-LEFT JOIN Financeiro_Contas cdst ON cdst.Id = l.ContaCapitalDestinoId
-LEFT JOIN Financeiro_DocumentosTipos dt ON dt.Id = l.DocumentoTipo
-LEFT JOIN Principal_Contatos ct ON ct.Id = l.ContatoId
-LEFT JOIN Financeiro_Contratos c ON c.Id = l.ContratoId
-LEFT JOIN Financeiro_CentrosCustos cc ON cc.Id = l.CentroCustoId
-LEFT JOIN Financeiro_PlanoContas pc ON pc.Id = l.PlanoContaId
-LEFT JOIN Financeiro_Boletos ba ON ba.Id = (SELECT b.Id FROM Financeiro_LancamentosBoletos lb
-    JOIN Financeiro_Boletos b ON b.Id = lb.BoletoId
-    WHERE lb.LancamentoId = l.Id AND b.Baixado = 0 AND b.BaixaGerada = 0 ORDER BY b.NossoNumero DESC LIMIT 1)
-LEFT JOIN Fiscal_Nfse na ON na.Id = (SELECT n.Id FROM Financeiro_LancamentosNfse ln JOIN Fiscal_Nfse n ON n.Id = ln.NfseId
-    WHERE ln.LancamentoId = l.Id AND n.StatusRegistro <> 'C' ORDER BY n.RpsNumero DESC LIMIT 1);
-
--- The links of entries and boletos, with the boleto's data and the entry's; PagamentoDuplicado: the boleto was paid twice.
+-- The links of entries and boletos, with the boleto's data and the entry's; PagamentoDuplicado: the boleto was paid
+-- twice. The return writes an occurrence with its description for each payment of a boleto, which starts with
+-- LIQUIDAÇÃO, so a boleto paid twice has two such occurrences.
 CREATE VIEW Financeiro_LancamentosBoletos_View AS
 SELECT lb.Id, l.Sequencia AS SequenciaLancamento, lb.LancamentoId, lb.BoletoId, b.Id AS IdBoleto,
        b.ContaBancariaId, b.ClienteId, b.NumeroDocumento, b.NossoNumero, b.Moeda, b.ValorDocumento, b.Especie,
@@ -191,6 +148,46 @@ SELECT lb.Id, l.Sequencia AS SequenciaLancamento, lb.LancamentoId, lb.BoletoId, 
 FROM Financeiro_LancamentosBoletos lb
 JOIN Financeiro_Boletos b ON b.Id = lb.BoletoId
 JOIN Financeiro_Lancamentos l ON l.Id = lb.LancamentoId;
+
+-- The entries, as their lists and searches read them: the names of what they point at, the entry's active boleto (not
+-- baixado, linked to it; the last one) and what it was paid, the entry's active NFS-e (not cancelled; the last one),
+-- whether a boleto of the entry was paid twice (PagamentoDuplicado) or paid less than its entries' values
+-- (PagamentoValorInferior), and the entry's balance (Saldo), its value as the other entry lists read it.
+CREATE VIEW Financeiro_Lancamentos_View AS
+SELECT l.*, l.LancamentoTipo AS LancamentoTipoAbreviado,
+       cc1.ContaNome AS ContaControleNome, cc1.ContaTipo AS ContaControleTipo, cc1.ContaTipo AS ContaControleTipoAbreviado,
+       cc1.UnidadeOrganizacionalId, u.GrupoGerencialId, u.NomeRazaoSocial AS UnidadeOrganizacionalNomeRazaoSocial,
+       u.NomeIdentificacaoRapida AS UnidadeOrganizacionalNomeIdentificacaoRapida,
+       cd.ContaNome AS ContaControleDestinoNome, co.ContaNome AS ContaCapitalOrigemNome, cdst.ContaNome AS ContaCapitalDestinoNome,
+       dt.Nome AS DocumentoTipoNome, dt.EmitirBoleto AS FormaPagamentoEmitirBoleto,
+       ct.CpfCnpj AS ContatoCpfCnpj, ct.NomeRazaoSocial AS ContatoNomeRazaoSocial, ct.NomeFantasia AS ContatoNomeFantasia,
+       ct.Municipio AS ContatoMunicipio, ct.UF AS ContatoUf, c.Numero AS ContratoNumero,
+       cc.Nome AS CentroCustoNome, cc.Codigo AS CentroCustoCodigo, cc.Nivel AS CentroCustoNivel,
+       pc.Nome AS PlanoContaNome, pc.Codigo AS PlanoContaCodigo, pc.Nivel AS PlanoContaNivel,
+       ba.NossoNumero AS BoletoNossoNumeroAtivo, ba.ValorPago AS BoletoValorPago,
+       na.NfseNumero AS NumeroNfseAtiva, na.RpsNumero AS NumeroRPSAtivo, na.Competencia AS NfseCompetencia,
+       EXISTS (SELECT 1 FROM Financeiro_LancamentosBoletos_View v WHERE v.LancamentoId = l.Id AND v.PagamentoDuplicado)
+           AS PagamentoDuplicado,
+       EXISTS (SELECT 1 FROM Financeiro_LancamentosBoletos_View v WHERE v.LancamentoId = l.Id AND v.Pago = 1
+               AND v.ValorPago < (SELECT SUM(w.ValorLiquidoLancamento) FROM Financeiro_LancamentosBoletos_View w
+                                  WHERE w.BoletoId = v.BoletoId)) AS PagamentoValorInferior,
+       l.Valor AS Saldo
+FROM Financeiro_Lancamentos l
+JOIN Financeiro_Contas cc1 ON cc1.Id = l.ContaControleId
+JOIN Principal_UnidadesOrganizacionais u ON u.Id = cc1.UnidadeOrganizacionalId
+LEFT JOIN Financeiro_Contas cd ON cd.Id = l.ContaControleDestinoId
+LEFT JOIN Financeiro_Contas co ON co.Id = l.ContaCapitalOrigemId
+LEFT JOIN Financeiro_Contas cdst ON cdst.Id = l.ContaCapitalDestinoId
+LEFT JOIN Financeiro_DocumentosTipos dt ON dt.Id = l.DocumentoTipo
+LEFT JOIN Principal_Contatos ct ON ct.Id = l.ContatoId
+LEFT JOIN Financeiro_Contratos c ON c.Id = l.ContratoId
+LEFT JOIN Financeiro_CentrosCustos cc ON cc.Id = l.CentroCustoId
+LEFT JOIN Financeiro_PlanoContas pc ON pc.Id = l.PlanoContaId
+LEFT JOIN Financeiro_Boletos ba ON ba.Id = (SELECT b.Id FROM Financeiro_LancamentosBoletos lb
+    JOIN Financeiro_Boletos b ON b.Id = lb.BoletoId
+    WHERE lb.LancamentoId = l.Id AND b.Baixado = 0 AND b.BaixaGerada = 0 ORDER BY b.NossoNumero DESC LIMIT 1)
+LEFT JOIN Fiscal_Nfse na ON na.Id = (SELECT n.Id FROM Financeiro_LancamentosNfse ln JOIN Fiscal_Nfse n ON n.Id = ln.NfseId
+    WHERE ln.LancamentoId = l.Id AND n.StatusRegistro <> 'C' ORDER BY n.RpsNumero DESC LIMIT 1);
 
 -- The NFS-e of each entry, with the note's and its RPS's data (Fiscal_Nfse) and the entry's.
 CREATE VIEW Financeiro_LancamentosNfse_View AS
