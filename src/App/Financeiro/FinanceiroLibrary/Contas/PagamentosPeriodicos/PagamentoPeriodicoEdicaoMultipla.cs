@@ -714,10 +714,10 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
                 {
                     value = string.Empty;
                 }
-                if (!_valorBruto.Equals((object)value))
+                if (!ValorBrutoString.Equals(value))
                 {
-                    decimal valorConvertido;
-                    if (!decimal.TryParse(value, out valorConvertido))
+                    decimal valorConvertido = decimal.Zero;
+                    if (value.Length > 0 && !decimal.TryParse(value, out valorConvertido))
                     {
                         throw new ValidationException("O valor informado não é valido! Informe apenas valores numéricos.");
                     }
@@ -1308,6 +1308,10 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             {
                 PagamentoPeriodico pagamentoPeriodico;
                 mensagem = PagamentoPeriodico.TryGet(pagamentoPeriodicoViewChildInfo.Id, out pagamentoPeriodico);
+                if (!mensagem.Sucesso)
+                {
+                    return mensagem;
+                }
 
                 if (mensagem.Sucesso)
                 {
