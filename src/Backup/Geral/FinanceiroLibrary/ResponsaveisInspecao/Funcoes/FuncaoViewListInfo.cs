@@ -125,8 +125,8 @@ namespace FinanceiroLibrary.ResponsaveisInspecao.Funcoes
                 }
                 else
                 {
-                    SQL = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_Funcoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}",
-                            sortOrder,
+                    SQL = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_Funcoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+                            sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)",
                             where,
                             criteria.RowStart,
                             criteria.RowEnd);
