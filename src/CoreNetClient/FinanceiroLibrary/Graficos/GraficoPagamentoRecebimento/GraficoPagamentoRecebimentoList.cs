@@ -93,7 +93,7 @@ namespace FinanceiroLibrary.Graficos.GraficoPagamentoRecebimento
 
                 this.DataInicial = dataInicial;
                 if (!dataFinal.HasValue)
-                    this.DataFinal = DateTime.MaxValue;
+                    this.DataFinal = System.Data.SqlTypes.SqlDateTime.MaxValue.Value;
                 else
                     this.DataFinal = dataFinal;
             }
