@@ -269,7 +269,7 @@ namespace FinanceiroLibrary.Boletos.Arquivos
 				{
 					commandText = String.Format("SELECT TOP {3} * FROM " +
 					                            "(SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_BoletosArquivos_View WITH (NOLOCK) {1}) as Result " +
-					                            "WHERE Row >= {2} AND Row <= {3}", sortString, filterString, criteria.RowStart,
+					                            "WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortString != string.Empty ? sortString : " ORDER BY Id", filterString, criteria.RowStart,
 					                            criteria.RowEnd);
 				}
 			}
