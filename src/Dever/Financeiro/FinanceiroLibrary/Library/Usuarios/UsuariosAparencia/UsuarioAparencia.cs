@@ -621,7 +621,16 @@ namespace FinanceiroLibrary.Usuarios.UsuariosAparencia
 
             byte[] aparencia = new byte[str.Length];
 
-            str.Read(aparencia, 0, aparencia.Length);
+            str.Seek(0, SeekOrigin.Begin);
+
+            int lidos = 0;
+            while (lidos < aparencia.Length)
+            {
+                int n = str.Read(aparencia, lidos, aparencia.Length - lidos);
+                if (n <= 0)
+                    break;
+                lidos += n;
+            }
 
             ap.Aparencia = aparencia;
 
