@@ -8,6 +8,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
     {
 
         private static PagamentoTipoListValue _instance;
+        private static PagamentoTipoListValue _instanceVazio;
 
         private PagamentoTipoListValue()
         {
@@ -31,12 +32,17 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
 
         public static PagamentoTipoListValue Get(bool permiteVazio)
         {
-            if (_instance == null)
+            if (!permiteVazio)
             {
-                _instance = new PagamentoTipoListValue(permiteVazio);
+                return Get();
             }
 
-            return _instance;
+            if (_instanceVazio == null)
+            {
+                _instanceVazio = new PagamentoTipoListValue(permiteVazio);
+            }
+
+            return _instanceVazio;
         }
 
         private void AddItems(bool permiteVazio)
