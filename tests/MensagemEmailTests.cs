@@ -65,7 +65,7 @@ namespace FinanceiroLibrary.Tests
 
             var resultado = MensagemEmail.TrySave(ref mensagem);
             Assert.False(resultado.Sucesso);
-            Assert.StartsWith("Falha ao salvar:", resultado.Descricao);
+            Assert.StartsWith("Os dados informados não são válidos:", resultado.Descricao);
         }
 
         [Fact]

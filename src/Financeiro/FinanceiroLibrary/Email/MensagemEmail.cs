@@ -265,6 +265,7 @@ namespace FinanceiroLibrary.Email
                 if (!businessObject.IsValid)
                 {
                     mensagem = new Mensagem(String.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return mensagem;
                 }
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();
