@@ -131,7 +131,7 @@ namespace FinanceiroLibrary.Lancamentos.RetornaComBoletos
         }
         else
         {
-          commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosRetornaComBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderStatment, whereStatment, criteria.RowStart, criteria.RowEnd);
+          commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosRetornaComBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderStatment == string.Empty ? " ORDER BY (SELECT NULL)" : orderStatment, whereStatment, criteria.RowStart, criteria.RowEnd);
         }
       }
       else
@@ -139,6 +139,7 @@ namespace FinanceiroLibrary.Lancamentos.RetornaComBoletos
         commandText = string.Format("SELECT * FROM dbo.Financeiro_LancamentosRetornaComBoletos_View WITH (NOLOCK) {0}{1}", whereStatment, orderStatment);
       }
 
+      int rowsRead = 0;
       using (OtmSqlCommand cmd = cn.CreateCommand())
       {
         cmd.CommandType = CommandType.Text;
@@ -147,6 +148,7 @@ namespace FinanceiroLibrary.Lancamentos.RetornaComBoletos
         {
           while (dr.Read())
           {
+            rowsRead++;
             if (Contas.Conta.CanGetObject(RetornaComBoletosViewChildInfo.Get(dr).ContaControleId))
               Add(RetornaComBoletosViewChildInfo.Get(dr));
           }
@@ -156,13 +158,13 @@ namespace FinanceiroLibrary.Lancamentos.RetornaComBoletos
       _totalRowCount = this.Count;
 
       if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
-        if (criteria.RowEnd - criteria.RowStart + 1 == this.Count)
+        if (criteria.RowEnd - criteria.RowStart + 1 == rowsRead)
         {
           if (criteria.RetrieveTotalRowCount)
             _totalRowCount = GetCount(criteria.Filter);
         }
         else
-          _totalRowCount = this.Count + criteria.RowStart - 1;
+          _totalRowCount = rowsRead + criteria.RowStart - 1;
     }
 
     /// <summary>
