@@ -82,6 +82,11 @@ namespace FinanceiroLibrary.Medicoes
 
             sqlCommand = string.Format("SELECT * FROM dbo.Servicos_Medicoes_View WITH (NOLOCK) {0}", whereClause);
 
+            if (!string.IsNullOrEmpty(criteria.Order))
+            {
+                sqlCommand += " ORDER BY " + criteria.Order;
+            }
+
             using (OtmSqlCommand cm = cn.CreateCommand())
             {
                 cm.CommandType = System.Data.CommandType.Text;
