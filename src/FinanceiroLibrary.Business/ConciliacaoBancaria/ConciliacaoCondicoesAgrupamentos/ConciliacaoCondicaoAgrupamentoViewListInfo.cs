@@ -244,7 +244,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
                                                  "{1}" +
                                                ") as Result " +
                                                "WHERE Row >= {2} AND Row <= {3}",
-                                               orderByClause, whereClause, criteria.RowStart, criteria.RowEnd);
+                                               (orderByClause != string.Empty ? orderByClause : " ORDER BY Id"), whereClause, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
