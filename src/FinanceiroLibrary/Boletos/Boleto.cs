@@ -1113,7 +1113,7 @@ namespace FinanceiroLibrary.Boletos
                 {
                     _valorDesconto = value;
 
-                    decimal percentual = (_valorDesconto * 100) / this._valorDocumento;
+                    decimal percentual = this._valorDocumento == 0M ? 0M : (_valorDesconto * 100) / this._valorDocumento;
                     this.PercentualDesconto = percentual;
                     PropertyHasChanged("ValorDesconto");
                     PropertyHasChanged("PercentualDesconto");
