@@ -64,6 +64,8 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
 			}
 			set
 			{
+                if (value == null)
+                    value = string.Empty;
 				if (!_ocorrenciaCodigo.Equals(value))
 				{
 					_ocorrenciaCodigo = value;
@@ -80,6 +82,8 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
 			}
 			set
 			{
+                if (value == null)
+                    value = string.Empty;
 				if (!_motivoCodigo.Equals(value))
 				{
 					_motivoCodigo = value;
