@@ -1015,25 +1015,25 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             {
                 lancamentoPagto.CompetenciaData = vencimentoData.AddDays(-1);
                 lancamentoPagto.Referencia = lancamentoPagto.CompetenciaData.Value.ToString("yyyy/MM");
-                lancamentoPagto.Data = vencimentoData.AddDays(item.VencimentoDia - 1);
+                lancamentoPagto.Data = vencimentoData.AddDays(Math.Min(item.VencimentoDia, DateTime.DaysInMonth(vencimentoData.Year, vencimentoData.Month)) - 1);
             }
             else if (item.Competencia == "ML") //ML = Mês Lançamento 
             {
                 lancamentoPagto.CompetenciaData = vencimentoData.AddMonths(1).AddDays(-1);
                 lancamentoPagto.Referencia = vencimentoData.ToString("yyyy/MM");
-                lancamentoPagto.Data = vencimentoData.AddDays(item.VencimentoDia - 1);
+                lancamentoPagto.Data = vencimentoData.AddDays(Math.Min(item.VencimentoDia, DateTime.DaysInMonth(vencimentoData.Year, vencimentoData.Month)) - 1);
             }
             else if (item.Competencia == "AA") //AA = Ano Anterior 
             {
                 lancamentoPagto.CompetenciaData = new DateTime(vencimentoData.AddYears(-1).Year, item.VencimentoMes, 1);
                 lancamentoPagto.Referencia = lancamentoPagto.CompetenciaData.Value.ToString("yyyy/MM");
-                lancamentoPagto.Data = new DateTime(vencimentoData.Year, item.VencimentoMes, item.VencimentoDia);
+                lancamentoPagto.Data = new DateTime(vencimentoData.Year, item.VencimentoMes, Math.Min(item.VencimentoDia, DateTime.DaysInMonth(vencimentoData.Year, item.VencimentoMes)));
             }
             else if (item.Competencia == "AT") //AT = Ano Atual 
             {
                 lancamentoPagto.CompetenciaData = new DateTime(vencimentoData.Year, item.VencimentoMes, 1);
                 lancamentoPagto.Referencia = lancamentoPagto.CompetenciaData.Value.ToString("yyyy/MM");
-                lancamentoPagto.Data = new DateTime(vencimentoData.Year, item.VencimentoMes, item.VencimentoDia);
+                lancamentoPagto.Data = new DateTime(vencimentoData.Year, item.VencimentoMes, Math.Min(item.VencimentoDia, DateTime.DaysInMonth(vencimentoData.Year, item.VencimentoMes)));
             }
 
             var msg = FinanceiroLibrary.Lancamentos.Lancamento.TrySave(ref lancamentoPagto);
