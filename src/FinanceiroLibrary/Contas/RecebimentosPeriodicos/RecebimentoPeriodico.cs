@@ -1038,7 +1038,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
                 lancamento.Referencia = data.ToString("yyyy/MM");
             }
 
-            lancamento.Data = data.AddDays(item.VencimentoDia - 1);
+            lancamento.Data = data.AddDays(Math.Min(item.VencimentoDia, DateTime.DaysInMonth(Ano, Mes)) - 1);
 
             Mensagem mensagemLancamento = Lancamento.TrySave(ref lancamento);
 
