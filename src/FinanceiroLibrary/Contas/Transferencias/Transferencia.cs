@@ -873,6 +873,19 @@ namespace FinanceiroLibrary.Contas.Transferencias
     {
       Transferencia child = new Transferencia();
       child.FetchObject(dr); 
+      using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
+      {
+        try
+        {
+          cn.Open();
+        }
+        catch (Exception ex)
+        {
+          throw new DatabaseConnectionException(cn.SqlConnection, ex);
+        }
+        child._databaseConnection = cn.ConnectionString;                        // DEFINE CONEXÃO ATUAL
+      }
+      child.FetchChildren(dr);
       child.MarkOld();
       child.StoreFields();
       return child;
