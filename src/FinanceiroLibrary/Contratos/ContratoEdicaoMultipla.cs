@@ -1491,10 +1491,14 @@ namespace FinanceiroLibrary.Contratos
             {
                 Contrato contrato;
                 msg = FinanceiroLibrary.Contratos.Contrato.TryGet(item.Id, out contrato);
+                if (!msg.Sucesso)
+                    return msg;
                 if (msg.Sucesso)
                 {
                     FinanceiroLibrary.ContratosDadosFiscais.ContratoDadoFiscal contratoDadoFiscal;
                     msg = FinanceiroLibrary.ContratosDadosFiscais.ContratoDadoFiscal.TryGet(item.Id, out contratoDadoFiscal);
+                    if (!msg.Sucesso)
+                        return msg;
                     if (msg.Sucesso)
                     {
 
