@@ -310,7 +310,7 @@ namespace FinanceiroLibrary.Contratos
                 {
                     fetchSql =
                         string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Contratos_View{1}) as Result WHERE Row >= {2} AND Row <= {3}",
-                                      sortOrder, filter, criteria.RowStart, criteria.RowEnd);
+                                      sortOrder != string.Empty ? sortOrder : " ORDER BY Id", filter, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
