@@ -139,7 +139,7 @@ namespace FinanceiroLibrary.Lancamentos.DescricaoPadrao
                         "SELECT TOP {3} * FROM (" +
                         " SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosDescricaoPadrao_View WITH (NOLOCK) {1})" +
                         " AS Result WHERE Row >= {2} AND Row <= {3}",
-                        sortOrder, filter, criteria.RowStart, criteria.RowEnd);
+                        sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", filter, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
