@@ -178,6 +178,9 @@ namespace FinanceiroLibrary.Lancamentos
 
         public override LancamentoAtualizarSaldo Save()
         {
+            if (!IsValid)
+                throw new Csla.Validation.ValidationException(string.Format(MensagemErroSF.ObjetoNaoValido, BrokenRulesCollection.ToString()));
+
             AplicarValores();
 
             return this;
@@ -258,6 +261,7 @@ namespace FinanceiroLibrary.Lancamentos
                 if (!businessObject.IsValid)
                 {
                     mensagem = new Mensagem(string.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return mensagem;
                 }
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();
