@@ -2460,16 +2460,18 @@ namespace FinanceiroLibrary.Lancamentos
 
 		private void AjustarDataDe()
 		{
-			if(DataDe_Edit.HasValue)
-				if(DataAte_Edit.HasValue)
-					if(DataAte_Edit.Value < DataDe_Edit.Value) DataDe_Edit = DataAte_Edit.Value;
+			DateTime dataDe, dataAte;
+			if(System.DateTime.TryParse(_dataDe, out dataDe))
+				if(System.DateTime.TryParse(_dataAte, out dataAte))
+					if(dataAte < dataDe) DataDe_Edit = dataAte;
 		}
 
 		private void AjustarDataAte()
 		{
-			if(DataDe_Edit.HasValue)
-				if(DataAte_Edit.HasValue)
-					if(DataDe_Edit.Value > DataAte_Edit.Value) DataAte_Edit = DataDe_Edit.Value;
+			DateTime dataDe, dataAte;
+			if(System.DateTime.TryParse(_dataDe, out dataDe))
+				if(System.DateTime.TryParse(_dataAte, out dataAte))
+					if(dataDe > dataAte) DataAte_Edit = dataDe;
 		}
 		#endregion
 	}
