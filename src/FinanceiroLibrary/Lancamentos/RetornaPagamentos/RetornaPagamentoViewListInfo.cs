@@ -110,7 +110,7 @@ namespace FinanceiroLibrary.RetornaPagamentos
         else
         {
           sqlSelect = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosRetornaPagamentos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}"
-            , sqlSort
+            , sqlSort != string.Empty ? sqlSort : " ORDER BY Id"
             , sqlWhere
             , criteria.RowStart
             , criteria.RowEnd);
@@ -123,6 +123,7 @@ namespace FinanceiroLibrary.RetornaPagamentos
           , sqlSort);
       }
 
+      int rowsRead = 0;
       using (var cmd = cn.CreateCommand())
       {
         cmd.CommandType = CommandType.Text;
@@ -131,6 +132,7 @@ namespace FinanceiroLibrary.RetornaPagamentos
         {
           while (dr.Read())
           {
+            rowsRead++;
             if (Conta.CanGetObject(RetornarPagamentoViewChildInfo.Get(dr).ContaControleId))
               Add(RetornarPagamentoViewChildInfo.Get(dr));
           }
@@ -142,7 +144,7 @@ namespace FinanceiroLibrary.RetornaPagamentos
       if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
       {
         // we got a subset of the data, but need the full count
-        if (criteria.RowEnd - criteria.RowStart + 1 == Count)
+        if (criteria.RowEnd - criteria.RowStart + 1 == rowsRead)
         {
           // we got a full page, so we need to get the full count
           if (criteria.RetrieveTotalRowCount)
@@ -151,7 +153,7 @@ namespace FinanceiroLibrary.RetornaPagamentos
         else
         {
           // we got a partial page, so we can compute the count
-          _totalRowCount = Count + criteria.RowStart - 1;
+          _totalRowCount = rowsRead + criteria.RowStart - 1;
         }
       }
     }
