@@ -276,7 +276,7 @@ namespace FinanceiroLibrary.LancamentosBoleto
                 }
                 else
                 {
-                    commandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderByCondition, whereCondition, criteria.RowStart, criteria.RowEnd);
+                    commandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderByCondition != string.Empty ? orderByCondition : " ORDER BY (SELECT NULL)", whereCondition, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
@@ -458,8 +458,11 @@ namespace FinanceiroLibrary.LancamentosBoleto
         {
             LancamentoBoletoViewListInfo boletosNaoBaixados;
 
-            LancamentoBoletoViewListInfo.TryGet(string.Format("LancamentoId='{0}' AND Baixado=0 AND BaixaGerada=0 AND Pago=0",
+            var retornoBoletos = LancamentoBoletoViewListInfo.TryGet(string.Format("LancamentoId='{0}' AND Baixado=0 AND BaixaGerada=0 AND Pago=0",
                 lancamentoId), out boletosNaoBaixados);
+
+            if (!retornoBoletos.Sucesso)
+                throw new InvalidOperationException(retornoBoletos.Descricao, retornoBoletos.Exception);
 
             foreach (LancamentoBoletoViewChildInfo boleto in boletosNaoBaixados)
             {
