@@ -1036,10 +1036,10 @@ namespace FinanceiroLibrary.Parametros
             }
             set
             {
-                System.Configuration.ConfigurationManager.AppSettings["CertificadoDigitalSerie"] = value;
                 System.Configuration.Configuration appconfig = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
                 appconfig.AppSettings.Settings["CertificadoDigitalSerie"].Value = value;
                 appconfig.Save(System.Configuration.ConfigurationSaveMode.Modified, true);
+                System.Configuration.ConfigurationManager.RefreshSection("appSettings");
             }
         }
         #endregion
