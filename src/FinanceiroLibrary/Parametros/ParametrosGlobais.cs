@@ -359,6 +359,8 @@ namespace FinanceiroLibrary.Parametros
         cm.CommandType = CommandType.StoredProcedure;
         cm.CommandText = "Principal_ParametrosGlobais_Delete";
 
+        cm.Parameters.AddWithValue("@Id", criteria.UnidadeId);
+
         try
         {
           cm.ExecuteNonQuery();
