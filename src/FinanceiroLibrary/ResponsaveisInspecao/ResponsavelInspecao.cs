@@ -908,6 +908,10 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
         {
             ResponsavelInspecao obj = new ResponsavelInspecao();
             obj.FetchObject(dr);
+            using (var cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
+            {
+                obj._databaseConnection = cn.ConnectionString;
+            }
             obj.MarkOld();
             return obj;
         }
