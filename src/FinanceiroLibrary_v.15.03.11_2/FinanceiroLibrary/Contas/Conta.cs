@@ -2125,7 +2125,7 @@ namespace FinanceiroLibrary.Contas
 
             try
             {
-                if (!businessObject.IsValid) { result = new Mensagem(string.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString())); }
+                if (!businessObject.IsValid) { result = new Mensagem(string.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString())); return result; }
 
                 businessObject.ApplyEdit();
 
