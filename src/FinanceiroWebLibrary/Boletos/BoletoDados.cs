@@ -74,7 +74,7 @@ namespace FinanceiroLibrary.Boletos
 
             // busca a unidade organizacional pelo cedente
             UnidadeOrganizacional empresa;
-            msg = UnidadeOrganizacional.TryGet(empresaIdSelecionada, out empresa);
+            msg = UnidadeOrganizacional.TryGet(empresaIdSelecionada == Guid.Empty ? conta.UnidadeOrganizacionalId : empresaIdSelecionada, out empresa);
             if (!msg.Sucesso)
             {
                 return msg;
@@ -186,7 +186,7 @@ namespace FinanceiroLibrary.Boletos
 
             // busca a unidade organizacional pelo cedente
             UnidadeOrganizacional empresa;
-            msg = UnidadeOrganizacional.TryGet(empresaIdSelecionada, out empresa);
+            msg = UnidadeOrganizacional.TryGet(empresaIdSelecionada == Guid.Empty ? conta.UnidadeOrganizacionalId : empresaIdSelecionada, out empresa);
             if (!msg.Sucesso)
             {
                 return msg;
