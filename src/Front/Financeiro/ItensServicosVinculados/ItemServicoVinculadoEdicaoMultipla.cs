@@ -581,7 +581,7 @@ namespace FinanceiroLibrary.ItensServicosVinculados
 
                 if (String.IsNullOrEmpty(itemServicoVinculado.ServicoVinculo))
                 {
-                    this.AdicionarItemServicosFilhos(itemServicoVinculado.ServicoIdentificacaoRapida);
+                    resultado = this.AdicionarItemServicosFilhos(itemServicoVinculado.ServicoIdentificacaoRapida);
                 }
             }
             catch (Exception ex)
@@ -612,7 +612,9 @@ namespace FinanceiroLibrary.ItensServicosVinculados
                     itemServicoVinculado.LogarHistoricoOperacaoCreate = true;
                     itemServicoVinculado.ObterDadosServico(filho, _listaItensServicoVinculados, false);
 
-                    AdicionarItemServico(itemServicoVinculado, filho.Id);
+                    resultado = AdicionarItemServico(itemServicoVinculado, filho.Id);
+                    if (!resultado.Sucesso)
+                        return resultado;
                 }
             }
 
