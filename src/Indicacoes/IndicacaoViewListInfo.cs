@@ -156,8 +156,8 @@ public static int GetCount(string filter)
 				}
 				else
 				{
-					sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_Indicacoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}",
-						ordenar, filtro, criteria.RowStart, criteria.RowEnd);
+					sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_Indicacoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
+						ordenar == string.Empty ? " ORDER BY (SELECT NULL)" : ordenar, filtro, criteria.RowStart, criteria.RowEnd);
 				}
 			}
 			else
