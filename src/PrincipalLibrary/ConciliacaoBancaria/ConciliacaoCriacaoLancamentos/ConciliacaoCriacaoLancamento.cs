@@ -508,6 +508,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCriacaoLancamentos
         {
             ConciliacaoCriacaoLancamento child = new ConciliacaoCriacaoLancamento();
             child.FetchObject(dr);
+            child.FetchChildren(dr);
             child.MarkOld();
             return child;
 
