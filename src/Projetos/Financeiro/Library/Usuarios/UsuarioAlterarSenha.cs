@@ -8,6 +8,7 @@ using Csla.Validation;
 
 namespace FinanceiroLibrary.Usuarios
 {
+	[Serializable]
 	public class UsuarioAlterarSenha : BusinessBase<UsuarioAlterarSenha>
 	{
 		#region Campos
