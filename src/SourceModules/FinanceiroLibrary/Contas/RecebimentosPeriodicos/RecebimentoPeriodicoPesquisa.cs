@@ -55,7 +55,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _descricao; }
             set
             {
-                if (!_descricao.Equals(value))
+                if (!string.Equals(_descricao, value))
                 {
                     _descricao = value;
                     PropertyHasChanged("Descricao");
@@ -81,7 +81,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _planoConta; }
             set
             {
-                if (!_planoConta.Equals(value))
+                if (!string.Equals(_planoConta, value))
                 {
                     _planoConta = value;
                     PropertyHasChanged("PlanoConta");
@@ -95,7 +95,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _centroCusto; }
             set
             {
-                if (!_centroCusto.Equals(value))
+                if (!string.Equals(_centroCusto, value))
                 {
                     _centroCusto = value;
                     PropertyHasChanged("CentroCusto");
@@ -135,7 +135,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _vencimentoDia; }
             set
             {
-                if (!_vencimentoDia.Equals(value))
+                if (!string.Equals(_vencimentoDia, value))
                 {
                     _vencimentoDia = value;
                     PropertyHasChanged("VencimentoDia");
@@ -149,7 +149,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _valorBruto; }
             set
             {
-                if (!_valorBruto.Equals(value))
+                if (!string.Equals(_valorBruto, value))
                 {
                     _valorBruto = value;
                     PropertyHasChanged("ValorBruto");
@@ -163,7 +163,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _valor; }
             set
             {
-                if (!_valor.Equals(value))
+                if (!string.Equals(_valor, value))
                 {
                     _valor = value;
                     PropertyHasChanged("Valor");
@@ -176,7 +176,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _valorBrutoPrevisto; }
             set
             {
-                if (!_valorBrutoPrevisto.Equals(value))
+                if (!string.Equals(_valorBrutoPrevisto, value))
                 {
                     _valorBrutoPrevisto = value;
                     PropertyHasChanged("ValorBrutoPrevisto");
@@ -189,7 +189,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _valorPrevisto; }
             set
             {
-                if (!_valorPrevisto.Equals(value))
+                if (!string.Equals(_valorPrevisto, value))
                 {
                     _valorPrevisto = value;
                     PropertyHasChanged("ValorPrevisto");
@@ -203,7 +203,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _ultimoLancamento; }
             set
             {
-                if (!_ultimoLancamento.Equals(value))
+                if (!string.Equals(_ultimoLancamento, value))
                 {
                     _ultimoLancamento = value;
                     PropertyHasChanged("UltimoLancamento");
@@ -217,7 +217,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _observacoes; }
             set
             {
-                if (!_observacoes.Equals(value))
+                if (!string.Equals(_observacoes, value))
                 {
                     _observacoes = value;
                     PropertyHasChanged("Observacoes");
@@ -230,7 +230,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _contaControleNome; }
             set
             {
-                if (!_contaControleNome.Equals(value))
+                if (!string.Equals(_contaControleNome, value))
                 {
                     _contaControleNome = value;
                     PropertyHasChanged("ContaControleNome");
@@ -244,7 +244,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _contratoNumero; }
             set
             {
-                if (!_contratoNumero.Equals(value))
+                if (!string.Equals(_contratoNumero, value))
                 {
                     _contratoNumero = value;
                     PropertyHasChanged("ContratoNumero");
@@ -259,7 +259,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             set
             {
                 value = UtilLibrary.FormatHelpers.FormatarCpfCnpj(value);
-                if (!_contatoCpfCnpj.Equals(value))
+                if (!string.Equals(_contatoCpfCnpj, value))
                 {
                     _contatoCpfCnpj = value;
                     PropertyHasChanged("ContatoCpfCnpj");
@@ -272,7 +272,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _contatoNomeRazaoSocial; }
             set
             {
-                if (!_contatoNomeRazaoSocial.Equals(value))
+                if (!string.Equals(_contatoNomeRazaoSocial, value))
                 {
                     _contatoNomeRazaoSocial = value;
                     PropertyHasChanged("ContatoNomeRazaoSocial");
@@ -285,7 +285,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _contatoNomeFantasia; }
             set
             {
-                if (!_contatoNomeFantasia.Equals(value))
+                if (!string.Equals(_contatoNomeFantasia, value))
                 {
                     _contatoNomeFantasia = value;
                     PropertyHasChanged("ContatoNomeFantasia");
@@ -298,7 +298,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _nomeIdentificacaoRapida; }
             set
             {
-                if (!_nomeIdentificacaoRapida.Equals(value))
+                if (!string.Equals(_nomeIdentificacaoRapida, value))
                 {
                     _nomeIdentificacaoRapida = value;
                     PropertyHasChanged("NomeIdentificacaoRapida");
@@ -312,7 +312,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _unidadeOrganizacionalId; }
             set
             {
-                if (!_unidadeOrganizacionalId.Equals(value))
+                if (!string.Equals(_unidadeOrganizacionalId, value))
                 {
                     _unidadeOrganizacionalId = value;
                     PropertyHasChanged("UnidadeOrganizacionalId");
@@ -325,7 +325,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             get { return _genericFilter; }
             set
             {
-                if (!_genericFilter.Equals(value))
+                if (!string.Equals(_genericFilter, value))
                 {
                     _genericFilter = value;
                     PropertyHasChanged("GenericFilter");
