@@ -60,14 +60,17 @@ namespace FinanceiroLibrary.Boletos.Arquivos
             {
                 if (string.IsNullOrEmpty(this._dataHoraDe))
                     return null;
-                return DateTime.Parse(this._dataHoraDe);
+                DateTime data;
+                if (DateTime.TryParse(this._dataHoraDe, out data))
+                    return data;
+                return null;
             }
             set
             {
                 if (!value.HasValue)
                     this.DataHoraDe = String.Empty;
                 else
-                    this.DataHoraDe = value.Value.ToString("dd/MM/yyyy");
+                    this.DataHoraDe = value.Value.ToShortDateString();
             }
         }
         public string DataHoraAte
@@ -92,14 +95,17 @@ namespace FinanceiroLibrary.Boletos.Arquivos
             {
                 if (string.IsNullOrEmpty(this._dataHoraAte))
                     return null;
-                return DateTime.Parse(this._dataHoraAte);
+                DateTime data;
+                if (DateTime.TryParse(this._dataHoraAte, out data))
+                    return data;
+                return null;
             }
             set
             {
                 if (!value.HasValue)
                     this.DataHoraAte = String.Empty;
                 else
-                    this.DataHoraAte = value.Value.ToString("dd/MM/yyyy");
+                    this.DataHoraAte = value.Value.ToShortDateString();
             }
         }
         public string NomeArquivo
