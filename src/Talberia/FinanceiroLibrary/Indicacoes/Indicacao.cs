@@ -499,7 +499,7 @@ namespace FinanceiroLibrary.Indicacoes
                 {
                     this._comissaoTipo = IndicacaoComissaoTipo.Percentual;
                 }
-                else
+                else if (this._comissaoTipo != IndicacaoComissaoTipo.Percentual && this._comissaoTipo != IndicacaoComissaoTipo.Dinheiro)
                 {
                     this._comissaoTipo = IndicacaoComissaoTipo.NI;
                 }
