@@ -357,7 +357,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria
         }
         private Mensagem ConciliarComRegras(ConciliacaoAutomaticaRegraViewChildInfo conciliacaoAutomaticaRegraViewChildInfo)
         {
-            string condicaoLancamento = conciliacaoAutomaticaRegraViewChildInfo.CondicaoLancamento + " && Lancamento.LancamentoTipoAbreviado == Extrato.LancamentoTipoAbreviado";
+            string condicaoLancamento = "(" + conciliacaoAutomaticaRegraViewChildInfo.CondicaoLancamento + ") && Lancamento.LancamentoTipoAbreviado == Extrato.LancamentoTipoAbreviado";
             Mensagem mensagem = new Mensagem();
 
             Interpreter interextrato = new Interpreter();
