@@ -488,7 +488,7 @@ namespace FinanceiroLibrary.Medicoes
 
 					if (u != DateTime.MinValue)
 					{
-						f.Append(string.Format("LancamentoDataHora <= '{0}' AND ", u.ToString("s")));
+						f.Append(string.Format("LancamentoDataHora < '{0}' AND ", u.Date.AddDays(1).ToString("s")));
 					}
 				}
 			}
