@@ -625,6 +625,8 @@ namespace FinanceiroLibrary.Contratos
             {
                 var entradaDataHora = DateTime.MinValue;
                 DateTime.TryParse(_entradaDataHora, out entradaDataHora);
+                if (entradaDataHora != DateTime.MinValue)
+                    filter.Append(String.Format("EntradaDataHora >= '{0}' AND EntradaDataHora < '{1}' AND ", entradaDataHora.ToString("s"), entradaDataHora.AddDays(1).ToString("s")));
             }
 
             if (!String.IsNullOrEmpty(_entradaUsuario))
