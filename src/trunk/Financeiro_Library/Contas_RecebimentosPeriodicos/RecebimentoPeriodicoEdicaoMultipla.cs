@@ -225,11 +225,11 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
             set
             {
                 if (value == null) value = string.Empty;
-                if (!_valorBruto.Equals(value))
+                if (!ValorBrutoString.Equals(value))
                 {
                     decimal valorDecimal = 0;
 
-                    if (!decimal.TryParse(value, out valorDecimal))
+                    if (value.Length > 0 && !decimal.TryParse(value, out valorDecimal))
                         throw new Csla.Validation.ValidationException("O valor informado não é valido! Informe apenas valores numéricos.");
 
                     _valorBruto = valorDecimal;
@@ -744,6 +744,8 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
                     if (!mensagem.Sucesso)
                         return new OtimizaCoreSF.Mensagem(string.Format(Mensagens.MensagemErro.ErroSalvarRecebimentoPeriodicoEdicaoMultipla, mensagem.Descricao));
                 }
+                else
+                    return mensagem;
             }
             return mensagem;
         }
