@@ -1981,7 +1981,10 @@ namespace FinanceiroLibrary.Boletos
             try
             {
                 if (!businessObject.IsValid)
+                {
                     mensagem = new Mensagem(string.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return mensagem;
+                }
 
                 mensagem = ValidarRegrasDoBoleto(businessObject);
                 if (!mensagem.Sucesso)

@@ -966,6 +966,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
                 if (!businessObject.IsValid)
                 {
                     msgRetorno = new Mensagem(string.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return msgRetorno;
                 }
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();

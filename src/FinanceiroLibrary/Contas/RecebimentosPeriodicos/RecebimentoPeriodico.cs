@@ -994,6 +994,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
                 if (!businessObject.IsValid)
                 {
                     mensagem = new Mensagem(String.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return mensagem;
                 }
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();

@@ -982,6 +982,7 @@ namespace FinanceiroLibrary.Contas.Transferencias
         if (!businessObject.IsValid)
         {
           mensagem = new Mensagem(String.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+          return mensagem;
         }
         businessObject.ApplyEdit();
         businessObject = businessObject.Save();

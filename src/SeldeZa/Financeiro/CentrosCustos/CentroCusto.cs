@@ -626,6 +626,7 @@ namespace FinanceiroLibrary.CentrosCustos
                             string.Format(
                                 MensagemErroSF.ObjetoNaoValido,
                                 businessObject.BrokenRulesCollection.ToString()));
+                    return msgNegocio;
                 }
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();

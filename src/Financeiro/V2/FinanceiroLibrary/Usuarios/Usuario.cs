@@ -851,7 +851,10 @@ namespace FinanceiroLibrary.Usuarios
             try
             {
                 if (!businessObject.IsValid)
+                {
                     msg = new Mensagem(String.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return msg;
+                }
 
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();

@@ -226,7 +226,10 @@ namespace FinanceiroLibrary.Usuarios
 			try
 			{
 				if (!businessObject.IsValid)
+				{
                     message = new Mensagem(String.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return message;
+				}
 
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();

@@ -796,6 +796,7 @@ namespace FinanceiroLibrary.PlanosContas
                 if (!businessObject.IsValid)
                 {
                     retorno = new OtimizaCoreSF.Mensagem(string.Format(OtimizaCoreSF.MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return retorno;
                 }
 
                 businessObject.ApplyEdit();

@@ -541,6 +541,7 @@ namespace FinanceiroLibrary.Usuarios.UsuariosAparencia
                 if (!businessObject.IsValid)
                 {
                     result = new Mensagem(string.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return result;
                 }
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();

@@ -622,7 +622,10 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             try
             {
                 if (!businessObject.IsValid)
+                {
                     mensagem = new Mensagem(string.Format(MensagemErroSF.ObjetoNaoValido, businessObject.BrokenRulesCollection.ToString()));
+                    return mensagem;
+                }
                 businessObject.ApplyEdit();
                 businessObject = businessObject.Save();
             }
