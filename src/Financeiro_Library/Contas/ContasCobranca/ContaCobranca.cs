@@ -57,6 +57,10 @@ namespace FinanceiroLibrary.Contas.ContasCobranca
 			get { return _ocorrenciaCodigo; }
 			set
 			{
+				if (value == null)
+				{
+					value = string.Empty;
+				}
 				if (!_ocorrenciaCodigo.Equals(value))
 				{
 					_ocorrenciaCodigo = value;
@@ -69,6 +73,10 @@ namespace FinanceiroLibrary.Contas.ContasCobranca
 			get { return _motivoCodigo; }
 			set
 			{
+				if (value == null)
+				{
+					value = string.Empty;
+				}
 				if (!_motivoCodigo.Equals(value))
 				{
 					_motivoCodigo = value;
