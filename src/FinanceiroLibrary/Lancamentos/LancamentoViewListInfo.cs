@@ -155,6 +155,7 @@ namespace FinanceiroLibrary.Lancamentos
                 //todos os resultados sem paginação
                 sql = string.Format("SELECT * FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK) {0}{1}", where, orderBy);
 
+            int rowsRead = 0;
             using (OtmSqlCommand cm = cn.CreateCommand())
             {
                 cm.CommandType = CommandType.Text;
@@ -164,6 +165,7 @@ namespace FinanceiroLibrary.Lancamentos
                 {
                     while (dr.Read())
                     {
+                        rowsRead++;
                         var item = Lancamento.Get(cn.ConnectionString, dr);
 
                         if (FinanceiroLibrary.Contas.Conta.CanGetObject(item.ContaControleId) || criteria.VerTodosLancamentos)
@@ -177,7 +179,7 @@ namespace FinanceiroLibrary.Lancamentos
             this._totalRowCount = this.Count;
             if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
             {
-                if (((criteria.RowEnd - criteria.RowStart) + 1) == this.Count)
+                if (((criteria.RowEnd - criteria.RowStart) + 1) == rowsRead)
                 {
                     //capturar total da paginação
                     if (criteria.RetrieveTotalRowCount)
@@ -185,7 +187,7 @@ namespace FinanceiroLibrary.Lancamentos
                 }
                 else
                 {
-                    this._totalRowCount = this.Count + criteria.RowStart - 1;
+                    this._totalRowCount = rowsRead + criteria.RowStart - 1;
                 }
             }
         }

@@ -278,6 +278,7 @@ namespace FinanceiroLibrary.Contas
         select = String.Format("SELECT * FROM dbo.Financeiro_Contas_View{0}{1}", selectFilter, selectOrder);
       }
 
+      int rowsRead = 0;
       using (OtmSqlCommand cmd = cn.CreateCommand())
       {
         cmd.CommandType = CommandType.Text;
@@ -287,6 +288,7 @@ namespace FinanceiroLibrary.Contas
         {
           while (dr.Read())
           {
+            rowsRead++;
             Conta result = Conta.Get(cn.ConnectionString, dr);
             if (criteria.VisualizandoMovimentacao)
             {
@@ -305,7 +307,7 @@ namespace FinanceiroLibrary.Contas
       _totalRowCount = this.Count;
       if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
       {
-        if (criteria.RowEnd - criteria.RowStart + 1 == this.Count)
+        if (criteria.RowEnd - criteria.RowStart + 1 == rowsRead)
         {
           if (criteria.RetrieveTotalRowCount)
           {
@@ -314,7 +316,7 @@ namespace FinanceiroLibrary.Contas
         }
         else
         {
-          _totalRowCount = this.Count + criteria.RowStart - 1;
+          _totalRowCount = rowsRead + criteria.RowStart - 1;
         }
       }
     }
