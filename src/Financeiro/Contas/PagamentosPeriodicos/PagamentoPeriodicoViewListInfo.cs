@@ -123,7 +123,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
                 {
                     fetchSql =
                         string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_PagamentosPeriodicos_View{1}) as Result WHERE Row >= {2} AND Row <= {3}",
-                                      sortOrder, filter, criteria.RowStart, criteria.RowEnd);
+                                      sortOrder != string.Empty ? sortOrder : " ORDER BY Id", filter, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
