@@ -652,7 +652,7 @@ namespace FinanceiroLibrary.Contratos
                 if (!ValorString.Equals(value))
                 {
                     decimal Valor = new decimal();
-                    if (!decimal.TryParse(value, out Valor))
+                    if (value.Length > 0 && !decimal.TryParse(value, out Valor))
                         throw new ValidationException("O valor informado não é valido! Informe apenas valores numéricos.");
 
                     this._valor = Valor;
