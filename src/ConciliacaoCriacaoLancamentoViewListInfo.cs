@@ -239,7 +239,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCriacaoLancamentos
                 }
                 else
                 {
-                    strSQL = @"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ConciliacaoCriacaoLancamentos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}";
+                    strSQL = @"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ConciliacaoCriacaoLancamentos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row";
                     strSQL = string.Format(strSQL, sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", filter, criteria.RowStart, criteria.RowEnd);
                 }
             }

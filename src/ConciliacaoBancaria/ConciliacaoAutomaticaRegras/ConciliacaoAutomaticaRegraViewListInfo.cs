@@ -145,7 +145,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
                 if (criteria.RowStart == 1)
                     cmdText = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, resultRow, resultSort);
                 else
-                    cmdText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", resultSort != string.Empty ? resultSort : " ORDER BY Id", resultRow, criteria.RowStart, criteria.RowEnd);
+                    cmdText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", resultSort != string.Empty ? resultSort : " ORDER BY Id", resultRow, criteria.RowStart, criteria.RowEnd);
             }
             else
             {

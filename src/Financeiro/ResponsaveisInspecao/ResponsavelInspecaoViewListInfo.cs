@@ -126,7 +126,7 @@ namespace FinanceiroLibrary.ResponsaveisInspecao
 				}
 				else
 				{
-					safeSQL = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_ResponsaveisInspecao_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", 
+					safeSQL = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Principal_ResponsaveisInspecao_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", 
 						sort != String.Empty ? sort : " ORDER BY Id", filter, criteria.RowStart, criteria.RowEnd);					
 				}
 			}

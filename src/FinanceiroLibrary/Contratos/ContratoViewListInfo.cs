@@ -309,7 +309,7 @@ namespace FinanceiroLibrary.Contratos
                 else
                 {
                     fetchSql =
-                        string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Contratos_View{1}) as Result WHERE Row >= {2} AND Row <= {3}",
+                        string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Contratos_View{1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
                                       sortOrder != string.Empty ? sortOrder : " ORDER BY Id", filter, criteria.RowStart, criteria.RowEnd);
                 }
             }

@@ -149,7 +149,7 @@ namespace FinanceiroLibrary.Lancamentos
                     sql = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, where, orderBy);
                 else
                     //paginação de resultados, "Row" é o valor retornado indexado de 1 em 1, então fazemos o filtro desses resultados para recuperar o intervalo selecionado
-                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderBy != string.Empty ? orderBy : " ORDER BY (SELECT NULL)", where, criteria.RowStart, criteria.RowEnd);
+                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderBy != string.Empty ? orderBy : " ORDER BY (SELECT NULL)", where, criteria.RowStart, criteria.RowEnd);
             }
             else
                 //todos os resultados sem paginação

@@ -276,7 +276,7 @@ namespace FinanceiroLibrary.LancamentosBoleto
                 }
                 else
                 {
-                    commandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderByCondition != string.Empty ? orderByCondition : " ORDER BY (SELECT NULL)", whereCondition, criteria.RowStart, criteria.RowEnd);
+                    commandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderByCondition != string.Empty ? orderByCondition : " ORDER BY (SELECT NULL)", whereCondition, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else

@@ -152,7 +152,7 @@ namespace FinanceiroLibrary.Parametros
           Command = string.Format("SELECT TOP {3} * " +
                                   "FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * " +
                                         "FROM dbo.Financeiro_Parametros_View WITH (NOLOCK) {1}) as Result " +
-                                        "WHERE Row >= {2} AND Row <= {3}", (sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)"), filter, criteria.RowStart, criteria.RowEnd);
+                                        "WHERE Row >= {2} AND Row <= {3} ORDER BY Row", (sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)"), filter, criteria.RowStart, criteria.RowEnd);
           else
             Command = string.Format("SELECT * " +
                                     "FROM dbo.Financeiro_Parametros_View WITH (NOLOCK) {0}{1}", filter, sortOrder);

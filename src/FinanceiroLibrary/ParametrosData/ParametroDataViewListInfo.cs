@@ -440,7 +440,7 @@ namespace FinanceiroLibrary.ParametrosData
 				}
 				else
 				{
-					commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ParametrosData_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderClause != string.Empty ? orderClause : " ORDER BY (SELECT NULL)", whereClause, criteria.RowStart, criteria.RowEnd);
+					commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ParametrosData_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderClause != string.Empty ? orderClause : " ORDER BY (SELECT NULL)", whereClause, criteria.RowStart, criteria.RowEnd);
 				}
 			}
 			else

@@ -217,7 +217,7 @@ namespace FinanceiroLibrary.Versoes
                 if (criteria.RowStart == 1)
                     query = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, sqlCommand, orderBy);
                 else
-                    query = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderBy != string.Empty ? orderBy : " ORDER BY (SELECT NULL)", sqlCommand, criteria.RowStart, criteria.RowEnd);
+                    query = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderBy != string.Empty ? orderBy : " ORDER BY (SELECT NULL)", sqlCommand, criteria.RowStart, criteria.RowEnd);
             }
             else
             {

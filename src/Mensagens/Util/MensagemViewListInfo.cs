@@ -367,7 +367,7 @@ namespace FinanceiroLibrary.Email
                 }
                 else
                 {
-                    sqlCommand = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Mensagens_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", (sortOrder != string.Empty ? sortOrder : " ORDER BY Id"), filter, criteria.RowStart, criteria.RowEnd);
+                    sqlCommand = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Mensagens_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", (sortOrder != string.Empty ? sortOrder : " ORDER BY Id"), filter, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else

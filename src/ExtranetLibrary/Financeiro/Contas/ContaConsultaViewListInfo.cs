@@ -121,7 +121,7 @@ namespace FinanceiroLibrary.Contas
         if (criteria.RowStart == 1)
           commandText = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_Contas_Consulta_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, sqlWhere, sortOrder);
         else
-          commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Contas_Consulta_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", sqlWhere, criteria.RowStart, criteria.RowEnd);
+          commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Contas_Consulta_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", sqlWhere, criteria.RowStart, criteria.RowEnd);
       }
       else
         commandText = string.Format("SELECT * FROM dbo.Financeiro_Contas_Consulta_View WITH (NOLOCK) {0}{1}", sqlWhere, sortOrder);

@@ -270,7 +270,7 @@ namespace FinanceiroLibrary.Contas
         }
         else
         {
-          select = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Contas_View{1}) as Result WHERE Row >= {2} AND Row <= {3}", selectOrder != string.Empty ? selectOrder : " ORDER BY Id", selectFilter, criteria.RowStart, criteria.RowEnd);
+          select = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Contas_View{1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", selectOrder != string.Empty ? selectOrder : " ORDER BY Id", selectFilter, criteria.RowStart, criteria.RowEnd);
         }
       }
       else

@@ -139,7 +139,7 @@ namespace FinanceiroLibrary.ItensServicosVinculados
                 }
                 else
                 {
-                    sqlCommand = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Servicos_ItensServicosVinculados_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderByClause != string.Empty ? orderByClause : " ORDER BY Id", whereClause, criteria.RowStart, criteria.RowEnd);
+                    sqlCommand = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Servicos_ItensServicosVinculados_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderByClause != string.Empty ? orderByClause : " ORDER BY Id", whereClause, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else

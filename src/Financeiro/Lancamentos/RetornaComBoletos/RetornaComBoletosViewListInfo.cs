@@ -131,7 +131,7 @@ namespace FinanceiroLibrary.Lancamentos.RetornaComBoletos
         }
         else
         {
-          commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosRetornaComBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderStatment == string.Empty ? " ORDER BY (SELECT NULL)" : orderStatment, whereStatment, criteria.RowStart, criteria.RowEnd);
+          commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosRetornaComBoletos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderStatment == string.Empty ? " ORDER BY (SELECT NULL)" : orderStatment, whereStatment, criteria.RowStart, criteria.RowEnd);
         }
       }
       else

@@ -243,7 +243,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
                                                  "FROM dbo.Financeiro_ConciliacaoCondicoesAgrupamento_View WITH (NOLOCK) " +
                                                  "{1}" +
                                                ") as Result " +
-                                               "WHERE Row >= {2} AND Row <= {3}",
+                                               "WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
                                                (orderByClause != string.Empty ? orderByClause : " ORDER BY Id"), whereClause, criteria.RowStart, criteria.RowEnd);
                 }
             }

@@ -216,7 +216,7 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
                 {
                     cmdText =
                         string.Format(
-                        "SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_BancosCobranca_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", orderByClause != string.Empty ? orderByClause : " ORDER BY Id", whereClause, criteria.RowStart, criteria.RowEnd);
+                        "SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_BancosCobranca_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderByClause != string.Empty ? orderByClause : " ORDER BY Id", whereClause, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else

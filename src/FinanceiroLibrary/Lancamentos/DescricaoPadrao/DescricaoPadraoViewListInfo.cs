@@ -138,7 +138,7 @@ namespace FinanceiroLibrary.Lancamentos.DescricaoPadrao
                     stringSQL = string.Format(
                         "SELECT TOP {3} * FROM (" +
                         " SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosDescricaoPadrao_View WITH (NOLOCK) {1})" +
-                        " AS Result WHERE Row >= {2} AND Row <= {3}",
+                        " AS Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
                         sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", filter, criteria.RowStart, criteria.RowEnd);
                 }
             }

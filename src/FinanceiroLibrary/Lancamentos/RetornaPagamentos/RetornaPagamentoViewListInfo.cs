@@ -109,7 +109,7 @@ namespace FinanceiroLibrary.RetornaPagamentos
         //Caso seja passda a faixa no meio do SELECT
         else
         {
-          sqlSelect = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosRetornaPagamentos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}"
+          sqlSelect = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosRetornaPagamentos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row"
             , sqlSort != string.Empty ? sqlSort : " ORDER BY Id"
             , sqlWhere
             , criteria.RowStart

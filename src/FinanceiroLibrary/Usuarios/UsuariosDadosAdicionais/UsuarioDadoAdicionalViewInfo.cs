@@ -408,7 +408,7 @@ namespace FinanceiroLibrary.Usuarios.UsuariosDadosAdicionais
                 {
                     commandText = string.Format("SELECT TOP {3} * " +
                                                             "FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_UsuariosDadosAdicionais_View WITH (NOLOCK) {1}) as Result " +
-                                                            "WHERE Row >= {2} AND Row <= {3}", sortOrderString != string.Empty ? sortOrderString : " ORDER BY (SELECT NULL)", filterString, criteria.RowStart, criteria.RowEnd);
+                                                            "WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortOrderString != string.Empty ? sortOrderString : " ORDER BY (SELECT NULL)", filterString, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else

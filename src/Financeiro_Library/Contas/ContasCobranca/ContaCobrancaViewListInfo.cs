@@ -140,7 +140,7 @@ namespace FinanceiroLibrary.Contas.ContasCobranca
 					commandText = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_ContasCobranca_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, filterWhere, sortOrder);
 				else
 					// Para as páginas seguintes
-					commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ContasCobranca_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", filterWhere, criteria.RowStart, criteria.RowEnd);
+					commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ContasCobranca_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", filterWhere, criteria.RowStart, criteria.RowEnd);
 			}
 			else
 			{

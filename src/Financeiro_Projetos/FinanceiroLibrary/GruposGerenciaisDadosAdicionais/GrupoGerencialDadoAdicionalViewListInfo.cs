@@ -222,7 +222,7 @@ namespace FinanceiroLibrary.GruposGerenciaisDadosAdicionais
                 }
                 else
                 {
-                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", signalSort != string.Empty ? signalSort : " ORDER BY Id", signalFilter, criteria.RowStart, criteria.RowEnd);
+                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", signalSort != string.Empty ? signalSort : " ORDER BY Id", signalFilter, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else

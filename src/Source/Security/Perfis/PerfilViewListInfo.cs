@@ -120,7 +120,7 @@ namespace FinanceiroLibrary.Security.Perfis
                 if (criteria.RowStart == 1)
                     commandText = string.Format(@"SELECT TOP {0} * FROM dbo.Financeiro_Perfis_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, filter, sortOrder);
                 else
-                    commandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Perfis_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sortOrder != string.Empty ? sortOrder : " ORDER BY Id", filter, criteria.RowStart, criteria.RowEnd);
+                    commandText = string.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Perfis_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortOrder != string.Empty ? sortOrder : " ORDER BY Id", filter, criteria.RowStart, criteria.RowEnd);
             }
             else
             {

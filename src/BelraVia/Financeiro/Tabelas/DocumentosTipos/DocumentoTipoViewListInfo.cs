@@ -310,7 +310,7 @@ namespace FinanceiroLibrary.Tabelas.DocumentosTipos
 				}
 				else
 				{
-					sql = String.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_DocumentosTipos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sortOrder == string.Empty ? " ORDER BY Id" : sortOrder, filter, criteria.RowStart, criteria.RowEnd);	
+					sql = String.Format(@"SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_DocumentosTipos_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sortOrder == string.Empty ? " ORDER BY Id" : sortOrder, filter, criteria.RowStart, criteria.RowEnd);	
 				}
 			}
 			else

@@ -111,7 +111,7 @@ namespace FinanceiroLibrary.ParametrosConciliacao
                 if (criteria.RowStart == 1)
                     commandText = String.Format("SELECT TOP {0} * FROM dbo.Financeiro_ParametrosConciliacao_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, whereClause, orderClause);
                 else
-                    commandText = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ParametrosConciliacao_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", (orderClause != string.Empty ? orderClause : " ORDER BY Id"), whereClause, criteria.RowStart, criteria.RowEnd);
+                    commandText = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ParametrosConciliacao_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", (orderClause != string.Empty ? orderClause : " ORDER BY Id"), whereClause, criteria.RowStart, criteria.RowEnd);
             }
             else
             {

@@ -126,7 +126,7 @@ namespace FinanceiroLibrary.Usuarios.UsuariosPreferencia
         }
         else
         {
-          strSQL = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_UsuariosPreferencia_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", sqlOrder != string.Empty ? sqlOrder : " ORDER BY (SELECT NULL)", sqlWhere, criteria.RowStart, criteria.RowEnd);
+          strSQL = String.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_UsuariosPreferencia_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", sqlOrder != string.Empty ? sqlOrder : " ORDER BY (SELECT NULL)", sqlWhere, criteria.RowStart, criteria.RowEnd);
         }
       }
       else

@@ -138,7 +138,7 @@ namespace FinanceiroLibrary.Lancamentos.LancamentosDescricao
 				}
 				else
 				{
-					commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosDescricao_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3}", (sortOrder != string.Empty) ? sortOrder : " ORDER BY (SELECT NULL)", filter, criteria.RowStart, criteria.RowEnd);
+					commandText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_LancamentosDescricao_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", (sortOrder != string.Empty) ? sortOrder : " ORDER BY (SELECT NULL)", filter, criteria.RowStart, criteria.RowEnd);
 				}
 			}
 			else

@@ -124,7 +124,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
                 else
                 {
                     fetchSql =
-                        string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_RecebimentosPeriodicos_View{1}) as Result WHERE Row >= {2} AND Row <= {3}",
+                        string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_RecebimentosPeriodicos_View{1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row",
                                       sortOrder != string.Empty ? sortOrder : " ORDER BY (SELECT NULL)", filter, criteria.RowStart, criteria.RowEnd);
                 }
             }
