@@ -46,7 +46,7 @@ namespace FinanceiroLibrary.Medicoes
             get { return _sequencia; }
             set
             {
-                if (!_sequencia.Equals(value))
+                if (!string.Equals(_sequencia, value))
                 {
                     _sequencia = value;
                     PropertyHasChanged("Sequencia");
@@ -59,7 +59,7 @@ namespace FinanceiroLibrary.Medicoes
             get { return _referencia; }
             set
             {
-                if (!_referencia.Equals(value))
+                if (!string.Equals(_referencia, value))
                 {
                     _referencia = value;
                     PropertyHasChanged("Referencia");
@@ -72,7 +72,7 @@ namespace FinanceiroLibrary.Medicoes
             get { return _planoContaTipo; }
             set
             {
-                if (!_planoContaTipo.Equals(value))
+                if (!string.Equals(_planoContaTipo, value))
                 {
                     _planoContaTipo = value;
                     PropertyHasChanged("PlanoContaTipo");
@@ -85,7 +85,7 @@ namespace FinanceiroLibrary.Medicoes
             get { return _contratoNumero; }
             set
             {
-                if (!_contratoNumero.Equals(value))
+                if (!string.Equals(_contratoNumero, value))
                 {
                     _contratoNumero = value;
                     PropertyHasChanged("ContratoNumero");
@@ -98,7 +98,7 @@ namespace FinanceiroLibrary.Medicoes
             get { return _status; }
             set
             {
-                if (!_status.Equals(value))
+                if (!string.Equals(_status, value))
                 {
                     _status = value;
                     PropertyHasChanged("Status");

@@ -70,7 +70,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _numeroDocumento; }
             set
             {
-                if (!_numeroDocumento.Equals(value))
+                if (!string.Equals(_numeroDocumento, value))
                 {
                     _numeroDocumento = value;
                     PropertyHasChanged("NumeroDocumento");
@@ -88,7 +88,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _nossoNumero; }
             set
             {
-                if (!_nossoNumero.Equals(value))
+                if (!string.Equals(_nossoNumero, value))
                 {
                     _nossoNumero = value;
                     PropertyHasChanged("NossoNumero");
@@ -107,7 +107,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _moeda; }
             set
             {
-                if (!_moeda.Equals(value))
+                if (!string.Equals(_moeda, value))
                 {
                     _moeda = value;
                     PropertyHasChanged("Moeda");
@@ -126,7 +126,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _valorDocumento; }
             set
             {
-                if (!_valorDocumento.Equals(value))
+                if (!string.Equals(_valorDocumento, value))
                 {
                     _valorDocumento = value;
                     PropertyHasChanged("ValorDocumento");
@@ -145,7 +145,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _especie; }
             set
             {
-                if (!_especie.Equals(value))
+                if (!string.Equals(_especie, value))
                 {
                     _especie = value;
                     PropertyHasChanged("Especie");
@@ -164,7 +164,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _documentoDataDe; }
             set
             {
-                if (!_documentoDataDe.Equals(value))
+                if (!string.Equals(_documentoDataDe, value))
                 {
                     _documentoDataDe = value;
                     PropertyHasChanged("DocumentoDataDe");
@@ -182,7 +182,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _documentoDataAte; }
             set
             {
-                if (!_documentoDataAte.Equals(value))
+                if (!string.Equals(_documentoDataAte, value))
                 {
                     _documentoDataAte = value;
                     PropertyHasChanged("DocumentoDataAte");
@@ -201,7 +201,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _emitido; }
             set
             {
-                if (!_emitido.Equals(value))
+                if (!string.Equals(_emitido, value))
                 {
                     _emitido = value;
                     PropertyHasChanged("Emitido");
@@ -219,7 +219,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _emitidoDataHoraDe; }
             set
             {
-                if (!_emitidoDataHoraDe.Equals(value))
+                if (!string.Equals(_emitidoDataHoraDe, value))
                 {
                     _emitidoDataHoraDe = value;
                     PropertyHasChanged("EmitidoDataHoraDe");
@@ -238,7 +238,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _emitidoDataHoraAte; }
             set
             {
-                if (!_emitidoDataHoraAte.Equals(value))
+                if (!string.Equals(_emitidoDataHoraAte, value))
                 {
                     _emitidoDataHoraAte = value;
                     PropertyHasChanged("EmitidoDataHoraAte");
@@ -257,7 +257,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _limiteDescontoDataDe; }
             set
             {
-                if (!_limiteDescontoDataDe.Equals(value))
+                if (!string.Equals(_limiteDescontoDataDe, value))
                 {
                     _limiteDescontoDataDe = value;
                     PropertyHasChanged("LimiteDescontoDataDe");
@@ -276,7 +276,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _limiteDescontoDataAte; }
             set
             {
-                if (!_limiteDescontoDataAte.Equals(value))
+                if (!string.Equals(_limiteDescontoDataAte, value))
                 {
                     _limiteDescontoDataAte = value;
                     PropertyHasChanged("LimiteDescontoDataAte");
@@ -295,7 +295,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _vencimentoDataDe; }
             set
             {
-                if (!_vencimentoDataDe.Equals(value))
+                if (!string.Equals(_vencimentoDataDe, value))
                 {
                     _vencimentoDataDe = value;
                     PropertyHasChanged("VencimentoDataDe");
@@ -331,7 +331,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _vencimentoDataAte; }
             set
             {
-                if (!_vencimentoDataAte.Equals(value))
+                if (!string.Equals(_vencimentoDataAte, value))
                 {
                     _vencimentoDataAte = value;
                     PropertyHasChanged("VencimentoDataAte");
@@ -367,7 +367,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _diasBaixaDevolucao; }
             set
             {
-                if (!_diasBaixaDevolucao.Equals(value))
+                if (!string.Equals(_diasBaixaDevolucao, value))
                 {
                     _diasBaixaDevolucao = value;
                     PropertyHasChanged("DiasBaixaDevolucao");
@@ -386,7 +386,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _diasProtesto; }
             set
             {
-                if (!_diasProtesto.Equals(value))
+                if (!string.Equals(_diasProtesto, value))
                 {
                     _diasProtesto = value;
                     PropertyHasChanged("DiasProtesto");
@@ -405,7 +405,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _percentualDesconto; }
             set
             {
-                if (!_percentualDesconto.Equals(value))
+                if (!string.Equals(_percentualDesconto, value))
                 {
                     _percentualDesconto = value;
                     PropertyHasChanged("PercentualDesconto");
@@ -424,7 +424,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _percentualMultaAtraso; }
             set
             {
-                if (!_percentualMultaAtraso.Equals(value))
+                if (!string.Equals(_percentualMultaAtraso, value))
                 {
                     _percentualMultaAtraso = value;
                     PropertyHasChanged("PercentualMultaAtraso");
@@ -443,7 +443,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _percentualJurosDiaAtraso; }
             set
             {
-                if (!_percentualJurosDiaAtraso.Equals(value))
+                if (!string.Equals(_percentualJurosDiaAtraso, value))
                 {
                     _percentualJurosDiaAtraso = value;
                     PropertyHasChanged("PercentualJurosDiaAtraso");
@@ -462,7 +462,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _instrucaoCobranca1; }
             set
             {
-                if (!_instrucaoCobranca1.Equals(value))
+                if (!string.Equals(_instrucaoCobranca1, value))
                 {
                     _instrucaoCobranca1 = value;
                     PropertyHasChanged("InstrucaoCobranca1");
@@ -481,7 +481,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _instrucaoCobranca2; }
             set
             {
-                if (!_instrucaoCobranca2.Equals(value))
+                if (!string.Equals(_instrucaoCobranca2, value))
                 {
                     _instrucaoCobranca2 = value;
                     PropertyHasChanged("InstrucaoCobranca2");
@@ -500,7 +500,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _instrucaoCobranca3; }
             set
             {
-                if (!_instrucaoCobranca3.Equals(value))
+                if (!string.Equals(_instrucaoCobranca3, value))
                 {
                     _instrucaoCobranca3 = value;
                     PropertyHasChanged("InstrucaoCobranca3");
@@ -519,7 +519,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _instrucoesCaixa; }
             set
             {
-                if (!_instrucoesCaixa.Equals(value))
+                if (!string.Equals(_instrucoesCaixa, value))
                 {
                     _instrucoesCaixa = value;
                     PropertyHasChanged("InstrucoesCaixa");
@@ -538,7 +538,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _mensagemReciboSacado; }
             set
             {
-                if (!_mensagemReciboSacado.Equals(value))
+                if (!string.Equals(_mensagemReciboSacado, value))
                 {
                     _mensagemReciboSacado = value;
                     PropertyHasChanged("MensagemReciboSacado");
@@ -557,7 +557,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _pago; }
             set
             {
-                if (!_pago.Equals(value))
+                if (!string.Equals(_pago, value))
                 {
                     _pago = value;
                     PropertyHasChanged("Pago");
@@ -576,7 +576,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _pagoDataDe; }
             set
             {
-                if (!_pagoDataDe.Equals(value))
+                if (!string.Equals(_pagoDataDe, value))
                 {
                     _pagoDataDe = value;
                     PropertyHasChanged("PagoDataDe");
@@ -594,7 +594,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _pagoDataAte; }
             set
             {
-                if (!_pagoDataAte.Equals(value))
+                if (!string.Equals(_pagoDataAte, value))
                 {
                     _pagoDataAte = value;
                     PropertyHasChanged("PagoDataAte");
@@ -612,7 +612,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _valorPago; }
             set
             {
-                if (!_valorPago.Equals(value))
+                if (!string.Equals(_valorPago, value))
                 {
                     _valorPago = value;
                     PropertyHasChanged("ValorPago");
@@ -631,7 +631,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _valorJurosPago; }
             set
             {
-                if (!_valorJurosPago.Equals(value))
+                if (!string.Equals(_valorJurosPago, value))
                 {
                     _valorJurosPago = value;
                     PropertyHasChanged("ValorJurosPago");
@@ -650,7 +650,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _valorMultaPago; }
             set
             {
-                if (!_valorMultaPago.Equals(value))
+                if (!string.Equals(_valorMultaPago, value))
                 {
                     _valorMultaPago = value;
                     PropertyHasChanged("ValorMultaPago");
@@ -669,7 +669,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _valorTaxaCobranca; }
             set
             {
-                if (!_valorTaxaCobranca.Equals(value))
+                if (!string.Equals(_valorTaxaCobranca, value))
                 {
                     _valorTaxaCobranca = value;
                     PropertyHasChanged("ValorTaxaCobranca");
@@ -688,7 +688,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _baixaGerada; }
             set
             {
-                if (!_baixaGerada.Equals(value))
+                if (!string.Equals(_baixaGerada, value))
                 {
                     _baixaGerada = value;
                     PropertyHasChanged("BaixaGerada");
@@ -706,7 +706,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _baixaGeradaDataHoraDe; }
             set
             {
-                if (!_baixaGeradaDataHoraDe.Equals(value))
+                if (!string.Equals(_baixaGeradaDataHoraDe, value))
                 {
                     _baixaGeradaDataHoraDe = value;
                     PropertyHasChanged("BaixaGeradaDataHoraDe");
@@ -725,7 +725,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _baixaGeradaDataHoraAte; }
             set
             {
-                if (!_baixaGeradaDataHoraAte.Equals(value))
+                if (!string.Equals(_baixaGeradaDataHoraAte, value))
                 {
                     _baixaGeradaDataHoraAte = value;
                     PropertyHasChanged("BaixaGeradaDataHoraAte");
@@ -744,7 +744,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _baixado; }
             set
             {
-                if (!_baixado.Equals(value))
+                if (!string.Equals(_baixado, value))
                 {
                     _baixado = value;
                     PropertyHasChanged("Baixado");
@@ -763,7 +763,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _baixadoDataHoraDe; }
             set
             {
-                if (!_baixadoDataHoraDe.Equals(value))
+                if (!string.Equals(_baixadoDataHoraDe, value))
                 {
                     _baixadoDataHoraDe = value;
                     PropertyHasChanged("BaixadoDataHoraDe");
@@ -781,7 +781,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _baixadoDataHoraAte; }
             set
             {
-                if (!_baixadoDataHoraAte.Equals(value))
+                if (!string.Equals(_baixadoDataHoraAte, value))
                 {
                     _baixadoDataHoraAte = value;
                     PropertyHasChanged("BaixadoDataHoraAte");
@@ -799,7 +799,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _baixadoMotivo; }
             set
             {
-                if (!_baixadoMotivo.Equals(value))
+                if (!string.Equals(_baixadoMotivo, value))
                 {
                     _baixadoMotivo = value;
                     PropertyHasChanged("BaixadoMotivo");
@@ -836,7 +836,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _situacaoDescricao; }
             set
             {
-                if (!_situacaoDescricao.Equals(value))
+                if (!string.Equals(_situacaoDescricao, value))
                 {
                     _situacaoDescricao = value;
                     PropertyHasChanged("SituacaoDescricao");
@@ -855,7 +855,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _situacaoDataDe; }
             set
             {
-                if (!_situacaoDataDe.Equals(value))
+                if (!string.Equals(_situacaoDataDe, value))
                 {
                     _situacaoDataDe = value;
                     PropertyHasChanged("SituacaoDataDe");
@@ -874,7 +874,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _situacaoDataAte; }
             set
             {
-                if (!_situacaoDataAte.Equals(value))
+                if (!string.Equals(_situacaoDataAte, value))
                 {
                     _situacaoDataAte = value;
                     PropertyHasChanged("SituacaoDataAte");
@@ -893,7 +893,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _impresso; }
             set
             {
-                if (!_impresso.Equals(value))
+                if (!string.Equals(_impresso, value))
                 {
                     _impresso = value;
                     PropertyHasChanged("Impresso");
@@ -911,7 +911,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _impressoDataHoraDe; }
             set
             {
-                if (!_impressoDataHoraDe.Equals(value))
+                if (!string.Equals(_impressoDataHoraDe, value))
                 {
                     _impressoDataHoraDe = value;
                     PropertyHasChanged("ImpressoDataHoraDe");
@@ -930,7 +930,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _impressoDataHoraAte; }
             set
             {
-                if (!_impressoDataHoraAte.Equals(value))
+                if (!string.Equals(_impressoDataHoraAte, value))
                 {
                     _impressoDataHoraAte = value;
                     PropertyHasChanged("ImpressoDataHoraAte");
@@ -949,7 +949,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _remessaPendente; }
             set
             {
-                if (!_remessaPendente.Equals(value))
+                if (!string.Equals(_remessaPendente, value))
                 {
                     _remessaPendente = value;
                     PropertyHasChanged("RemessaPendente");
@@ -967,7 +967,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _remessaGerada; }
             set
             {
-                if (!_remessaGerada.Equals(value))
+                if (!string.Equals(_remessaGerada, value))
                 {
                     _remessaGerada = value;
                     PropertyHasChanged("RemessaGerada");
@@ -986,7 +986,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _remessaGeradaDataHoraDe; }
             set
             {
-                if (!_remessaGeradaDataHoraDe.Equals(value))
+                if (!string.Equals(_remessaGeradaDataHoraDe, value))
                 {
                     _remessaGeradaDataHoraDe = value;
                     PropertyHasChanged("RemessaGeradaDataHoraDe");
@@ -1005,7 +1005,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _remessaGeradaDataHoraAte; }
             set
             {
-                if (!_remessaGeradaDataHoraAte.Equals(value))
+                if (!string.Equals(_remessaGeradaDataHoraAte, value))
                 {
                     _remessaGeradaDataHoraAte = value;
                     PropertyHasChanged("RemessaGeradaDataHoraAte");
@@ -1024,7 +1024,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _emailEnviado; }
             set
             {
-                if (!_emailEnviado.Equals(value))
+                if (!string.Equals(_emailEnviado, value))
                 {
                     _emailEnviado = value;
                     PropertyHasChanged("EmailEnviado");
@@ -1042,7 +1042,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _emailEnviadoDataHoraDe; }
             set
             {
-                if (!_emailEnviadoDataHoraDe.Equals(value))
+                if (!string.Equals(_emailEnviadoDataHoraDe, value))
                 {
                     _emailEnviadoDataHoraDe = value;
                     PropertyHasChanged("EmailEnviadoDataHoraDe");
@@ -1061,7 +1061,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _emailEnviadoDataHoraAte; }
             set
             {
-                if (!_emailEnviadoDataHoraAte.Equals(value))
+                if (!string.Equals(_emailEnviadoDataHoraAte, value))
                 {
                     _emailEnviadoDataHoraAte = value;
                     PropertyHasChanged("EmailEnviadoDataHoraAte");
@@ -1081,7 +1081,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _registrado; }
             set
             {
-                if (!_registrado.Equals(value))
+                if (!string.Equals(_registrado, value))
                 {
                     _registrado = value;
                     PropertyHasChanged("Registrado");
@@ -1101,7 +1101,7 @@ namespace FinanceiroLibrary.Boletos
             set
             {
                 value = FormatHelpers.FormatarCpfCnpj(value);
-                if (!_clienteCpfCnpj.Equals(value))
+                if (!string.Equals(_clienteCpfCnpj, value))
                 {
                     _clienteCpfCnpj = value;
                     PropertyHasChanged("ClienteCpfCnpj");
@@ -1120,7 +1120,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _clienteNomeRazaoSocial; }
             set
             {
-                if (!_clienteNomeRazaoSocial.Equals(value))
+                if (!string.Equals(_clienteNomeRazaoSocial, value))
                 {
                     _clienteNomeRazaoSocial = value;
                     PropertyHasChanged("ClienteNomeRazaoSocial");
@@ -1138,7 +1138,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _clienteNomeFantasia; }
             set
             {
-                if (!_clienteNomeFantasia.Equals(value))
+                if (!string.Equals(_clienteNomeFantasia, value))
                 {
                     _clienteNomeFantasia = value;
                     PropertyHasChanged("ClienteNomeFantasia");
@@ -1175,7 +1175,7 @@ namespace FinanceiroLibrary.Boletos
             get { return _valorAbatimento; }
             set
             {
-                if (!_valorAbatimento.Equals(value))
+                if (!string.Equals(_valorAbatimento, value))
                 {
                     _valorAbatimento = value;
                     PropertyHasChanged("ValorAbatimento");

@@ -88,7 +88,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _descricao; }
             set
             {
-                if (!_descricao.Equals(value))
+                if (!string.Equals(_descricao, value))
                 {
                     _descricao = value;
                     PropertyHasChanged("Descricao");
@@ -130,7 +130,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _planoConta; }
             set
             {
-                if (!_planoConta.Equals(value))
+                if (!string.Equals(_planoConta, value))
                 {
                     _planoConta = value;
                     PropertyHasChanged("PlanoConta");
@@ -151,7 +151,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _centroCusto; }
             set
             {
-                if (!_centroCusto.Equals(value))
+                if (!string.Equals(_centroCusto, value))
                 {
                     _centroCusto = value;
                     PropertyHasChanged("CentroCusto");
@@ -214,7 +214,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _vencimentoDia; }
             set
             {
-                if (!_vencimentoDia.Equals(value))
+                if (!string.Equals(_vencimentoDia, value))
                 {
                     _vencimentoDia = value;
                     PropertyHasChanged("VencimentoDia");
@@ -235,7 +235,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _valorBruto; }
             set
             {
-                if (!_valorBruto.Equals(value))
+                if (!string.Equals(_valorBruto, value))
                 {
                     _valorBruto = value;
                     PropertyHasChanged("ValorBruto");
@@ -256,7 +256,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _valor; }
             set
             {
-                if (!_valor.Equals(value))
+                if (!string.Equals(_valor, value))
                 {
                     _valor = value;
                     PropertyHasChanged("Valor");
@@ -277,7 +277,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _valorBrutoPrevisto; }
             set
             {
-                if (!_valorBrutoPrevisto.Equals(value))
+                if (!string.Equals(_valorBrutoPrevisto, value))
                 {
                     _valorBrutoPrevisto = value;
                     PropertyHasChanged("ValorBrutoPrevisto");
@@ -298,7 +298,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _valorPrevisto; }
             set
             {
-                if (!_valorPrevisto.Equals(value))
+                if (!string.Equals(_valorPrevisto, value))
                 {
                     _valorPrevisto = value;
                     PropertyHasChanged("ValorPrevisto");
@@ -319,7 +319,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _ultimoLancamento; }
             set
             {
-                if (!_ultimoLancamento.Equals(value))
+                if (!string.Equals(_ultimoLancamento, value))
                 {
                     _ultimoLancamento = value;
                     PropertyHasChanged("UltimoLancamento");
@@ -340,7 +340,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _observacoes; }
             set
             {
-                if (!_observacoes.Equals(value))
+                if (!string.Equals(_observacoes, value))
                 {
                     _observacoes = value;
                     PropertyHasChanged("Observacoes");
@@ -361,7 +361,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _contaControleNome; }
             set
             {
-                if (!_contaControleNome.Equals(value))
+                if (!string.Equals(_contaControleNome, value))
                 {
                     _contaControleNome = value;
                     PropertyHasChanged("ContaControleNome");
@@ -382,7 +382,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _contratoNumero; }
             set
             {
-                if (!_contratoNumero.Equals(value))
+                if (!string.Equals(_contratoNumero, value))
                 {
                     _contratoNumero = value;
                     PropertyHasChanged("ContratoNumero");
@@ -404,7 +404,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             set
             {
                 value = FormatHelpers.FormatarCpfCnpj(value);
-                if (!_contatoCpfCnpj.Equals(value))
+                if (!string.Equals(_contatoCpfCnpj, value))
                 {
                     _contatoCpfCnpj = value;
                     PropertyHasChanged("ContatoCpfCnpj");
@@ -425,7 +425,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _contatoNomeRazaoSocial; }
             set
             {
-                if (!_contatoNomeRazaoSocial.Equals(value))
+                if (!string.Equals(_contatoNomeRazaoSocial, value))
                 {
                     _contatoNomeRazaoSocial = value;
                     PropertyHasChanged("ContatoNomeRazaoSocial");
@@ -446,7 +446,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _contatoNomeFantasia; }
             set
             {
-                if (!_contatoNomeFantasia.Equals(value))
+                if (!string.Equals(_contatoNomeFantasia, value))
                 {
                     _contatoNomeFantasia = value;
                     PropertyHasChanged("ContatoNomeFantasia");
@@ -467,7 +467,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _nomeIdentificacaoRapida; }
             set
             {
-                if (!_nomeIdentificacaoRapida.Equals(value))
+                if (!string.Equals(_nomeIdentificacaoRapida, value))
                 {
                     _nomeIdentificacaoRapida = value;
                     PropertyHasChanged("NomeIdentificacaoRapida");
@@ -488,7 +488,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _unidadeOrganizacionalId; }
             set
             {
-                if (!_unidadeOrganizacionalId.Equals(value))
+                if (!string.Equals(_unidadeOrganizacionalId, value))
                 {
                     _unidadeOrganizacionalId = value;
                     PropertyHasChanged("UnidadeOrganizacionalId");
@@ -509,7 +509,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _periodoPagamento; }
             set
             {
-                if (!_periodoPagamento.Equals(value))
+                if (!string.Equals(_periodoPagamento, value))
                 {
                     _periodoPagamento = value;
                     PropertyHasChanged("PeriodoPagamento");
@@ -530,7 +530,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _vencimentoMes; }
             set
             {
-                if (!_vencimentoMes.Equals(value))
+                if (!string.Equals(_vencimentoMes, value))
                 {
                     _vencimentoMes = value;
                     PropertyHasChanged("VencimentoMes");
@@ -551,7 +551,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
             get { return _genericFilter; }
             set
             {
-                if (!_genericFilter.Equals(value))
+                if (!string.Equals(_genericFilter, value))
                 {
                     _genericFilter = value;
                     PropertyHasChanged("GenericFilter");

@@ -52,73 +52,73 @@ namespace FinanceiroLibrary.Usuarios
         public String Nome
         {
             get { return _nome; }
-            set { if (!_nome.Equals(value)) { _nome = value; PropertyHasChanged("Nome"); } }
+            set { if (!string.Equals(_nome, value)) { _nome = value; PropertyHasChanged("Nome"); } }
         }
 
         public String NomePerfil
         {
             get { return _nomePerfil; }
-            set { if (!_nomePerfil.Equals(value)) { _nomePerfil = value; PropertyHasChanged("NomePerfil"); } }
+            set { if (!string.Equals(_nomePerfil, value)) { _nomePerfil = value; PropertyHasChanged("NomePerfil"); } }
         }
 
         public String NomeCompleto
         {
             get { return _nomeCompleto; }
-            set { if (!_nomeCompleto.Equals(value)) { _nomeCompleto = value; PropertyHasChanged("NomeCompleto"); } }
+            set { if (!string.Equals(_nomeCompleto, value)) { _nomeCompleto = value; PropertyHasChanged("NomeCompleto"); } }
         }
 
         public String Email
         {
             get { return _email; }
-            set { if (!_email.Equals(value)) { _email = value; PropertyHasChanged("Email"); } }
+            set { if (!string.Equals(_email, value)) { _email = value; PropertyHasChanged("Email"); } }
         }
 
         public String Descricao
         {
             get { return _descricao; }
-            set { if (!_descricao.Equals(value)) { _descricao = value; PropertyHasChanged("Descricao"); } }
+            set { if (!string.Equals(_descricao, value)) { _descricao = value; PropertyHasChanged("Descricao"); } }
         }
 
         public String DataCriacaoDe
         {
             get { return _dataCriacaoDe; }
-            set { if (!_dataCriacaoDe.Equals(value)) { _dataCriacaoDe = value; PropertyHasChanged("DataCriacaoDe"); } }
+            set { if (!string.Equals(_dataCriacaoDe, value)) { _dataCriacaoDe = value; PropertyHasChanged("DataCriacaoDe"); } }
         }
 
         public String DataCriacaoAte
         {
             get { return _dataCriacaoAte; }
-            set { if (!_dataCriacaoAte.Equals(value)) { _dataCriacaoAte = value; PropertyHasChanged("DataCriacaoAte"); } }
+            set { if (!string.Equals(_dataCriacaoAte, value)) { _dataCriacaoAte = value; PropertyHasChanged("DataCriacaoAte"); } }
         }
 
         public String UltimaVisitaDe
         {
             get { return _ultimaVisitaDe; }
-            set { if (!_ultimaVisitaDe.Equals(value)) { _ultimaVisitaDe = value; PropertyHasChanged("UltimaVisitaDe"); } }
+            set { if (!string.Equals(_ultimaVisitaDe, value)) { _ultimaVisitaDe = value; PropertyHasChanged("UltimaVisitaDe"); } }
         }
 
         public String UltimaVisitaAte
         {
             get { return _ultimaVisitaAte; }
-            set { if (!_ultimaVisitaAte.Equals(value)) { _ultimaVisitaAte = value; PropertyHasChanged("UltimaVisitaAte"); } }
+            set { if (!string.Equals(_ultimaVisitaAte, value)) { _ultimaVisitaAte = value; PropertyHasChanged("UltimaVisitaAte"); } }
         }
 
         public String Ativo
         {
             get { return _ativo; }
-            set { if (!_ativo.Equals(value)) { _ativo = value; PropertyHasChanged("Ativo"); } }
+            set { if (!string.Equals(_ativo, value)) { _ativo = value; PropertyHasChanged("Ativo"); } }
         }
 
         public String ContadorLogin
         {
             get { return _contadorLogin; }
-            set { if (!_contadorLogin.Equals(value)) { _contadorLogin = value; PropertyHasChanged("ContadorLogin"); } }
+            set { if (!string.Equals(_contadorLogin, value)) { _contadorLogin = value; PropertyHasChanged("ContadorLogin"); } }
         }
 
         public String GenericFilter
         {
             get { return _genericFilter; }
-            set { if (!_genericFilter.Equals(value)) { _genericFilter = value; PropertyHasChanged("GenericFilter"); } }
+            set { if (!string.Equals(_genericFilter, value)) { _genericFilter = value; PropertyHasChanged("GenericFilter"); } }
         }
 
         #endregion

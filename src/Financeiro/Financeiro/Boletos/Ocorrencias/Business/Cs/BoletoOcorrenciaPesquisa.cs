@@ -49,7 +49,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             get { return _dataHoraDe; }
             set
             {
-                if (!_dataHoraDe.Equals(value))
+                if (!string.Equals(_dataHoraDe, value))
                 {
                     _dataHoraDe = value;
                     PropertyHasChanged("DataHoraDe");
@@ -62,7 +62,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             get { return _dataHoraAte; }
             set
             {
-                if (!_dataHoraAte.Equals(value))
+                if (!string.Equals(_dataHoraAte, value))
                 {
                     _dataHoraAte = value;
                     PropertyHasChanged("DataHoraAte");
@@ -75,7 +75,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             get { return _ocorrenciaCodigo; }
             set
             {
-                if (!_ocorrenciaCodigo.Equals(value))
+                if (!string.Equals(_ocorrenciaCodigo, value))
                 {
                     _ocorrenciaCodigo = value;
                     PropertyHasChanged("OcorrenciaCodigo");
@@ -88,7 +88,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             get { return _ocorrenciaDescricao; }
             set
             {
-                if (!_ocorrenciaDescricao.Equals(value))
+                if (!string.Equals(_ocorrenciaDescricao, value))
                 {
                     _ocorrenciaDescricao = value;
                     PropertyHasChanged("OcorrenciaDescricao");
@@ -101,7 +101,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             get { return _arquivoRetornoPasta; }
             set
             {
-                if (!_arquivoRetornoPasta.Equals(value))
+                if (!string.Equals(_arquivoRetornoPasta, value))
                 {
                     _arquivoRetornoPasta = value;
                     PropertyHasChanged("ArquivoRetornoPasta");
@@ -114,7 +114,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             get { return _arquivoRetornoNome; }
             set
             {
-                if (!_arquivoRetornoNome.Equals(value))
+                if (!string.Equals(_arquivoRetornoNome, value))
                 {
                     _arquivoRetornoNome = value;
                     PropertyHasChanged("ArquivoRetornoNome");
@@ -127,7 +127,7 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             get { return _genericFilter; }
             set
             {
-                if (!_genericFilter.Equals(value))
+                if (!string.Equals(_genericFilter, value))
                 {
                     _genericFilter = value;
                     PropertyHasChanged("GenericFilter");
