@@ -244,6 +244,10 @@ namespace FinanceiroLibrary.ContatosTipos
         {
             ContatoTipo obj = new ContatoTipo();
             obj.FetchObject(dr);
+            using (var cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
+            {
+                obj._databaseConnection = cn.ConnectionString;
+            }
             obj.MarkOld();
             obj.StoreFields();
             return obj;
