@@ -1612,6 +1612,8 @@ namespace FinanceiroLibrary.Boletos
             {
                 DateTime _dtUltimaAlteracaoDataHora = DateTime.MinValue;
                 DateTime.TryParse(_ultimaAlteracaoDataHora, out _dtUltimaAlteracaoDataHora);                
+                if (_dtUltimaAlteracaoDataHora != DateTime.MinValue)
+                    strbFilter.Append(string.Format("UltimaAlteracaoDataHora >= '{0}' AND UltimaAlteracaoDataHora < '{1}' AND\r\n", _dtUltimaAlteracaoDataHora.ToString("s"), _dtUltimaAlteracaoDataHora.AddDays(1).ToString("s")));
             }
 
             if (_ultimaAlteracaoUsuario != string.Empty)
@@ -1623,6 +1625,8 @@ namespace FinanceiroLibrary.Boletos
             {
                 DateTime _dtEntradaDataHora = DateTime.MinValue;
                 DateTime.TryParse(_entradaDataHora, out _dtEntradaDataHora);                
+                if (_dtEntradaDataHora != DateTime.MinValue)
+                    strbFilter.Append(string.Format("EntradaDataHora >= '{0}' AND EntradaDataHora < '{1}' AND\r\n", _dtEntradaDataHora.ToString("s"), _dtEntradaDataHora.AddDays(1).ToString("s")));
             }
 
             if (_entradaUsuario != string.Empty)
