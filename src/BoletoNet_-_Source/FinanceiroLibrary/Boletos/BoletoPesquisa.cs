@@ -315,7 +315,7 @@ namespace FinanceiroLibrary.Boletos
                 }
                 else
                 {
-                    VencimentoDataDe = value.Value.ToString("dd/MM/yyyy");
+                    VencimentoDataDe = value.Value.ToShortDateString();
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace FinanceiroLibrary.Boletos
                 }
                 else
                 {
-                    VencimentoDataAte = value.Value.ToString("dd/MM/yyyy");
+                    VencimentoDataAte = value.Value.ToShortDateString();
                 }
             }
         }
