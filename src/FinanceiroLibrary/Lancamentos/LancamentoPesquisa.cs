@@ -289,7 +289,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					DataDe = string.Empty;
 				else
-					DataDe = value.Value.ToString("dd/MM/yyyy");
+					DataDe = value.Value.ToShortDateString();
 			}
 		}
 
@@ -347,7 +347,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					DataAte = string.Empty;
 				else
-					DataAte = value.Value.ToString("dd/MM/yyyy");
+					DataAte = value.Value.ToShortDateString();
 			}
 		}
 	
@@ -724,7 +724,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					EntradaDataHoraDe = string.Empty;
 				else
-					EntradaDataHoraDe = value.Value.ToString("dd/MM/yyyy");
+					EntradaDataHoraDe = value.Value.ToShortDateString();
 			}
 		}
 
@@ -742,7 +742,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					_creditoDebitoDataDe = string.Empty;
 				else
-					_creditoDebitoDataDe = value.Value.ToString("dd/MM/yyyy");
+					_creditoDebitoDataDe = value.Value.ToShortDateString();
 			}
 		}
 
@@ -760,7 +760,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					_creditoDebitoDataAte = string.Empty;
 				else
-					_creditoDebitoDataAte = value.Value.ToString("dd/MM/yyyy");
+					_creditoDebitoDataAte = value.Value.ToShortDateString();
 			}
 		}
 
@@ -815,7 +815,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					EntradaDataHoraAte = string.Empty;
 				else
-					EntradaDataHoraAte = value.Value.ToString("dd/MM/yyyy");
+					EntradaDataHoraAte = value.Value.ToShortDateString();
 			}
 		}
 
@@ -850,7 +850,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					CompetenciaDataDe = string.Empty;
 				else
-					CompetenciaDataDe = value.Value.ToString("dd/MM/yyyy");
+					CompetenciaDataDe = value.Value.ToShortDateString();
 			}
 		}
 
@@ -896,7 +896,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					CompetenciaDataAte = string.Empty;
 				else
-					CompetenciaDataAte = value.Value.ToString("dd/MM/yyyy");
+					CompetenciaDataAte = value.Value.ToShortDateString();
 			}
 		}
 
@@ -1190,7 +1190,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					CobrancaProximoContatoDataDe = string.Empty;
 				else
-					CobrancaProximoContatoDataDe = value.Value.ToString("dd/MM/yyyy");
+					CobrancaProximoContatoDataDe = value.Value.ToShortDateString();
 			}
 		}
 
@@ -1236,7 +1236,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					CobrancaProximoContatoDataAte = string.Empty;
 				else
-					CobrancaProximoContatoDataAte = value.Value.ToString("dd/MM/yyyy");
+					CobrancaProximoContatoDataAte = value.Value.ToShortDateString();
 			}
 		}
 
@@ -1328,7 +1328,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					EmailEnviadoDataHoraDe = string.Empty;
 				else
-					EmailEnviadoDataHoraDe = value.Value.ToString("dd/MM/yyyy");
+					EmailEnviadoDataHoraDe = value.Value.ToShortDateString();
 			}
 		}
 
@@ -1377,7 +1377,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					EmailEnviadoDataHoraAte = string.Empty;
 				else
-					EmailEnviadoDataHoraAte = value.Value.ToString("dd/MM/yyyy");
+					EmailEnviadoDataHoraAte = value.Value.ToShortDateString();
 			}
 		}
 
@@ -1794,7 +1794,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					_nfseCompetenciaDataDe = string.Empty;
 				else
-					_nfseCompetenciaDataDe = value.Value.ToString("dd/MM/yyyy");
+					_nfseCompetenciaDataDe = value.Value.ToShortDateString();
 			}
 		}
 
@@ -1812,7 +1812,7 @@ namespace FinanceiroLibrary.Lancamentos
 				if(!value.HasValue)
 					_nfseCompetenciaDataAte = string.Empty;
 				else
-					_nfseCompetenciaDataAte = value.Value.ToString("dd/MM/yyyy");
+					_nfseCompetenciaDataAte = value.Value.ToShortDateString();
 			}
 		}
 

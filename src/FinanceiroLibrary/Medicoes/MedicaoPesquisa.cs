@@ -116,7 +116,7 @@ namespace FinanceiroLibrary.Medicoes
             set
             {
                 if (value == null) _vencimentoDataDe = string.Empty;
-                else _vencimentoDataDe = ((DateTime)value).ToString("dd/MM/yyyy");
+                else _vencimentoDataDe = ((DateTime)value).ToShortDateString();
             }
         }
 
@@ -130,7 +130,7 @@ namespace FinanceiroLibrary.Medicoes
             set
             {
                 if (value == null) _vencimentoDataAte = string.Empty;
-                else _vencimentoDataAte = ((DateTime)value).ToString("dd/MM/yyyy");
+                else _vencimentoDataAte = ((DateTime)value).ToShortDateString();
             }
         }
 
@@ -144,7 +144,7 @@ namespace FinanceiroLibrary.Medicoes
             set
             {
                 if (value == null) _competenciaInicial = string.Empty;
-                else _competenciaInicial = ((DateTime)value).ToString("dd/MM/yyyy");
+                else _competenciaInicial = ((DateTime)value).ToShortDateString();
             }
         }
 
@@ -158,7 +158,7 @@ namespace FinanceiroLibrary.Medicoes
             set
             {
                 if (value == null) _competenciaFinal = string.Empty;
-                else _competenciaFinal = ((DateTime)value).ToString("dd/MM/yyyy");
+                else _competenciaFinal = ((DateTime)value).ToShortDateString();
             }
         }
 

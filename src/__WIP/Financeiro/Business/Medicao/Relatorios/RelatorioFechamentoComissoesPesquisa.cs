@@ -251,7 +251,7 @@ namespace FinanceiroLibrary.Medicoes
 				}
 				else
 				{
-					this.CompetenciaDataInicial = ((DateTime)value).ToString("dd/MM/yyyy");
+					this.CompetenciaDataInicial = ((DateTime)value).ToShortDateString();
 				}
 			}
 		}
@@ -275,7 +275,7 @@ namespace FinanceiroLibrary.Medicoes
 				}
 				else
 				{
-					this.CompetenciaDataFinal = ((DateTime)value).ToString("dd/MM/yyyy");
+					this.CompetenciaDataFinal = ((DateTime)value).ToShortDateString();
 				}
 			}
 		}
@@ -305,7 +305,7 @@ namespace FinanceiroLibrary.Medicoes
 				}
 				else
 				{
-					this.LancamentoDataDe = ((DateTime)value).ToString("dd/MM/yyyy");
+					this.LancamentoDataDe = ((DateTime)value).ToShortDateString();
 				}
 			}
 		}
@@ -329,7 +329,7 @@ namespace FinanceiroLibrary.Medicoes
 				}
 				else
 				{
-					this.LancamentoDataAte = ((DateTime)value).ToString("dd/MM/yyyy");
+					this.LancamentoDataAte = ((DateTime)value).ToShortDateString();
 				}
 			}
 		}
