@@ -189,7 +189,7 @@ namespace FinanceiroLibrary.Lancamentos
         public void AplicarValores()
         {
             //Obtem o valor calculado
-            decimal valorCalculado = Conta.ObterSaldo(_contaControleId, DateTime.MaxValue);
+            decimal valorCalculado = Conta.ObterSaldo(_contaControleId, System.Data.SqlTypes.SqlDateTime.MaxValue.Value);
             decimal valorCreditar = ValorInformado - valorCalculado;
 
             //Verifica se há algo pra creditar
