@@ -2327,7 +2327,9 @@ namespace FinanceiroLibrary.Boletos
                 return mensagem;
 
             BoletoOcorrenciaViewListInfo ocorrencias;
-            BoletoOcorrenciaViewListInfo.TryGetPorBoletoId(boleto.Id, out ocorrencias);
+            mensagem = BoletoOcorrenciaViewListInfo.TryGetPorBoletoId(boleto.Id, out ocorrencias);
+            if (!mensagem.Sucesso)
+                return mensagem;
 
             string codigoRemessa = BoletoInstrucoes.ObterOcorrenciaPorBanco(conta, InstrucaoTipoEnum.Remessa);
 

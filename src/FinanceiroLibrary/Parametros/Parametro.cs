@@ -1052,7 +1052,9 @@ namespace FinanceiroLibrary.Parametros
             if (grupoGerencialId != Guid.Empty)
             {
                 ParametroViewListInfo parametroViewListInfo;
-                ParametroViewListInfo.TryGetByGrupoGerencialId(grupoGerencialId, out parametroViewListInfo);
+                OtimizaCoreSF.Mensagem retorno = ParametroViewListInfo.TryGetByGrupoGerencialId(grupoGerencialId, out parametroViewListInfo);
+                if (!retorno.Sucesso)
+                    throw new InvalidOperationException(retorno.Descricao, retorno.Exception);
 
                 if (parametroViewListInfo.Count > 0)
                 {

@@ -1186,7 +1186,10 @@ namespace FinanceiroLibrary.Boletos
         private static string ObterParcela(Boleto boleto)
         {
             LancamentoBoletoViewListInfo lancamentos;
-            LancamentoBoletoViewListInfo.GetByBoletoId(boleto.Id, out lancamentos);
+            if (!LancamentoBoletoViewListInfo.GetByBoletoId(boleto.Id, out lancamentos).Sucesso)
+            {
+                return string.Empty;
+            }
 
             if (lancamentos.Count == 0 || lancamentos.Count > 1 || !lancamentos[0].Referencia.Contains("Parcela"))
             {

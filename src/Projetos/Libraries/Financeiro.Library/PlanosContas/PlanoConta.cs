@@ -268,7 +268,7 @@ namespace FinanceiroLibrary.PlanosContas
             PlanoContaViewListInfo listaPlanoContaPorFiltro;
             PlanoContaViewListInfo.TryGetByCodigo(_codigo, out listaPlanoContaPorFiltro);
 
-            if (listaPlanoContaPorFiltro.Count > 0 && listaPlanoContaPorFiltro[0].Id != _id)
+            if (listaPlanoContaPorFiltro != null && listaPlanoContaPorFiltro.Count > 0 && listaPlanoContaPorFiltro[0].Id != _id)
             {
                 e.Description = "Atenção, este código já existe! Favor informar outro código";
                 return false;
