@@ -80,6 +80,11 @@ namespace FinanceiroLibrary.Tests
         [Fact]
         public void RegistrarBoleto_SalvaObtemImprimeBaixaEExclui()
         {
+            Boleto semValor;
+            Assert.True(Boleto.TryNew(out semValor).Sucesso);
+            semValor.ValorDesconto = 5m;
+            Assert.Equal(0m, semValor.PercentualDesconto);
+
             var conta = ContaBoleto();
             var boleto = Novo(conta, new DateTime(2026, 3, 7));
             Assert.Equal(new DateTime(2026, 3, 9), boleto.VencimentoData);
@@ -207,6 +212,10 @@ namespace FinanceiroLibrary.Tests
             Assert.True(LancamentoNfseViewListInfo.GetByLancamentoIdComNfAtiva(lancamentoId, false, out nfses).Sucesso);
             Assert.Equal(FiscalLibrary.NotaFiscal.NfseStatusRegistro.Registrado, Assert.Single(nfses).StatusRegistro);
             Assert.Equal(200m, nfses[0].ValorLiquidoLancamento);
+
+            mensagem = BoletoDados.TryGet(boleto.Id, Guid.Empty, out bancario);
+            Assert.True(mensagem.Sucesso, mensagem.Descricao);
+            Assert.Equal("11.444.777/0001-61", bancario.Cedente.CPFCNPJ);
         }
 
         private static void Nfse(Guid lancamentoId, string numero, string status)

@@ -124,5 +124,16 @@ namespace FinanceiroLibrary.Tests
             Assert.False(mensagem.Sucesso);
             Assert.Contains("Falha ao interpretar a regra \"Quebrada\"", mensagem.Descricao);
         }
+
+        [Fact]
+        public void ConciliacaoAutomatica_RegraComOuSoConciliaOMesmoTipo()
+        {
+            ConciliacaoRegrasTests.RegraSalva(_grupo, "Ou", "", "Lancamento.Descricao == \"DEPOSITO\" || Lancamento.Descricao == Extrato.Descricao", false);
+            LancamentoTests.Salvo(_contaId, LancamentoTipoEnum.Credito, 50m, "DEPOSITO", Dia);
+            var conciliacao = NovaConciliacao(Linha("5", "PAGTO", TransactionType.DEBIT, 50m), Linha("6", "DEP", TransactionType.CREDIT, 50m));
+
+            Assert.True(conciliacao.ExecutarConciliacaoAutomatica().Sucesso);
+            Assert.Equal("DEP", conciliacao.LancamentosExtratoConciliados.Single().Descricao);
+        }
     }
 }

@@ -32,6 +32,9 @@ namespace FinanceiroLibrary.Tests
             Assert.Equal(ids[1], ContratoViewListInfo.GetById(ids[1]).Single().Id);
             Assert.Equal(3, ContratoViewListInfo.GetByNumero(Guid.Empty, UnidadeId, ContatoId, prefixo).Count);
             Assert.Contains(ContratoViewListInfo.GetByContatoeAtivo(ContatoId, UnidadeId), c => c.Id == ids[2]);
+
+            pesquisa.EntradaDataHora = DateTime.Today.AddDays(1).ToShortDateString();
+            Assert.Empty(ContratoViewListInfo.Get(pesquisa.GetFilter(), UnidadeId));
         }
 
         [Fact]

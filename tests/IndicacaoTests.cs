@@ -26,6 +26,10 @@ namespace FinanceiroLibrary.Tests
         public void RegistrarIndicacao_ComissaoPercentualMantidaAposObter()
         {
             var indicacao = Salva(Unico("Indicador "), "P", 12.5m);
+            Indicacao nova;
+            Assert.True(Indicacao.TryNew(UnidadeId, out nova).Sucesso);
+            nova.ComissaoTipoString = "P";
+            Assert.Equal("P", nova.ComissaoTipoString);
 
             Indicacao lida;
             Assert.True(Indicacao.TryGet(indicacao.Id, out lida).Sucesso);

@@ -98,7 +98,9 @@ namespace FinanceiroLibrary.Tests
         [InlineData("M", "ML", "2026-03-31", "2026/03", "2026-03-10")]
         [InlineData("A", "AA", "2025-04-01", "2025/04", "2026-04-10")]
         [InlineData("A", "AT", "2026-04-01", "2026/04", "2026-04-10")]
-        public void LancarPagamentoPeriodico_CriaODebitoComACompetenciaEMarcaOModelo(string periodo, string competencia, string competenciaData, string referencia, string data)
+        [InlineData("M", "ML", "2026-04-30", "2026/04", "2026-04-30", 31, 4, "2026-04-01")]
+        [InlineData("A", "AT", "2026-02-01", "2026/02", "2026-02-28", 30, 2)]
+        public void LancarPagamentoPeriodico_CriaODebitoComACompetenciaEMarcaOModelo(string periodo, string competencia, string competenciaData, string referencia, string data, int dia = 10, int mes = 4, string vencimento = "2026-03-01")
         {
             var conta = ContaTests.Salva(Unico("Pagar "));
             var destino = ContaTests.Salva(Unico("Fornecedor "));
@@ -108,14 +110,14 @@ namespace FinanceiroLibrary.Tests
             pagamento.ContaControleDestinoId = destino.Id;
             pagamento.Descricao = descricao;
             pagamento.ValorBruto = 89.90m;
-            pagamento.VencimentoDia = 10;
+            pagamento.VencimentoDia = dia;
             pagamento.PeriodoPagamento = periodo;
             pagamento.Competencia = competencia;
-            pagamento.VencimentoMes = 4;
+            pagamento.VencimentoMes = mes;
             Assert.True(PagamentoPeriodico.TrySave(ref pagamento).Sucesso);
             var item = PagamentoPeriodicoViewListInfo.Get(string.Format("Id = '{0}'", pagamento.Id), "").Single();
 
-            var mensagem = PagamentoPeriodico.LancarPagamentoPeriodicoParaLancamentos(new DateTime(2026, 3, 1), item);
+            var mensagem = PagamentoPeriodico.LancarPagamentoPeriodicoParaLancamentos(DateTime.Parse(vencimento), item);
             Assert.True(mensagem.Sucesso, mensagem.Descricao);
 
             var lancamento = LancamentoViewListInfo.Get(string.Format("Descricao = '{0}'", descricao), true).Single();
@@ -198,6 +200,13 @@ namespace FinanceiroLibrary.Tests
             umaEdicao.VencimentoDia = 28;
             Assert.True(umaEdicao.Salvar(PagamentoPeriodico.Get(ids[0])).Sucesso);
             Assert.Equal(28, PagamentoPeriodico.Get(ids[0]).VencimentoDia);
+
+            var vazia = PagamentoPeriodicoEdicaoMultipla.New(lista);
+            vazia.ValorBrutoString = "";
+            Assert.Equal(0m, vazia.ValorBruto);
+
+            Sql("DELETE FROM Financeiro_PagamentosPeriodicos WHERE Id = @p0", ids[0].ToString());
+            Assert.False(edicao.SalvarTodos().Sucesso);
         }
 
         [Fact]

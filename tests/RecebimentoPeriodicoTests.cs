@@ -49,16 +49,17 @@ namespace FinanceiroLibrary.Tests
         [Theory]
         [InlineData("MA", "2026-02-28", "2026/02")]
         [InlineData("ML", "2026-03-31", "2026/03")]
-        public void LancarRecebimentoPeriodico_CriaOCreditoEMarcaOModelo(string competencia, string competenciaData, string referencia)
+        [InlineData("MA", "2026-01-31", "2026/01", 30, 2, "2026-02-28")]
+        public void LancarRecebimentoPeriodico_CriaOCreditoEMarcaOModelo(string competencia, string competenciaData, string referencia, int dia = 5, int mes = 3, string data = "2026-03-05")
         {
             var conta = ContaTests.Salva(Unico("Receber "));
             var descricao = Unico("Aluguel recebido ");
-            var recebimento = Salvo(descricao, conta, conta, 900m, 5);
+            var recebimento = Salvo(descricao, conta, conta, 900m, dia);
             recebimento.Competencia = competencia;
             Assert.True(RecebimentoPeriodico.TrySave(ref recebimento).Sucesso);
             var item = RecebimentoPeriodicoViewListInfo.Get(string.Format("Id = '{0}'", recebimento.Id), "").Single();
 
-            var mensagem = RecebimentoPeriodico.LancarParaRecebimento(2026, 3, item);
+            var mensagem = RecebimentoPeriodico.LancarParaRecebimento(2026, mes, item);
             Assert.True(mensagem.Sucesso, mensagem.Descricao);
 
             var lancamento = LancamentoViewListInfo.Get(string.Format("Descricao = '{0}'", descricao), true).Single();
@@ -66,7 +67,7 @@ namespace FinanceiroLibrary.Tests
             Assert.Equal(900m, lancamento.Valor);
             Assert.Equal(DateTime.Parse(competenciaData), lancamento.CompetenciaData);
             Assert.Equal(referencia, lancamento.Referencia);
-            Assert.Equal(new DateTime(2026, 3, 5), lancamento.Data);
+            Assert.Equal(DateTime.Parse(data), lancamento.Data);
             Assert.Equal(DateTime.Today, RecebimentoPeriodico.Get(recebimento.Id).UltimoLancamento.Date);
         }
 

@@ -122,6 +122,10 @@ namespace FinanceiroLibrary.Tests
             Assert.Equal(1, Convert.ToInt32(Sql("SELECT count(*) FROM Financeiro_UsuariosAparencia WHERE UsuarioId = @p0", id)));
             Assert.Equal(new byte[] { 4, 5 }, ((MemoryStream)UsuarioAparencia.CarregarStreamDaAparencia("GridContas", "Padrão")).ToArray());
             Assert.Null(UsuarioAparencia.CarregarStreamDaAparencia("GridContas", "Outra"));
+            var gravada = new MemoryStream();
+            gravada.Write(new byte[] { 7, 8, 9 }, 0, 3);
+            Assert.True(UsuarioAparencia.SalvarStreamDaAparencia(gravada, "GridContas", "Padrão").Sucesso);
+            Assert.Equal(new byte[] { 7, 8, 9 }, ((MemoryStream)UsuarioAparencia.CarregarStreamDaAparencia("GridContas", "Padrão")).ToArray());
             Assert.Contains("aparências de grade", Usuario.TryDelete(id).Descricao);
 
             Assert.True(UsuarioAparencia.TryDelete(id, "GridContas").Sucesso);
