@@ -1349,7 +1349,7 @@ namespace FinanceiroLibrary.Contas
         protected override void AddInstanceBusinessRules()
         {
             ValidationRules.AddInstanceRule(AberturaDataRule, "AberturaData_Edit");
-            ValidationRules.AddInstanceRule(CarteriaDataRule, "Carteira");
+            ValidationRules.AddInstanceRule(CarteiraDataRule, "Carteira");
             ValidationRules.AddInstanceRule(UnidadeOrganizacionalDataRule, "UnidadeOrganizacionalId");
             ValidationRules.AddInstanceRule(ContaTipoRule, "ContaTipoCodigo");
         }
@@ -1376,7 +1376,7 @@ namespace FinanceiroLibrary.Contas
             return true;
         }
 
-        private bool CarteriaDataRule(object target, RuleArgs e)
+        private bool CarteiraDataRule(object target, RuleArgs e)
         {
             foreach (char c in this._carteira.ToCharArray())
             {
@@ -2197,8 +2197,8 @@ namespace FinanceiroLibrary.Contas
             if (!msg.Sucesso)
                 return msg;
 
-            if ((nossoNumero >= Convert.ToInt64(conta.InicioNossoNumero)) &&
-                (nossoNumero <= Convert.ToInt64(conta.FimNossoNumero)))
+            if ((nossoNumero >= conta.InicioNossoNumero) &&
+                (nossoNumero <= conta.FimNossoNumero))
                 return msg;
             else
                 return new Mensagem(MensagemErro.BoletoNossoNumeroForaFaixaPermitida);
@@ -2208,7 +2208,7 @@ namespace FinanceiroLibrary.Contas
         {
             Conta conta = Conta.Get(contaBancariaId);
 
-            return Convert.ToInt64(conta.InicioNossoNumero);
+            return conta.InicioNossoNumero;
         }
 
         #region Boleto Remessa - Número Sequencial
@@ -2220,12 +2220,12 @@ namespace FinanceiroLibrary.Contas
 
         public void SalvarNumeroRemessa(int remessaNumero)
         {
-            var remessa = BoletoRemessa.Add(this.Id, remessaNumero, BoletoRemessa.RemessaStatus.Gerada);
+            BoletoRemessa.Add(this.Id, remessaNumero, BoletoRemessa.RemessaStatus.Gerada);
         }
 
         public void CorrigirUltimoNumeroRemessa(int remessaNumero)
         {
-            var remessa = BoletoRemessa.Add(this.Id, remessaNumero, BoletoRemessa.RemessaStatus.Corrigida);
+            BoletoRemessa.Add(this.Id, remessaNumero, BoletoRemessa.RemessaStatus.Corrigida);
         }
 
         #endregion
@@ -2305,15 +2305,15 @@ namespace FinanceiroLibrary.Contas
                     cm.Parameters.AddWithValue("@ContaBancariaId", contaControleDestinoId);
                     cm.Parameters.AddWithValue("@DataReferencia", dataMovimentacao);
 
-                    object items = cm.ExecuteScalar();
+                    object saldo = cm.ExecuteScalar();
 
-                    if (items == null)
+                    if (saldo == null)
                         return 0;
 
-                    if (items.GetType() == typeof(DBNull))
+                    if (saldo.GetType() == typeof(DBNull))
                         throw new Exception("Existe uma inconsistência de saldo no banco de dados. O saldo do primeiro lançamento deverá ser recalculado.");
 
-                    return (decimal)items;
+                    return (decimal)saldo;
                 }
             }
         }

@@ -29,8 +29,8 @@ namespace FinanceiroLibrary.Contas
 		{
 			RaiseListChangedEvents = false;
 			IsReadOnly = false;
-			this.Add(new NameValuePair((int)240, "240"));
-			this.Add(new NameValuePair((int)400, "400"));
+			this.Add(new NameValuePair(240, "240"));
+			this.Add(new NameValuePair(400, "400"));
 			IsReadOnly = true;
 			RaiseListChangedEvents = true;
 		}

@@ -135,7 +135,6 @@ namespace FinanceiroLibrary.Contas
         {
           while (dr.Read())
           {
-            ContaConsultaViewChildInfo.Get(dr);
     				Add(ContaConsultaViewChildInfo.Get(dr));
           }
         }
@@ -550,18 +549,18 @@ namespace FinanceiroLibrary.Contas
 		/// <param name="contaTipo">tipo da conta</param>
 		public static ContaConsultaViewChildInfo RetornarContaIdPadrao(Guid grupoGerencialId, Guid unidadeOrganizacionalId, ContaTipoEnum contaTipo)
 		{
-			ContaConsultaViewListInfo item;
-			item = ContaConsultaViewListInfo.Get(string.Format("ContaTipo='{0}' AND Ativo=1", ContaTipoListValue.GetSigla(contaTipo))
+			ContaConsultaViewListInfo contas;
+			contas = ContaConsultaViewListInfo.Get(string.Format("ContaTipo='{0}' AND Ativo=1", ContaTipoListValue.GetSigla(contaTipo))
 																				, grupoGerencialId
 																				, true);
 
-			foreach (ContaConsultaViewChildInfo itemItenConta in item)
+			foreach (ContaConsultaViewChildInfo conta in contas)
 			{
-				UnidadeOrganizacional unidadeOrganizacional = UnidadeOrganizacional.Get(itemItenConta.UnidadeOrganizacionalId);
+				UnidadeOrganizacional unidadeOrganizacional = UnidadeOrganizacional.Get(conta.UnidadeOrganizacionalId);
 				if (unidadeOrganizacionalId == unidadeOrganizacional.Id || unidadeOrganizacionalId == Guid.Empty)
 				{
 					if(unidadeOrganizacional.GrupoGerencialId == grupoGerencialId)
-						return itemItenConta;
+						return conta;
 				}
 			}
 			return null;

@@ -142,14 +142,14 @@ namespace FinanceiroLibrary.Contas
 
           using (OtmSqlCommand cm = cn.CreateCommand())
           {
-            string where = "SELECT count(*) FROM dbo.Financeiro_Contas_View";
+            string commandText = "SELECT count(*) FROM dbo.Financeiro_Contas_View";
             if (_filter != string.Empty)
             {
-              where += " WHERE " + _filter;
+              commandText += " WHERE " + _filter;
             }
 
             cm.CommandType = CommandType.Text;
-            cm.CommandText = where;
+            cm.CommandText = commandText;
 
             object result = cm.ExecuteScalar();
             if (result != null)
@@ -197,14 +197,14 @@ namespace FinanceiroLibrary.Contas
 
           using (OtmSqlCommand cm = cn.CreateCommand())
           {
-            string where = "SELECT Id FROM dbo.Financeiro_Contas_View";
+            string commandText = "SELECT Id FROM dbo.Financeiro_Contas_View";
             if (_filter != string.Empty)
             {
-              where += " WHERE " + _filter;
+              commandText += " WHERE " + _filter;
             }
 
             cm.CommandType = CommandType.Text;
-            cm.CommandText = where;
+            cm.CommandText = commandText;
 
             object result = cm.ExecuteScalar();
             if (result != null)
@@ -221,8 +221,7 @@ namespace FinanceiroLibrary.Contas
 
     public static ContaViewListInfo GetById(Guid id)
     {
-      string filter = FilterParser.Format("Id = '{0}'", id);
-      return Get(filter, true);
+      return Get(FilterParser.Format("Id = '{0}'", id), true);
     }
     
     #region " Data Access "

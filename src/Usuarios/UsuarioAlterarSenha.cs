@@ -84,9 +84,9 @@ namespace FinanceiroLibrary.Usuarios
 
         private static bool NovaSenhaValidationRule(object target, RuleArgs e)
         {
-            var NovaSenhaAlterarSenha = (UsuarioAlterarSenha)target;
+            var alterarSenha = (UsuarioAlterarSenha)target;
 
-            if (String.IsNullOrEmpty(NovaSenhaAlterarSenha.NovaSenha) && NovaSenhaAlterarSenha.IsNew)
+            if (String.IsNullOrEmpty(alterarSenha.NovaSenha) && alterarSenha.IsNew)
             {
                 e.Description = "O campo da nova senha é de preenchimento obrigatório";
                 return false;
@@ -97,10 +97,10 @@ namespace FinanceiroLibrary.Usuarios
 
         private static bool NovaSenhaConfirmacaoValidationRule(object target, RuleArgs e)
         {
-            var NovaSenhaAlterarSenha = (UsuarioAlterarSenha)target;
+            var alterarSenha = (UsuarioAlterarSenha)target;
 
-            if (!(String.IsNullOrEmpty(NovaSenhaAlterarSenha.NovaSenha) && String.IsNullOrEmpty(NovaSenhaAlterarSenha.NovaSenhaConfirmacao)))
-                if (NovaSenhaAlterarSenha.NovaSenha != NovaSenhaAlterarSenha.NovaSenhaConfirmacao)
+            if (!(String.IsNullOrEmpty(alterarSenha.NovaSenha) && String.IsNullOrEmpty(alterarSenha.NovaSenhaConfirmacao)))
+                if (alterarSenha.NovaSenha != alterarSenha.NovaSenhaConfirmacao)
                 {
                     e.Description = "Os campos da nova senha e a confirmação da nova senha não conferem.";
                     return false;

@@ -122,8 +122,7 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
 
 		public static BancoCobrancaViewListInfo Get(string filter, string sortOrder, int rowStart, int rowEnd)
 		{
-            string parsedSortOrder = FilterParser.Parse(sortOrder);
-            return DataPortal.Fetch<BancoCobrancaViewListInfo>(new FilterCriteria(filter, parsedSortOrder, rowStart, rowEnd, true));
+            return DataPortal.Fetch<BancoCobrancaViewListInfo>(new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true));
 		}
 
 		public static BancoCobrancaViewListInfo GetById(Guid id)
@@ -256,11 +255,11 @@ namespace FinanceiroLibrary.Contas.BancosCobranca
 		
 		public BancoCobrancaViewChildInfo FindBy(Guid id)
         {
-            foreach (BancoCobrancaViewChildInfo BancoCobrancaViewChildInfo in this)
+            foreach (BancoCobrancaViewChildInfo item in this)
             {
-                if (BancoCobrancaViewChildInfo.Id.Equals(id))
+                if (item.Id.Equals(id))
                 {
-                    return BancoCobrancaViewChildInfo;
+                    return item;
                 }
             }
 			

@@ -68,10 +68,10 @@ namespace FinanceiroLibrary.Contas.MultiplosLancamentos
         /// <returns>PeriodoTipo correspondente ao código; Mes quando não encontrado</returns>
         public static PeriodoTipo GetEnum(string tipo)
         {
-            var id = Get();
-            for (int i = 0; i < id.Count; i++)
+            var lista = Get();
+            for (int i = 0; i < lista.Count; i++)
             {
-                if (id[i].Key == tipo) return (PeriodoTipo)i;
+                if (lista[i].Key == tipo) return (PeriodoTipo)i;
             }
             return PeriodoTipo.Mes;
         }

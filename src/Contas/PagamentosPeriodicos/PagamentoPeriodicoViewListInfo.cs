@@ -52,8 +52,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
         /// <param name="filter">A condicao SQL WHERE</param>
         public static int GetCount(string filter)
         {
-            GetCountCommand command = DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter));
-            return command.Count;
+            return DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter)).Count;
         }
 
         #endregion
@@ -141,8 +140,7 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
                 {
                     while (dr.Read())
                     {
-                        PagamentoPeriodicoViewChildInfo item = PagamentoPeriodicoViewChildInfo.Get(dr);
-                        this.Add(item);
+                        this.Add(PagamentoPeriodicoViewChildInfo.Get(dr));
                     }
                 }
             }

@@ -1050,8 +1050,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
 
             RecebimentoPeriodico recebimentoPeriodico = RecebimentoPeriodico.Get(item.Id);
             recebimentoPeriodico.UltimoLancamento = DateTime.Now;
-            Mensagem mensagemRecebimentoPeriodico = TrySave(ref recebimentoPeriodico);
-            return mensagemRecebimentoPeriodico;
+            return TrySave(ref recebimentoPeriodico);
         }
 
         #endregion

@@ -675,10 +675,10 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
         {
             OtimizaCoreSF.Mensagem mensagem = new OtimizaCoreSF.Mensagem();
 
-            foreach (RecebimentoPeriodicoViewChildInfo rsci in ListaRecebimentosPeriodicos)
+            foreach (RecebimentoPeriodicoViewChildInfo recebimentoPeriodicoViewChildInfo in ListaRecebimentosPeriodicos)
             {
                 RecebimentoPeriodico recebimentoPeriodico;
-                mensagem = RecebimentoPeriodico.TryGet(rsci.Id, out recebimentoPeriodico);
+                mensagem = RecebimentoPeriodico.TryGet(recebimentoPeriodicoViewChildInfo.Id, out recebimentoPeriodico);
                 if (mensagem.Sucesso)
                 {
                     if (CompetenciaChanged)

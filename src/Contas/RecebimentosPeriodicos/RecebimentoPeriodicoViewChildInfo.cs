@@ -200,8 +200,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
 
         internal static RecebimentoPeriodicoViewChildInfo Get(SafeDataReader dr)
         {
-            var obj = new RecebimentoPeriodicoViewChildInfo(dr);
-            return obj;
+            return new RecebimentoPeriodicoViewChildInfo(dr);
         }
 
         private RecebimentoPeriodicoViewChildInfo(SafeDataReader dr)

@@ -52,8 +52,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
         /// <param name="filter">A condicao SQL WHERE</param>
         public static int GetCount(string filter)
         {
-            GetCountCommand command = DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter));
-            return command.Count;
+            return DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter)).Count;
         }
 
         #endregion
@@ -143,8 +142,7 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
                 {
                     while (dr.Read())
                     {
-                        RecebimentoPeriodicoViewChildInfo item = RecebimentoPeriodicoViewChildInfo.Get(dr);
-                        this.Add(item);
+                        this.Add(RecebimentoPeriodicoViewChildInfo.Get(dr));
                     }
                 }
             }

@@ -4,11 +4,11 @@ namespace FinanceiroLibrary.Security.Permissoes
 {
     public class ModuloPermissaoList : List<ModuloPermissao>
     {
-        FinanceiroLibrary.Security.PerfisPermissao.PerfilPermissaoList _usuarioPermissaoList;
+        FinanceiroLibrary.Security.PerfisPermissao.PerfilPermissaoList _perfilPermissaoList;
 
         public ModuloPermissaoList(FinanceiroLibrary.Security.PerfisPermissao.PerfilPermissaoList usuarioPermissaoList, FinanceiroLibrary.Security.Perfis.Perfil perfil)
         {
-            this._usuarioPermissaoList = usuarioPermissaoList;
+            this._perfilPermissaoList = usuarioPermissaoList;
 
             IncluirPermissoesDoSistema();
 
@@ -862,7 +862,7 @@ namespace FinanceiroLibrary.Security.Permissoes
                 foreach (var acao in modulo.ListaAcoes)
                 {
                     perfilFoiEncontrado = false;
-                    foreach (var perfilPermissao in _usuarioPermissaoList)
+                    foreach (var perfilPermissao in _perfilPermissaoList)
                     {
                         if (perfilPermissao.Permissao == acao.Nome)
                         {

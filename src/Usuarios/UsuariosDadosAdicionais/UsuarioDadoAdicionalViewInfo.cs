@@ -211,20 +211,17 @@ namespace FinanceiroLibrary.Usuarios.UsuariosDadosAdicionais
 
         public static UsuarioDadoAdicionalViewListInfo GetByUsuarioId(Guid usuarioId)
         {
-            string filter = OtimizaCsla.FilterParser.Format("Id = '{0}'", usuarioId.ToString());
-            return Get(filter);
+            return Get(OtimizaCsla.FilterParser.Format("Id = '{0}'", usuarioId.ToString()));
         }
 
         public static Guid GetUsuarioId(string filter)
         {
-            GetUsuarioIdCommand command = DataPortal.Execute<GetUsuarioIdCommand>(new GetUsuarioIdCommand(filter));
-            return command.UsuarioId;
+            return DataPortal.Execute<GetUsuarioIdCommand>(new GetUsuarioIdCommand(filter)).UsuarioId;
         }
 
         public static int GetCount(string filter)
         {
-            GetCountCommand command = DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter));
-            return command.Count;
+            return DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter)).Count;
         }
 
         public SortedBindingList<UsuarioDadoAdicionalViewChildInfo> GetSortedList()

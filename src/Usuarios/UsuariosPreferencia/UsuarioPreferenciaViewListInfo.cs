@@ -51,8 +51,7 @@ namespace FinanceiroLibrary.Usuarios.UsuariosPreferencia
 
     public static UsuarioPreferenciaViewListInfo Get(string filter, string sortOrder, int rowStart, int rowEnd)
     {
-      FilterCriteria _filterCriteria = new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true);
-      return DataPortal.Fetch<UsuarioPreferenciaViewListInfo>(_filterCriteria);
+      return DataPortal.Fetch<UsuarioPreferenciaViewListInfo>(new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true));
      }
 
     public static UsuarioPreferenciaViewListInfo GetByUsuarioId(Guid usuarioId)
@@ -157,7 +156,7 @@ namespace FinanceiroLibrary.Usuarios.UsuariosPreferencia
           {
             if (criteria.RetrieveTotalRowCount)
             {
-              _totalRowCount = (int)GetCount(criteria.Filter);
+              _totalRowCount = GetCount(criteria.Filter);
             }
           }
           else
