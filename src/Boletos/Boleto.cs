@@ -797,11 +797,9 @@ namespace FinanceiroLibrary.Boletos
                 return string.Empty;
             }
 
-            Banco bancoBoletoNet;
             try
             {
-                bancoBoletoNet = new Banco(contaBoleto.BancoCodigo);
-                return bancoBoletoNet.ObterDescricaoOcorrencia(_situacaoCodigo.ToString("00")).ToUpper();
+                return new Banco(contaBoleto.BancoCodigo).ObterDescricaoOcorrencia(_situacaoCodigo.ToString("00")).ToUpper();
             }
             catch (Exception)
             {
@@ -1071,8 +1069,7 @@ namespace FinanceiroLibrary.Boletos
                     {
                         if (this.VencimentoData > DateTime.MinValue)
                         {
-                            DateTime data = this.VencimentoData;
-                            _limiteDescontoData = new SmartDate(data.AddDays(-this.DiasLimiteDesconto));
+                            _limiteDescontoData = new SmartDate(this.VencimentoData.AddDays(-this.DiasLimiteDesconto));
                         }
                     }
                     else
@@ -2187,14 +2184,12 @@ namespace FinanceiroLibrary.Boletos
         {
             if (dt.DayOfWeek == DayOfWeek.Saturday)
             {
-                dt = dt.AddDays(2);
-                return dt;
+                return dt.AddDays(2);
             }
 
             if (dt.DayOfWeek == DayOfWeek.Sunday)
             {
-                dt = dt.AddDays(1);
-                return dt;
+                return dt.AddDays(1);
             }
 
             return dt;

@@ -82,13 +82,13 @@ namespace FinanceiroLibrary.Boletos
 
             // inicializa o objeto de cedente
 
-            Cedente cedentez = InicializarCendente(conta, empresa);
+            Cedente cedente = InicializarCedente(conta, empresa);
 
             // inicializa o boleto do boleto.net
 
             BoletoNet.Boleto bol;
 
-            msg = InicializarBoletoDoBoletoNet(boleto, contato, conta, cedentez, out bol);
+            msg = InicializarBoletoDoBoletoNet(boleto, contato, conta, cedente, out bol);
 
             if (!msg.Sucesso)
             {
@@ -193,7 +193,7 @@ namespace FinanceiroLibrary.Boletos
             }
 
             // inicializa o objeto de cedente
-            Cedente cedente = InicializarCendente(conta, empresa);
+            Cedente cedente = InicializarCedente(conta, empresa);
 
             // inicializa o boleto fake
             Boleto boleto = Boleto.New();
@@ -268,9 +268,9 @@ namespace FinanceiroLibrary.Boletos
 
             try
             {
-                Boletos bolets = new Boletos();
+                Boletos boletos = new Boletos();
                 bol.NossoNumero = conta.FimNossoNumero.ToString();
-                bolets.Add(bol);
+                boletos.Add(bol);
 
                 System.IO.FileStream arquivo = System.IO.File.Create(temp);
 
@@ -281,7 +281,7 @@ namespace FinanceiroLibrary.Boletos
                     tipoArquivo = BoletoNet.TipoArquivo.CNAB240;
                 }
 
-                if (!Boleto.GerarArquivoRemessa(bolets, "1", 1, arquivo, tipoArquivo))
+                if (!Boleto.GerarArquivoRemessa(boletos, "1", 1, arquivo, tipoArquivo))
                 {
                     arquivo.Close();
                     msg = new Mensagem(string.Format(FinanceiroLibrary.Boletos.Boleto.MensagemBoleto));
@@ -491,7 +491,7 @@ namespace FinanceiroLibrary.Boletos
             return msg;
         }
 
-        private static Cedente InicializarCendente(Conta conta, UnidadeOrganizacional empresa)
+        private static Cedente InicializarCedente(Conta conta, UnidadeOrganizacional empresa)
         {
             string razao = empresa.NomeRazaoSocial.Replace("º", "").Replace("ª", "");
 

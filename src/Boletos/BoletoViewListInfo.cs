@@ -78,9 +78,9 @@ namespace FinanceiroLibrary.Boletos
             {
                 id = GetId(filter);
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
         }

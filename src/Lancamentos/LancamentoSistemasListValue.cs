@@ -26,8 +26,7 @@ namespace FinanceiroLibrary.Lancamentos
         
         public static LancamentoSistemasListValue Get(string initialValue)
         {
-            var instance = new LancamentoSistemasListValue(initialValue);
-            return instance;
+            return new LancamentoSistemasListValue(initialValue);
         }
 
         #endregion
@@ -80,10 +79,10 @@ namespace FinanceiroLibrary.Lancamentos
         /// <returns>LancamentoSistemasEnum correspondente a chave</returns>
         public static LancamentoSistemasEnum GetEnum(string tipo)
         {
-            var id = Get();
-            for (int i = 0; i < id.Count; i++)
+            var lista = Get();
+            for (int i = 0; i < lista.Count; i++)
             { //retorna o indice equivalente ao dictionary
-                if (id[i].Key == tipo.ToUpper()) return (LancamentoSistemasEnum)(i);
+                if (lista[i].Key == tipo.ToUpper()) return (LancamentoSistemasEnum)(i);
             }
             return LancamentoSistemasEnum.Financeiro;
         }

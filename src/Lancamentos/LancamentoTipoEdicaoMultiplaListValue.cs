@@ -24,8 +24,7 @@ namespace FinanceiroLibrary.Lancamentos
 
         public static LancamentoTipoEdicaoMultiplaListValue Get(string initialValue)
         {
-            var instance = new LancamentoTipoEdicaoMultiplaListValue(initialValue);
-            return instance;
+            return new LancamentoTipoEdicaoMultiplaListValue(initialValue);
         }
 
         #endregion
@@ -86,10 +85,10 @@ namespace FinanceiroLibrary.Lancamentos
         /// <returns>LancamentoTipoEdicaoMultiplaEnum correspondente a chave</returns>
         public static LancamentoTipoEdicaoMultiplaEnum GetEnum(string tipo)
         {
-            var id = Get();
-            for (int i = 0; i < id.Count; i++)
+            var lista = Get();
+            for (int i = 0; i < lista.Count; i++)
             { //retorna o indice equivalente ao dictionary
-                if (id[i].Key == tipo) return (LancamentoTipoEdicaoMultiplaEnum)(i);
+                if (lista[i].Key == tipo) return (LancamentoTipoEdicaoMultiplaEnum)(i);
             }
             return LancamentoTipoEdicaoMultiplaEnum.Default;
         }

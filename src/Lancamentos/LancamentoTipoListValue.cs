@@ -26,8 +26,7 @@ namespace FinanceiroLibrary.Lancamentos
 
         public static LancamentoTipoListValue Get(string initialValue)
         {
-            var instance = new LancamentoTipoListValue(initialValue);
-            return instance;
+            return new LancamentoTipoListValue(initialValue);
         }
 
         #endregion
@@ -90,10 +89,10 @@ namespace FinanceiroLibrary.Lancamentos
         /// <returns>LancamentoTipoEnum correspondente a chave</returns>
         public static LancamentoTipoEnum GetEnum(string tipo)
         {
-            var id = Get();
-            for (int i = 0; i < id.Count; i++)
+            var lista = Get();
+            for (int i = 0; i < lista.Count; i++)
             { //retorna o indice equivalente ao dictionary
-                if (id[i].Key == tipo) return (LancamentoTipoEnum)(i);
+                if (lista[i].Key == tipo) return (LancamentoTipoEnum)(i);
             }
             return LancamentoTipoEnum.Credito;
         }

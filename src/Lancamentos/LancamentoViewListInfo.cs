@@ -388,10 +388,9 @@ namespace FinanceiroLibrary.Lancamentos
         /// </summary>
         public static Mensagem TryGetUltimoConciliado(Guid contaId, out LancamentoViewListInfo businessObject)
         {
-            LancamentoViewListInfo result = null;
             Mensagem mensagemRetorno = new Mensagem();
 
-            businessObject = result;
+            businessObject = null;
             try
             {
                 businessObject = LancamentoViewListInfo.Get(string.Format("ContaControleId = '{0}' AND ConciliacaoTransacaoHash <> '' AND Excluido=0", contaId), "Data DESC", 1, 1, true);
@@ -478,12 +477,12 @@ namespace FinanceiroLibrary.Lancamentos
                     using (OtmSqlCommand cm = cn.CreateCommand())
                     {
                         //usamos o where para filtrar os resultados
-                        string where = "SELECT count(*) FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK)";
+                        string commandText = "SELECT count(*) FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK)";
                         if (this._filter != string.Empty)
-                            where += " WHERE " + this._filter;
+                            commandText += " WHERE " + this._filter;
 
                         cm.CommandType = System.Data.CommandType.Text;
-                        cm.CommandText = where;
+                        cm.CommandText = commandText;
 
                         //FYI, o método ExecuteScalar retornará null caso seja passado WHERE com resultado vazio...
                         object result = cm.ExecuteScalar();
@@ -533,12 +532,12 @@ namespace FinanceiroLibrary.Lancamentos
                     using (OtmSqlCommand cm = cn.CreateCommand())
                     {
                         //usamos o where para filtrar os resultados
-                        string where = "SELECT Id FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK)";
+                        string commandText = "SELECT Id FROM dbo.Financeiro_Lancamentos_View WITH (NOLOCK)";
                         if (this._filter != string.Empty)
-                            where += " WHERE " + this._filter;
+                            commandText += " WHERE " + this._filter;
 
                         cm.CommandType = System.Data.CommandType.Text;
-                        cm.CommandText = where;
+                        cm.CommandText = commandText;
 
                         //FYI, o método ExecuteScalar retornará null caso seja passado WHERE com resultado vazio...
                         object result = cm.ExecuteScalar();
@@ -605,16 +604,12 @@ namespace FinanceiroLibrary.Lancamentos
 
         public static LancamentoViewListInfo GetReceberOsSemDinheiro(string servicoNumero)
         {
-            LancamentoViewListInfo lancamentos = Get(string.Format("LancamentoTipo = 'C' AND NumeroPedido = '{0}' AND DocumentoTipoNome <> 'DINHEIRO'", EscaparAspas(servicoNumero)), true);
-
-            return lancamentos;
+            return Get(string.Format("LancamentoTipo = 'C' AND NumeroPedido = '{0}' AND DocumentoTipoNome <> 'DINHEIRO'", EscaparAspas(servicoNumero)), true);
         }
 
         public static LancamentoViewListInfo GetLancamentosDinheiro(string servicoNumero, string lancamentoTipo)
         {
-            LancamentoViewListInfo lancamentos = Get(string.Format("LancamentoTipo = '{0}' AND NumeroPedido = '{1}' AND DocumentoTipoNome = 'DINHEIRO'", EscaparAspas(lancamentoTipo), EscaparAspas(servicoNumero)), true);
-
-            return lancamentos;
+            return Get(string.Format("LancamentoTipo = '{0}' AND NumeroPedido = '{1}' AND DocumentoTipoNome = 'DINHEIRO'", EscaparAspas(lancamentoTipo), EscaparAspas(servicoNumero)), true);
         }
 
         #endregion

@@ -74,14 +74,12 @@ namespace FinanceiroLibrary.LancamentosBoleto
 
         public static LancamentoBoletoViewListInfo Get(string filter, string sortOrder, int rowStart, int rowEnd)
         {
-            var criteria = new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true);
-            return DataPortal.Fetch<LancamentoBoletoViewListInfo>(criteria);
+            return DataPortal.Fetch<LancamentoBoletoViewListInfo>(new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true));
         }
 
         public static LancamentoBoletoViewListInfo GetById(Guid id)
         {
-            string filter = FilterParser.Format("Id = '{0}'", id.ToString());
-            return Get(filter);
+            return Get(FilterParser.Format("Id = '{0}'", id.ToString()));
         }
 
         public static Guid GetId(string filter)

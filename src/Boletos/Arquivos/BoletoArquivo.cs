@@ -159,9 +159,7 @@ namespace FinanceiroLibrary.Boletos.Arquivos
                 if (string.IsNullOrEmpty(Arquivo))
                     return null;
 
-                MemoryStream ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Arquivo));
-
-                return ms;
+                return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Arquivo));
             }
         }
 

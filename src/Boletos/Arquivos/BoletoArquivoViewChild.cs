@@ -438,9 +438,9 @@ namespace FinanceiroLibrary.Boletos.Arquivos
                 businessObject = Get(filter);
                 return true;
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return false;
             }
         }
@@ -454,9 +454,9 @@ namespace FinanceiroLibrary.Boletos.Arquivos
                 businessObject = Get(filter, sortOrder);
                 return true;
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return false;
             }
         }
@@ -470,9 +470,9 @@ namespace FinanceiroLibrary.Boletos.Arquivos
                 businessObject = Get(filter, sortOrder, rowStart, rowEnd);
                 return true;
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return false;
             }
         }
@@ -488,9 +488,9 @@ namespace FinanceiroLibrary.Boletos.Arquivos
 
                 return mensagem;
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return mensagem;
             }
         }
@@ -505,9 +505,9 @@ namespace FinanceiroLibrary.Boletos.Arquivos
                 businessObject = GetById(id);
                 return true;
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return false;
             }
         }
@@ -521,9 +521,9 @@ namespace FinanceiroLibrary.Boletos.Arquivos
                 count = GetCount(filter);
                 return true;
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
                 return false;
             }
         }

@@ -91,9 +91,9 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
             {
                 businessObject = Get(string.Format("BoletoId = '{0}'", boletoId), "DataHora DESC");
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
         }
@@ -107,9 +107,9 @@ namespace FinanceiroLibrary.Boletos.Ocorrencias
                 businessObject = Get(FilterParser.Format("BoletoId = '{0}' AND ArquivoRetornoNome = '{1}' AND OcorrenciaCodigo = '{2}'",
                     boletoId, arquivoRetornoNome, ocorrenciaCodigo.ToString("00")), string.Empty);
             }
-            catch (Exception caugth)
+            catch (Exception ex)
             {
-                ExceptionHandlerBlock.CatchGetBlock(caugth, ref mensagem);
+                ExceptionHandlerBlock.CatchGetBlock(ex, ref mensagem);
             }
             return mensagem;
         }

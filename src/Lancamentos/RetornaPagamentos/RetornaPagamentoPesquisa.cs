@@ -21,8 +21,7 @@ namespace FinanceiroLibrary.Lancamentos.RetornaPagamentos {
       /* require use of factory methods */
     }
     public static RetornaPagamentoPesquisa New() {
-      var item = new RetornaPagamentoPesquisa();
-      return item;
+      return new RetornaPagamentoPesquisa();
     }
 
     #endregion
