@@ -199,11 +199,11 @@ namespace FinanceiroLibrary.ConciliacaoBancaria
             }
  
             List<ExtratoInfo> extratoDesconciliar = new List<ExtratoInfo>();
-            foreach (FinanceiroInfo itemParaDelatar in lancamentosFinanceiroDeletar)
+            foreach (FinanceiroInfo itemParaDeletar in lancamentosFinanceiroDeletar)
             {
                 foreach (ExtratoInfo itemExtratoConciliado in _lancamentosExtratoConciliados)
                 {
-                    if (itemExtratoConciliado.LancamentosConciliados.Contains(itemParaDelatar) && !extratoDesconciliar.Contains(itemExtratoConciliado))
+                    if (itemExtratoConciliado.LancamentosConciliados.Contains(itemParaDeletar) && !extratoDesconciliar.Contains(itemExtratoConciliado))
                     {
                         extratoDesconciliar.Add(itemExtratoConciliado);
                     }
@@ -308,7 +308,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria
 
             foreach (ExtratoInfo extratoItem in _lancamentosExtrato)
             {
-                decimal valorBruto = extratoItem.Valor * (decimal)(extratoItem.LancamentoTipo == LancamentoTipoEnum.Credito ? 1 : -1);
+                decimal valorBruto = extratoItem.Valor * (extratoItem.LancamentoTipo == LancamentoTipoEnum.Credito ? 1 : -1);
                 decimal acumulador = 0;
                 List<FinanceiroInfo> listaLancamentos = new List<FinanceiroInfo>();
 
@@ -318,7 +318,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria
                        &&!financeiroConciliado.Exists(s=>s.Id == lancamento.Id))
                     {
                         itemProcessado = true;
-                        acumulador += lancamento.Valor * (decimal)(lancamento.LancamentoTipo == LancamentoTipoEnum.Credito ? 1 : -1);
+                        acumulador += lancamento.Valor * (lancamento.LancamentoTipo == LancamentoTipoEnum.Credito ? 1 : -1);
                         listaLancamentos.Add(lancamento);
 
                         if (valorBruto == acumulador)

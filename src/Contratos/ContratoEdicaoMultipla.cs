@@ -651,11 +651,11 @@ namespace FinanceiroLibrary.Contratos
 
                 if (!ValorString.Equals(value))
                 {
-                    decimal Valor = new decimal();
-                    if (value.Length > 0 && !decimal.TryParse(value, out Valor))
+                    decimal valor = new decimal();
+                    if (value.Length > 0 && !decimal.TryParse(value, out valor))
                         throw new ValidationException("O valor informado não é valido! Informe apenas valores numéricos.");
 
-                    this._valor = Valor;
+                    this._valor = valor;
                     _valorChanged = true;
                     _valorBkColor = Color.Orange;
                     PropertyHasChanged("ValorString");
@@ -985,15 +985,15 @@ namespace FinanceiroLibrary.Contratos
             }
         }
 
-        private Guid _indicacaoContratoId = new Guid();
+        private Guid _indicacaoContatoId = new Guid();
         public Guid IndicacaoContatoId
         {
-            get { return _indicacaoContratoId; }
+            get { return _indicacaoContatoId; }
             set
             {
-                if (!_indicacaoContratoId.Equals(value))
+                if (!_indicacaoContatoId.Equals(value))
                 {
-                    _indicacaoContratoId = value;
+                    _indicacaoContatoId = value;
                     _indicacaoContratoIdChanged = true;
                     _indicacaoContratoIdBkColor = Color.Orange;
                     PropertyHasChanged("IndicacaoContatoId");
@@ -1440,7 +1440,7 @@ namespace FinanceiroLibrary.Contratos
                 this._planoContaId = ListaContratos[0].PlanoContaId;
 
             if (IndicacaoContratoIdBkColor == Color.White)
-                this._indicacaoContratoId = ListaContratos[0].IndicacaoContatoId;
+                this._indicacaoContatoId = ListaContratos[0].IndicacaoContatoId;
 
             if (MesFaturamentoBkColor == Color.White)
                 this._mesFaturamento = ListaContratos[0].MesFaturamento;

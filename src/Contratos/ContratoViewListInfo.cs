@@ -137,8 +137,7 @@ namespace FinanceiroLibrary.Contratos
 		/// <param name="filter">A condicao SQL WHERE</param>
 		public static int GetCount(string filter)
 		{
-			GetCountCommand command = DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter));
-			return command.Count;
+			return DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter)).Count;
 		}
 		#endregion
 
@@ -150,8 +149,7 @@ namespace FinanceiroLibrary.Contratos
 		/// <param name="filter">A condicao SQL WHERE</param>
 		public static Guid GetId(string filter)
 		{
-            GetIdCommand command = DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter));
-			return command.Id;
+			return DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter)).Id;
 		}
 
         /// <summary>
@@ -328,8 +326,7 @@ namespace FinanceiroLibrary.Contratos
                 {
                     while (dr.Read())
                     {
-                        ContratoViewChildInfo item = ContratoViewChildInfo.Get(dr);
-                        this.Add(item);
+                        this.Add(ContratoViewChildInfo.Get(dr));
                     }
                 }
             }
@@ -597,13 +594,13 @@ namespace FinanceiroLibrary.Contratos
 
                     using (OtmSqlCommand cm = cn.CreateCommand())
                     {
-                        string getCountQuery = "SELECT Id FROM dbo.Financeiro_Contratos_View";
+                        string getIdQuery = "SELECT Id FROM dbo.Financeiro_Contratos_View";
 
                         if (_filter != string.Empty)
-                            getCountQuery = getCountQuery + " WHERE " + _filter;
+                            getIdQuery = getIdQuery + " WHERE " + _filter;
 
                         cm.CommandType = CommandType.Text;
-                        cm.CommandText = getCountQuery;
+                        cm.CommandText = getIdQuery;
                         object result = cm.ExecuteScalar();
                         if (result != null)
                             _id = (Guid)result;

@@ -70,7 +70,7 @@ namespace FinanceiroLibrary.ContratosDadosFiscais
                 {
                     _codigoNaturezaOperacao = value;
 
-                    if (_codigoNaturezaOperacao != 2
+                    if (_codigoNaturezaOperacao != (int)Financeiro.CodigoNaturezaOperacaoEnum.TributacaoForaMunicipio
                         && _codigoNaturezaOperacao != 63
                         && _codigoNaturezaOperacao != 64
                         && _codigoNaturezaOperacao != 611
@@ -353,7 +353,7 @@ namespace FinanceiroLibrary.ContratosDadosFiscais
 
         private bool MunicipioServicoDataRule(object target, RuleArgs e)
         {
-            if (_codigoNaturezaOperacao == 2
+            if (_codigoNaturezaOperacao == (int)Financeiro.CodigoNaturezaOperacaoEnum.TributacaoForaMunicipio
                         || _codigoNaturezaOperacao == 63
                         || _codigoNaturezaOperacao == 64
                         || _codigoNaturezaOperacao == 611
@@ -371,7 +371,7 @@ namespace FinanceiroLibrary.ContratosDadosFiscais
 
         private bool UfServicoDataRule(object target, RuleArgs e)
         {
-            if (_codigoNaturezaOperacao == 2
+            if (_codigoNaturezaOperacao == (int)Financeiro.CodigoNaturezaOperacaoEnum.TributacaoForaMunicipio
                        || _codigoNaturezaOperacao == 63
                        || _codigoNaturezaOperacao == 64
                        || _codigoNaturezaOperacao == 611
@@ -389,7 +389,7 @@ namespace FinanceiroLibrary.ContratosDadosFiscais
 
         private bool MunicipioCodigoIBGEDataRule(object target, RuleArgs e)
         {
-            if (_codigoNaturezaOperacao == 2
+            if (_codigoNaturezaOperacao == (int)Financeiro.CodigoNaturezaOperacaoEnum.TributacaoForaMunicipio
                        || _codigoNaturezaOperacao == 63
                        || _codigoNaturezaOperacao == 64
                        || _codigoNaturezaOperacao == 611
@@ -407,7 +407,7 @@ namespace FinanceiroLibrary.ContratosDadosFiscais
 
         private bool AliquotaISSRetencaoDataRule(object target, RuleArgs e)
         {
-            if (_codigoNaturezaOperacao == 2
+            if (_codigoNaturezaOperacao == (int)Financeiro.CodigoNaturezaOperacaoEnum.TributacaoForaMunicipio
                        || _codigoNaturezaOperacao == 63
                        || _codigoNaturezaOperacao == 64
                        || _codigoNaturezaOperacao == 611
@@ -1029,17 +1029,17 @@ namespace FinanceiroLibrary.ContratosDadosFiscais
         private void ObterDadosDaUnidadeOrganizacional()
         {
             //Padrão para percorrer o objeto inteiro e verificar se existem valores, para situações onde a empresa setada não está completamente preenchida
-            FinanceiroLibrary.Contratos.Contrato objContratoCkeck;
-            if (FinanceiroLibrary.Contratos.Contrato.TryGet(_contratoId, out objContratoCkeck).Sucesso)
+            FinanceiroLibrary.Contratos.Contrato contrato;
+            if (FinanceiroLibrary.Contratos.Contrato.TryGet(_contratoId, out contrato).Sucesso)
             {
-                FiscalLibrary.UnidadesOrganizacionaisDadosFiscais.UnidadeOrganizacionalDadoFiscal objUOCkeck;
-                if (FiscalLibrary.UnidadesOrganizacionaisDadosFiscais.UnidadeOrganizacionalDadoFiscal.TryGet(objContratoCkeck.UnidadeOrganizacionalId, out objUOCkeck).Sucesso)
+                FiscalLibrary.UnidadesOrganizacionaisDadosFiscais.UnidadeOrganizacionalDadoFiscal dadoFiscalUnidade;
+                if (FiscalLibrary.UnidadesOrganizacionaisDadosFiscais.UnidadeOrganizacionalDadoFiscal.TryGet(contrato.UnidadeOrganizacionalId, out dadoFiscalUnidade).Sucesso)
                 {
                     if (this.IsNew)
                     {
-                        _cnaeId = objUOCkeck.CnaeId;
-                        _cnaeServicoId = objUOCkeck.CnaeServicoId;
-                        _codigoNaturezaOperacao = objUOCkeck.CodigoNaturezaOperacaoPrincipal;
+                        _cnaeId = dadoFiscalUnidade.CnaeId;
+                        _cnaeServicoId = dadoFiscalUnidade.CnaeServicoId;
+                        _codigoNaturezaOperacao = dadoFiscalUnidade.CodigoNaturezaOperacaoPrincipal;
 
                         // neste caso está sem essa propriedade pois pode interferir nas chamadas de validações posteriores
                         this.AttributesHaveChanged();

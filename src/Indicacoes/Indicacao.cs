@@ -649,8 +649,7 @@ namespace FinanceiroLibrary.Indicacoes
         }
         private bool EmailRule(object target, Csla.Validation.RuleArgs e)
         {
-            bool valido = Talberia.Validations.EmailValid(this._email);
-            if (!valido)
+            if (!Talberia.Validations.EmailValid(this._email))
             {
                 e.Description = "O email informado não é válido";
                 return false;

@@ -734,12 +734,12 @@ namespace FinanceiroLibrary.Medicoes
         {
             if(!string.IsNullOrEmpty(_lancamentoReferencia) && _lancamentoReferencia.Contains(@"Parcela"))
             {
-                List<Lancamento> lacamentos;
-                Lancamento.GetByMedicao(_id, out lacamentos, true);
+                List<Lancamento> lancamentos;
+                Lancamento.GetByMedicao(_id, out lancamentos, true);
                 bool existeParcelados = false;
-                if(lacamentos != null && lacamentos.Count > 1)
+                if(lancamentos != null && lancamentos.Count > 1)
                 {
-                    foreach(Lancamento lancamento in lacamentos)
+                    foreach(Lancamento lancamento in lancamentos)
                     {
                         if(lancamento.ContaControleTipo != Contas.ContaTipoEnum.Capital)
                         {

@@ -308,9 +308,9 @@ namespace FinanceiroLibrary.Medicoes
 
         private string DecimalParser(String valorString)
         {
-            decimal id;
-            if (Decimal.TryParse(valorString, NumberStyles.Any, CultureInfo.CurrentCulture, out id))
-                return id.ToString(CultureInfo.InvariantCulture);
+            decimal valor;
+            if (Decimal.TryParse(valorString, NumberStyles.Any, CultureInfo.CurrentCulture, out valor))
+                return valor.ToString(CultureInfo.InvariantCulture);
             else
                 return string.Empty;
         }

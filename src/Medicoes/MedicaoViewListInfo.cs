@@ -78,9 +78,7 @@ namespace FinanceiroLibrary.Medicoes
                 whereClause = " WHERE " + criteria.Filter;
             }
 
-            string sqlCommand = string.Empty;
-
-            sqlCommand = string.Format("SELECT * FROM dbo.Servicos_Medicoes_View WITH (NOLOCK) {0}", whereClause);
+            string sqlCommand = string.Format("SELECT * FROM dbo.Servicos_Medicoes_View WITH (NOLOCK) {0}", whereClause);
 
             if (!string.IsNullOrEmpty(criteria.Order))
             {

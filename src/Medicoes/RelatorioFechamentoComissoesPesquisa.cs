@@ -367,101 +367,101 @@ namespace FinanceiroLibrary.Medicoes
 		{
 			CultureInfo en = new CultureInfo("en-US");
 
-			StringBuilder f = new StringBuilder();
+			StringBuilder filter = new StringBuilder();
 
 			if (!string.IsNullOrEmpty(_unidadeOrganizacionalNome))
 			{
-				f.Append(string.Format("UnidadeOrganizacionalNome LIKE '{0}' AND ", FilterParser.Parse(_unidadeOrganizacionalNome)));
+				filter.Append(string.Format("UnidadeOrganizacionalNome LIKE '{0}' AND ", FilterParser.Parse(_unidadeOrganizacionalNome)));
 			}
 
 			if (!string.IsNullOrEmpty(_unidadeOrganizacionalCnpj))
 			{
-				f.Append(string.Format("UnidadeOrganizacionalCnpj LIKE '{0}' AND ", FilterParser.Parse(_unidadeOrganizacionalCnpj)));
+				filter.Append(string.Format("UnidadeOrganizacionalCnpj LIKE '{0}' AND ", FilterParser.Parse(_unidadeOrganizacionalCnpj)));
 			}
 
 			if (_unidadeOrganizacionalId != Guid.Empty)
 			{
-				f.Append(string.Format("UnidadeOrganizacionalId LIKE '{0}' AND ", FilterParser.Parse(_unidadeOrganizacionalId.ToString())));
+				filter.Append(string.Format("UnidadeOrganizacionalId LIKE '{0}' AND ", FilterParser.Parse(_unidadeOrganizacionalId.ToString())));
 			}
 
 			if (!string.IsNullOrEmpty(_servicoTipoNome))
 			{
-				f.Append(string.Format("ServicoTipoNome LIKE '{0}' AND ", FilterParser.Parse(_servicoTipoNome)));
+				filter.Append(string.Format("ServicoTipoNome LIKE '{0}' AND ", FilterParser.Parse(_servicoTipoNome)));
 			}
 
 			if (_servicoTipoId != Guid.Empty)
 			{
-				f.Append(string.Format("ServicoTipoId LIKE '{0}' AND ", FilterParser.Parse(_servicoTipoId.ToString())));
+				filter.Append(string.Format("ServicoTipoId LIKE '{0}' AND ", FilterParser.Parse(_servicoTipoId.ToString())));
 			}
 
 			if (!string.IsNullOrEmpty(_unidadesNome))
 			{
-				f.Append(string.Format("UnidadesNome LIKE '{0}' AND ", FilterParser.Parse(_unidadesNome)));
+				filter.Append(string.Format("UnidadesNome LIKE '{0}' AND ", FilterParser.Parse(_unidadesNome)));
 			}
 
 			if (!string.IsNullOrEmpty(_medicoesReferencia))
 			{
-				f.Append(string.Format("MedicoesReferencia LIKE '%{0}%' AND ", FilterParser.Parse(_medicoesReferencia)));
+				filter.Append(string.Format("MedicoesReferencia LIKE '%{0}%' AND ", FilterParser.Parse(_medicoesReferencia)));
 			}
 
 			if (!string.IsNullOrEmpty(_quantidadeTotal))
 			{
-				f.Append(string.Format("QuantidadeTotal LIKE '{0}' AND ", FilterParser.Parse(_quantidadeTotal)));
+				filter.Append(string.Format("QuantidadeTotal LIKE '{0}' AND ", FilterParser.Parse(_quantidadeTotal)));
 			}
 
 			if (!string.IsNullOrEmpty(_valorUnitario))
 			{
-				f.Append(string.Format("ValorUnitario LIKE '{0}' AND ", FilterParser.Parse(_valorUnitario)));
+				filter.Append(string.Format("ValorUnitario LIKE '{0}' AND ", FilterParser.Parse(_valorUnitario)));
 			}
 
 			if (!string.IsNullOrEmpty(_valorTotal))
 			{
-				f.Append(string.Format("ValorTotal LIKE '{0}' AND ", FilterParser.Parse(_valorTotal)));
+				filter.Append(string.Format("ValorTotal LIKE '{0}' AND ", FilterParser.Parse(_valorTotal)));
 			}
 
 			if (!string.IsNullOrEmpty(_comissaoValorUnitario))
 			{
-				f.Append(string.Format("ComissaoValorUnitario LIKE '{0}' AND ", FilterParser.Parse(_comissaoValorUnitario)));
+				filter.Append(string.Format("ComissaoValorUnitario LIKE '{0}' AND ", FilterParser.Parse(_comissaoValorUnitario)));
 			}
 
 			if (!string.IsNullOrEmpty(_comissaoValorTotal))
 			{
-				f.Append(string.Format("ComissaoValorTotal LIKE '{0}' AND ", FilterParser.Parse(_comissaoValorTotal)));
+				filter.Append(string.Format("ComissaoValorTotal LIKE '{0}' AND ", FilterParser.Parse(_comissaoValorTotal)));
 			}
 
 			if (!string.IsNullOrEmpty(_quantidade))
 			{
-				f.Append(string.Format("Quantidade LIKE '{0}' AND ", FilterParser.Parse(_quantidade)));
+				filter.Append(string.Format("Quantidade LIKE '{0}' AND ", FilterParser.Parse(_quantidade)));
 			}
 
 			if (!string.IsNullOrEmpty(_quantidadeDesconto))
 			{
-				f.Append(string.Format("QuantidadeDesconto LIKE '{0}' AND ", FilterParser.Parse(_quantidadeDesconto)));
+				filter.Append(string.Format("QuantidadeDesconto LIKE '{0}' AND ", FilterParser.Parse(_quantidadeDesconto)));
 			}
 
 			if (_usarCompetencia == true)
 			{
 				if (!string.IsNullOrEmpty(_competenciaDataInicial))
 				{
-					DateTime u = DateTime.MinValue;
+					DateTime competenciaDataInicial = DateTime.MinValue;
 
-					DateTime.TryParse(_competenciaDataInicial, out u);
+					DateTime.TryParse(_competenciaDataInicial, out competenciaDataInicial);
 
-					if (u != DateTime.MinValue)
+					if (competenciaDataInicial != DateTime.MinValue)
 					{
-						f.Append(string.Format("CompetenciaDataInicial >= '{0}' AND ", u.ToString("s")));
+						filter.Append(string.Format("CompetenciaDataInicial >= '{0}' AND ", competenciaDataInicial.ToString("s")));
 					}
 				}
 
 				if (!string.IsNullOrEmpty(_competenciaDataFinal))
 				{
-					DateTime u = DateTime.MinValue;
+					DateTime competenciaDataFinal = DateTime.MinValue;
 
-					DateTime.TryParse(_competenciaDataFinal, out u);
+					DateTime.TryParse(_competenciaDataFinal, out competenciaDataFinal);
 
-					if (u != DateTime.MinValue)
+					if (competenciaDataFinal != DateTime.MinValue)
 					{
-						f.Append(string.Format("CompetenciaDataFinal <= '{0}' AND ", u.ToString("s")));
+						filter.Append(string.Format("CompetenciaDataFinal <= '{0}' AND ", competenciaDataFinal.ToString("s")));
 					}
 				}
 			}
@@ -470,89 +470,89 @@ namespace FinanceiroLibrary.Medicoes
 			{
 				if (!string.IsNullOrEmpty(_lancamentoDataDe))
 				{
-					DateTime u = DateTime.MinValue;
+					DateTime lancamentoDataDe = DateTime.MinValue;
 
-					DateTime.TryParse(_lancamentoDataDe, out u);
+					DateTime.TryParse(_lancamentoDataDe, out lancamentoDataDe);
 
-					if (u != DateTime.MinValue)
+					if (lancamentoDataDe != DateTime.MinValue)
 					{
-						f.Append(string.Format("LancamentoDataHora >= '{0}' AND ", u.ToString("s")));
+						filter.Append(string.Format("LancamentoDataHora >= '{0}' AND ", lancamentoDataDe.ToString("s")));
 					}
 				}
 
 				if (!string.IsNullOrEmpty(_lancamentoDataAte))
 				{
-					DateTime u = DateTime.MinValue;
+					DateTime lancamentoDataAte = DateTime.MinValue;
 
-					DateTime.TryParse(_lancamentoDataAte, out u);
+					DateTime.TryParse(_lancamentoDataAte, out lancamentoDataAte);
 
-					if (u != DateTime.MinValue)
+					if (lancamentoDataAte != DateTime.MinValue)
 					{
-						f.Append(string.Format("LancamentoDataHora < '{0}' AND ", u.Date.AddDays(1).ToString("s")));
+						filter.Append(string.Format("LancamentoDataHora < '{0}' AND ", lancamentoDataAte.Date.AddDays(1).ToString("s")));
 					}
 				}
 			}
 
 			if (!string.IsNullOrEmpty(_medicaoSequencia))
 			{
-				f.Append(string.Format("MedicaoSequencia LIKE '{0}' AND ", FilterParser.Parse(_medicaoSequencia)));
+				filter.Append(string.Format("MedicaoSequencia LIKE '{0}' AND ", FilterParser.Parse(_medicaoSequencia)));
 			}
 
 			if (!string.IsNullOrEmpty(_indicacaoNome))
 			{
-				f.Append(string.Format("IndicacaoNomeRazaoSocial LIKE '{0}' AND ", FilterParser.Parse(_indicacaoNome)));
+				filter.Append(string.Format("IndicacaoNomeRazaoSocial LIKE '{0}' AND ", FilterParser.Parse(_indicacaoNome)));
 			}
 
 			if (!string.IsNullOrEmpty(_indicacaoCpfCnpj))
 			{
-				f.Append(string.Format("IndicacaoCpfCnpj LIKE '{0}' AND ", FilterParser.Parse(_indicacaoCpfCnpj)));
+				filter.Append(string.Format("IndicacaoCpfCnpj LIKE '{0}' AND ", FilterParser.Parse(_indicacaoCpfCnpj)));
 			}
 
 			if (!string.IsNullOrEmpty(_clienteCpfCnpj))
 			{
-				f.Append(string.Format("ClienteCpfCnpj LIKE '{0}%' AND ", FilterParser.Parse(_clienteCpfCnpj)));
+				filter.Append(string.Format("ClienteCpfCnpj LIKE '{0}%' AND ", FilterParser.Parse(_clienteCpfCnpj)));
 			}
 
 			if (!string.IsNullOrEmpty(_statusMedicao))
 			{
-				f.Append(string.Format("StatusMedicao LIKE '{0}' AND ", FilterParser.Parse(_statusMedicao)));
+				filter.Append(string.Format("StatusMedicao LIKE '{0}' AND ", FilterParser.Parse(_statusMedicao)));
 			}
 
 			if (_contaTipo != ContaTipoEnum.ND)
 			{
-				f.Append(string.Format("ContaTipo LIKE '{0}' AND ", FilterParser.Parse(ContaTipoListValue.GetSigla(_contaTipo))));
+				filter.Append(string.Format("ContaTipo LIKE '{0}' AND ", FilterParser.Parse(ContaTipoListValue.GetSigla(_contaTipo))));
 			}
 
 			if (!string.IsNullOrEmpty(_genericFilter))
 			{
-				string x = GenericFilter;
+				string genericFilter = GenericFilter;
 
-				f.Append("(");
+				filter.Append("(");
 
-				f.Append(TalberiaCsla.FilterParser.Format("IndicacaoNomeRazaoSocial LIKE '%{0}%' OR ", x));
+				filter.Append(TalberiaCsla.FilterParser.Format("IndicacaoNomeRazaoSocial LIKE '%{0}%' OR ", genericFilter));
 
-				f.Append(TalberiaCsla.FilterParser.Format("UnidadeOrganizacionalNome LIKE '%{0}%' OR ", x));
+				filter.Append(TalberiaCsla.FilterParser.Format("UnidadeOrganizacionalNome LIKE '%{0}%' OR ", genericFilter));
 
-				f.Append(TalberiaCsla.FilterParser.Format("MedicoesReferencia LIKE '%{0}%' OR ", x));
+				filter.Append(TalberiaCsla.FilterParser.Format("MedicoesReferencia LIKE '%{0}%' OR ", genericFilter));
 
-				f.Append(TalberiaCsla.FilterParser.Format("ContaNome LIKE '%{0}%' OR ", x));
+				filter.Append(TalberiaCsla.FilterParser.Format("ContaNome LIKE '%{0}%' OR ", genericFilter));
 
-				f.Append(")");
+				filter.Append(")");
 			}
 
-			string appendix = f.ToString();
+			string result = filter.ToString();
 
-			if (appendix != string.Empty && appendix.Substring((appendix.Length - 5), 5) == " AND ")
+			if (result != string.Empty && result.Substring((result.Length - 5), 5) == " AND ")
 			{
-				appendix = appendix.Remove((appendix.Length - 5), 5);
+				result = result.Remove((result.Length - 5), 5);
 			}
 
-			if (appendix != string.Empty && appendix.Substring((appendix.Length - 5), 5) == " OR )")
+			if (result != string.Empty && result.Substring((result.Length - 5), 5) == " OR )")
 			{
-				appendix = appendix.Remove((appendix.Length - 5), 4);
+				result = result.Remove((result.Length - 5), 4);
 			}
 
-			_filter = appendix;
+			_filter = result;
 
 			return _filter;
 		}

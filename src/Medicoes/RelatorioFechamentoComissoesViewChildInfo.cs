@@ -516,9 +516,7 @@ namespace FinanceiroLibrary.Medicoes
 
 		internal static RelatorioFechamentoComissoesViewChildInfo Get(SafeDataReader dr)
 		{
-			RelatorioFechamentoComissoesViewChildInfo obj = new RelatorioFechamentoComissoesViewChildInfo(dr);
-
-			return obj;
+			return new RelatorioFechamentoComissoesViewChildInfo(dr);
 		}
 		#endregion
 
@@ -611,25 +609,25 @@ namespace FinanceiroLibrary.Medicoes
 
 			var numParcela = _lancamentoParcela.Split('/');
 
-			var parcaT = int.TryParse(numParcela[1], out var auxTotalParcela);
+			var totalParcelasValido = int.TryParse(numParcela[1], out var auxTotalParcela);
 
-			if( (numParcela[0] != numParcela[1]) || !parcaT )
+			if( (numParcela[0] != numParcela[1]) || !totalParcelasValido )
 			{
 				_comissaoValorCalculado = decimal.Round(_comissaoValorTotal * (_lancamentoValor / _valorTotalRecebimentos), 2);
 			}
 			else
 			{ //Ultima parcela da comissão
-				var dolarAsText = this._medicaoLancamentoValorList.Split(';')[0].Contains(",");
+				var valoresComVirgulaDecimal = this._medicaoLancamentoValorList.Split(';')[0].Contains(",");
 					
-				var cultureInfo = dolarAsText ? new CultureInfo("pt-BR") : new CultureInfo("en-US");
+				var cultureInfo = valoresComVirgulaDecimal ? new CultureInfo("pt-BR") : new CultureInfo("en-US");
 
-				var comissaoPorcentagem = this._medicaoLancamentoValorList.
+				var comissaoParcelasAnteriores = this._medicaoLancamentoValorList.
 					Split(';')
 					.Take(auxTotalParcela - 1)
 					.Select(x => decimal.Parse(x, cultureInfo))
 					.Sum(x => decimal.Round(_comissaoValorTotal * x/_valorTotalRecebimentos, 2));
 					
-				_comissaoValorCalculado = _comissaoValorTotal - comissaoPorcentagem;
+				_comissaoValorCalculado = _comissaoValorTotal - comissaoParcelasAnteriores;
 			}
 
 			#endregion

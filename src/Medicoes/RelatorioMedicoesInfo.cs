@@ -96,12 +96,12 @@ namespace FinanceiroLibrary.Medicoes
             {
                 if (LancamentoReferencia.Contains("Parcela"))
                 {
-                    List<Lancamento> lancamento;
-                    Lancamento.GetByMedicao(MedicaoId, out lancamento, true);
+                    List<Lancamento> lancamentos;
+                    Lancamento.GetByMedicao(MedicaoId, out lancamentos, true);
                     bool IsMedicaoPagaParcelada = false;
-                    if (lancamento != null && lancamento.Count > 1)
+                    if (lancamentos != null && lancamentos.Count > 1)
                     {
-                        foreach (var itemLancamento in lancamento)
+                        foreach (var itemLancamento in lancamentos)
                         {
                             if (itemLancamento.ContaControleTipo != ContaTipoEnum.Capital)
                             {

@@ -54,8 +54,7 @@ namespace FinanceiroLibrary.Medicoes
 
         public static RelatorioMedicoesPesquisa New()
         {
-            RelatorioMedicoesPesquisa obj = new RelatorioMedicoesPesquisa();
-            return obj;
+            return new RelatorioMedicoesPesquisa();
         }
         #endregion
 

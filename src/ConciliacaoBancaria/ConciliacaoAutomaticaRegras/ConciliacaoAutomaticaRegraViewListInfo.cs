@@ -127,10 +127,10 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
 
         private void ExecuteFetch(CoreLibrary.OtmSqlConnection cn, FilterCriteria criteria)
         {
-            var resultRow = string.Empty;
+            var whereClause = string.Empty;
             if (criteria.Filter != string.Empty)
             {
-                resultRow = " WHERE " + criteria.Filter;
+                whereClause = " WHERE " + criteria.Filter;
             }
 
             var resultSort = string.Empty;
@@ -143,13 +143,13 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoAutomaticaRegras
 			if(criteria.RowEnd > 0)
 			{
                 if (criteria.RowStart == 1)
-                    cmdText = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, resultRow, resultSort);
+                    cmdText = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, whereClause, resultSort);
                 else
-                    cmdText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", resultSort != string.Empty ? resultSort : " ORDER BY Id", resultRow, criteria.RowStart, criteria.RowEnd);
+                    cmdText = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", resultSort != string.Empty ? resultSort : " ORDER BY Id", whereClause, criteria.RowStart, criteria.RowEnd);
             }
             else
             {
-                cmdText = string.Format("SELECT * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {0}{1}", resultRow, resultSort);
+                cmdText = string.Format("SELECT * FROM dbo.Financeiro_ConciliacaoAutomaticaRegras_View WITH (NOLOCK) {0}{1}", whereClause, resultSort);
             }            
 
             using (CoreLibrary.OtmSqlCommand cmd = cn.CreateCommand())

@@ -71,7 +71,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
                     }
                     using (OtmSqlCommand cm = cn.CreateCommand())
                     {
-                        string tempString = Convert.ToString("SELECT count(*) FROM dbo.Financeiro_ConciliacaoCondicoesAgrupamento_View WITH (NOLOCK)");
+                        string tempString = "SELECT count(*) FROM dbo.Financeiro_ConciliacaoCondicoesAgrupamento_View WITH (NOLOCK)";
 
                         if (this._filter != string.Empty)
                         {
@@ -117,7 +117,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
                     }
                     using (OtmSqlCommand cm = cn.CreateCommand())
                     {
-                        string tempString = Convert.ToString("SELECT Id FROM dbo.Financeiro_ConciliacaoCondicoesAgrupamento_View WITH (NOLOCK)");
+                        string tempString = "SELECT Id FROM dbo.Financeiro_ConciliacaoCondicoesAgrupamento_View WITH (NOLOCK)";
 
                         if (this._filter != string.Empty)
                         {
@@ -315,7 +315,7 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
 
         public static TalberiaCoreSF.Mensagem TryGet(string filter, out ConciliacaoCondicaoAgrupamentoViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem ex = new TalberiaCoreSF.Mensagem();
+            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
 
             businessObject = null;
 
@@ -325,16 +325,16 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
             }
             catch (Exception exc)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref ex);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref mensagem);
             }
 
-            return ex;
+            return mensagem;
         }
 
 
         public static TalberiaCoreSF.Mensagem TryGet(string filter, string sortOrder, out ConciliacaoCondicaoAgrupamentoViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem ex = new TalberiaCoreSF.Mensagem();
+            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
 
             businessObject = null;
 
@@ -344,16 +344,16 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
             }
             catch (Exception exc)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref ex);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref mensagem);
             }
 
-            return ex;
+            return mensagem;
         }
 
 
         public static TalberiaCoreSF.Mensagem TryGet(string filter, string sortOrder, int rowStart, int rowEnd, out ConciliacaoCondicaoAgrupamentoViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem ex = new TalberiaCoreSF.Mensagem();
+            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
 
             businessObject = null;
 
@@ -363,16 +363,16 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
             }
             catch (Exception exc)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref ex);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref mensagem);
             }
 
-            return ex;
+            return mensagem;
         }
 
 
         public static TalberiaCoreSF.Mensagem TryGetById(Guid id, out ConciliacaoCondicaoAgrupamentoViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem ex = new TalberiaCoreSF.Mensagem();
+            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
 
             businessObject = null;
 
@@ -382,16 +382,16 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
             }
             catch (Exception exc)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref ex);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref mensagem);
             }
 
-            return ex;
+            return mensagem;
         }
 
 
         public static TalberiaCoreSF.Mensagem TryGetCount(string filter, out int count)
         {
-            TalberiaCoreSF.Mensagem ex = new TalberiaCoreSF.Mensagem();
+            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
 
             count = 0;
 
@@ -401,15 +401,15 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
             }
             catch (Exception exc)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref ex);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref mensagem);
             }
 
-            return ex;
+            return mensagem;
         }
 
         public static TalberiaCoreSF.Mensagem TryGetAtivosByGrupoGerencial(Guid grupoGerencialId, out ConciliacaoCondicaoAgrupamentoViewListInfo businessObject)
         {
-            TalberiaCoreSF.Mensagem ex = new TalberiaCoreSF.Mensagem();
+            TalberiaCoreSF.Mensagem mensagem = new TalberiaCoreSF.Mensagem();
 
             businessObject = null;
 
@@ -419,10 +419,10 @@ namespace FinanceiroLibrary.ConciliacaoBancaria.ConciliacaoCondicoesAgrupamentos
             }
             catch (Exception exc)
             {
-                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref ex);
+                TalberiaCoreSF.ExceptionHandlerBlock.CatchGetBlock(exc, ref mensagem);
             }
 
-            return ex;
+            return mensagem;
         }
 
         #endregion
