@@ -115,9 +115,9 @@ namespace FinanceiroLibrary.Core
             EnviarEmailSistema(string.Empty, assunto, mensagem, versaoAplicacao, nomeAplicacao);
         }
 
-        private static string ProcessarFormulas(string msgAssuntoBuilder)
+        private static string ProcessarFormulas(string msgAssuntoHtml)
         {            
-            string msgAssunto = HttpUtility.HtmlDecode(msgAssuntoBuilder);
+            string msgAssunto = HttpUtility.HtmlDecode(msgAssuntoHtml);
 
             string padraoSE = "\\[SE([0-9a-zA-ZÀ-ú \\r\\n\\b{}\"/.,;:\\+\\-\\*/()|<>=!&%@#$]*)\\]";
 

@@ -157,14 +157,12 @@ namespace FinanceiroLibrary.Email
 
         public static System.Guid GetId(string filter)
         {
-            GetIdCommand command = DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter));
-            return command.Id;
+            return DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter)).Id;
         }
 
         public static int GetCount(string filter)
         {
-            GetCountCommand command = DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter));
-            return command.Count;
+            return DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter)).Count;
         }
 
         public static MensagemViewListInfo GetByGrupoGerencial(Guid grupoGerencialId)

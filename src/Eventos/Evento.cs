@@ -389,8 +389,7 @@ namespace FinanceiroLibrary.Eventos
 		/// <returns>O registro, caso não exista registro nenhum será nulo.</returns>
 		public static Evento Get(Guid id)
 		{
-			Criteria criteria = new Criteria(id);
-			return DataPortal.Fetch<Evento>(criteria);
+			return DataPortal.Fetch<Evento>(new Criteria(id));
 		}
 
 		/// <summary>
@@ -838,7 +837,7 @@ namespace FinanceiroLibrary.Eventos
 					return objRetorno;
 				}
 				businessObject.ApplyEdit();
-				businessObject = (Evento)businessObject.Save();
+				businessObject = businessObject.Save();
 			}
 			catch (Exception ex) //captura todas as exceções
 			{

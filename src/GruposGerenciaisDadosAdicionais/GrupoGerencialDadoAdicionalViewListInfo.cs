@@ -207,27 +207,27 @@ namespace FinanceiroLibrary.GruposGerenciaisDadosAdicionais
 
         private void ExecuteFetch(OtmSqlConnection cn, FilterCriteria criteria)
         {
-            string signalFilter = string.Empty;
-            if (criteria.Filter != string.Empty) { signalFilter = " WHERE " + criteria.Filter; }
+            string whereClause = string.Empty;
+            if (criteria.Filter != string.Empty) { whereClause = " WHERE " + criteria.Filter; }
 
-            string signalSort = string.Empty;
-            if (criteria.SortOrder != string.Empty) { signalSort = " ORDER BY " + criteria.SortOrder; }
+            string orderClause = string.Empty;
+            if (criteria.SortOrder != string.Empty) { orderClause = " ORDER BY " + criteria.SortOrder; }
 
             string sql = string.Empty;
             if (criteria.RowEnd > 0)
             {
                 if (criteria.RowStart == 1)
                 {
-                    sql = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, signalFilter, signalSort);
+                    sql = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, whereClause, orderClause);
                 }
                 else
                 {
-                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", signalSort != string.Empty ? signalSort : " ORDER BY Id", signalFilter, criteria.RowStart, criteria.RowEnd);
+                    sql = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderClause != string.Empty ? orderClause : " ORDER BY Id", whereClause, criteria.RowStart, criteria.RowEnd);
                 }
             }
             else
             {
-                sql = string.Format("SELECT * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {0}{1}", signalFilter, signalSort);
+                sql = string.Format("SELECT * FROM dbo.Financeiro_GruposGerenciaisDadosAdicionais_View WITH (NOLOCK) {0}{1}", whereClause, orderClause);
             }
 
             using (OtmSqlCommand cm = cn.CreateCommand())

@@ -85,10 +85,7 @@ namespace FinanceiroLibrary.OrdensServicos
 		/// <returns>Id do objeto</returns>
 		public static Guid GetId(string filter)
 		{
-			GetIdCommand rt =
-				Csla.DataPortal.Execute<GetIdCommand>(
-					new GetIdCommand(filter));
-			return rt.Id;
+			return Csla.DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter)).Id;
 		}
 
 
@@ -99,10 +96,7 @@ namespace FinanceiroLibrary.OrdensServicos
 		/// <returns>Quantidade de registros encontrados com base no filtro passado.</returns>
 		public static int GetCount(string filter)
 		{
-			GetCountCommand rt =
-				Csla.DataPortal.Execute<GetCountCommand>(
-					new GetCountCommand(filter));
-			return rt.Count;
+			return Csla.DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter)).Count;
 		}
 		#endregion
 
@@ -441,14 +435,14 @@ namespace FinanceiroLibrary.OrdensServicos
 
 					using (CoreLibrary.OtmSqlCommand cm = cn.CreateCommand())
 					{
-						string filter = "SELECT count(*) FROM dbo.Principal_OrdensServicos_View WITH (NOLOCK)";
+						string sql = "SELECT count(*) FROM dbo.Principal_OrdensServicos_View WITH (NOLOCK)";
 						if (_filter != string.Empty)
 						{
-							filter += " WHERE " + _filter;
+							sql += " WHERE " + _filter;
 						}
 
 						cm.CommandType = System.Data.CommandType.Text;
-						cm.CommandText = filter;
+						cm.CommandText = sql;
 
 						object o = cm.ExecuteScalar();
 
@@ -496,14 +490,14 @@ namespace FinanceiroLibrary.OrdensServicos
 
 					using (CoreLibrary.OtmSqlCommand cm = cn.CreateCommand())
 					{
-						string filter = "SELECT Id FROM dbo.Principal_OrdensServicos_View WITH (NOLOCK)";
+						string sql = "SELECT Id FROM dbo.Principal_OrdensServicos_View WITH (NOLOCK)";
 						if (_filter != string.Empty)
 						{
-							filter += " WHERE " + _filter;
+							sql += " WHERE " + _filter;
 						}
 
 						cm.CommandType = System.Data.CommandType.Text;
-						cm.CommandText = filter;
+						cm.CommandText = sql;
 
 						object o = cm.ExecuteScalar();
 

@@ -920,14 +920,14 @@ namespace FinanceiroLibrary.Parametros
             OtimizaCoreSF.Mensagem retorno = new OtimizaCoreSF.Mensagem();
             businessObject = null;
 
-            ParametroViewListInfo lisInfo;
-            retorno = ParametroViewListInfo.TryGetByGrupoGerencialId(grupoGerencialId, out lisInfo);
+            ParametroViewListInfo listInfo;
+            retorno = ParametroViewListInfo.TryGetByGrupoGerencialId(grupoGerencialId, out listInfo);
 
-            if (retorno.Sucesso && lisInfo.Count > 0)
+            if (retorno.Sucesso && listInfo.Count > 0)
             {
                 try
                 {
-                    businessObject = Get(lisInfo[0].Id);
+                    businessObject = Get(listInfo[0].Id);
                 }
                 catch (Exception ex)
                 {

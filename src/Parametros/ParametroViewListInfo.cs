@@ -55,23 +55,17 @@ namespace FinanceiroLibrary.Parametros
 
     public static ParametroViewListInfo GetById(Guid id)
     {
-      ParametroViewListInfo result;
-
-      result = Get(FilterParser.Format("Id = '{0}'", id.ToString()));
-
-      return result;
+      return Get(FilterParser.Format("Id = '{0}'", id.ToString()));
     }
 
     public static Guid GetId(string filter)
     {
-      GetIdCommand cmd = DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter));
-      return cmd.Id;
+      return DataPortal.Execute<GetIdCommand>(new GetIdCommand(filter)).Id;
     }
 
     public static int GetCount(string filter)
     {
-      GetCountCommand cmd = DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter));
-      return cmd.Count;
+      return DataPortal.Execute<GetCountCommand>(new GetCountCommand(filter)).Count;
     }
 
     public SortedBindingList<ParametroViewChildInfo> GetSortedList()
@@ -229,13 +223,13 @@ namespace FinanceiroLibrary.Parametros
 
           using (OtmSqlCommand cm = cn.CreateCommand())
           {
-            string filter = "SELECT count(*) FROM dbo.Financeiro_Parametros_View WITH (NOLOCK)";
+            string sql = "SELECT count(*) FROM dbo.Financeiro_Parametros_View WITH (NOLOCK)";
 
             if (_filter != string.Empty)
-              filter += " WHERE " + _filter;
+              sql += " WHERE " + _filter;
 
             cm.CommandType = CommandType.Text;
-            cm.CommandText = filter;
+            cm.CommandText = sql;
             object count = cm.ExecuteScalar();
             if (count != null)
             {
@@ -277,13 +271,13 @@ namespace FinanceiroLibrary.Parametros
 
           using (OtmSqlCommand cm = cn.CreateCommand())
           {
-            string filter = "SELECT Id FROM dbo.Financeiro_Parametros_View WITH (NOLOCK)";
+            string sql = "SELECT Id FROM dbo.Financeiro_Parametros_View WITH (NOLOCK)";
 
             if (_filter != string.Empty)
-              filter += " WHERE " + _filter;
+              sql += " WHERE " + _filter;
 
             cm.CommandType = CommandType.Text;
-            cm.CommandText = filter;
+            cm.CommandText = sql;
             object id = cm.ExecuteScalar();
             if (id != null)
             {

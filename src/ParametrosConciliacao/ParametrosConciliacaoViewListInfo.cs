@@ -40,8 +40,7 @@ namespace FinanceiroLibrary.ParametrosConciliacao
 
         public static ParametrosConciliacaoViewListInfo Get(string filter, string sortOrder, int rowStart, int rowEnd)
         {
-            FilterCriteria criteria = new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true);
-            return DataPortal.Fetch<ParametrosConciliacaoViewListInfo>(criteria);
+            return DataPortal.Fetch<ParametrosConciliacaoViewListInfo>(new FilterCriteria(filter, FilterParser.Parse(sortOrder), rowStart, rowEnd, true));
         }
 
         public static ParametrosConciliacaoViewListInfo GetById(Guid id)

@@ -242,11 +242,9 @@ namespace FinanceiroLibrary.ParametrosData
             parametroData.PesquisaAvancadaLancamentoVencimentoInicial = 15;
             parametroData.PesquisaAvancadaLancamentoVencimentoFinal = 15;
             parametroData.MovimentacaoContaInicial = 7;
-            parametroData.MovimentacaoContaInicial = 7;
             parametroData.ListagemDeBoletoVencimentoInicial = 7;
             parametroData.ListagemDeArquivoBoletoInicial = 30;
             parametroData.ListagemDeNfseGeracaoRpsInicial = 5;
-            parametroData.ListagemDeLotesRpsInicial = 7;
             parametroData.ListagemDeLotesRpsInicial = 7;
             return parametroData;
         }

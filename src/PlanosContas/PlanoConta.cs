@@ -895,9 +895,7 @@ namespace FinanceiroLibrary.PlanosContas
             if (string.IsNullOrEmpty(texto))
                 return string.Empty;
 
-            texto = texto.PadLeft(texto.Length + nivel * 4, ' ');
-
-            return texto;
+            return texto.PadLeft(texto.Length + nivel * 4, ' ');
         }
         #endregion
 

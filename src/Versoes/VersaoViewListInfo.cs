@@ -30,8 +30,7 @@ namespace FinanceiroLibrary.Versoes
 
         public static VersaoViewListInfo Get(string filter, string sortOrder, int rowStart, int rowEnd)
         {
-            FilterCriteria criteria = new FilterCriteria(filter, OtimizaCsla.FilterParser.Parse(sortOrder), rowStart, rowEnd, true);
-            return DataPortal.Fetch<VersaoViewListInfo>(criteria);
+            return DataPortal.Fetch<VersaoViewListInfo>(new FilterCriteria(filter, OtimizaCsla.FilterParser.Parse(sortOrder), rowStart, rowEnd, true));
         }
 
         public static VersaoViewListInfo GetById(Guid id)
@@ -204,9 +203,9 @@ namespace FinanceiroLibrary.Versoes
 
         private void ExecuteFetch(CoreLibrary.OtmSqlConnection cn, FilterCriteria criteria)
         {
-            string sqlCommand = string.Empty;
+            string whereClause = string.Empty;
             if (criteria.Filter != string.Empty)
-                sqlCommand = " WHERE " + criteria.Filter;
+                whereClause = " WHERE " + criteria.Filter;
             string orderBy = string.Empty;
             if (criteria.SortOrder != string.Empty)
                 orderBy = " ORDER BY " + criteria.SortOrder;
@@ -215,13 +214,13 @@ namespace FinanceiroLibrary.Versoes
             if (criteria.RowEnd > 0)
             {
                 if (criteria.RowStart == 1)
-                    query = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, sqlCommand, orderBy);
+                    query = string.Format("SELECT TOP {0} * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {1}{2}", criteria.RowEnd, whereClause, orderBy);
                 else
-                    query = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderBy != string.Empty ? orderBy : " ORDER BY (SELECT NULL)", sqlCommand, criteria.RowStart, criteria.RowEnd);
+                    query = string.Format("SELECT TOP {3} * FROM (SELECT ROW_NUMBER() OVER ({0}) AS Row, * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {1}) as Result WHERE Row >= {2} AND Row <= {3} ORDER BY Row", orderBy != string.Empty ? orderBy : " ORDER BY (SELECT NULL)", whereClause, criteria.RowStart, criteria.RowEnd);
             }
             else
             {
-                query = string.Format("SELECT * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {0}{1}", sqlCommand, orderBy);
+                query = string.Format("SELECT * FROM dbo.Financeiro_Versoes_View WITH (NOLOCK) {0}{1}", whereClause, orderBy);
             }
 
             using (CoreLibrary.OtmSqlCommand cmd = cn.CreateCommand())

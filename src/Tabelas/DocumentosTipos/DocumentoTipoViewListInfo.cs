@@ -490,8 +490,7 @@ namespace FinanceiroLibrary.Tabelas.DocumentosTipos
 
 		public static DocumentoTipoViewListInfo GetByFiltroDeEmissaoBoleto(Guid grupoGerencialId)
 		{
-			string filtro = string.Format( "GrupoGerencialId='{0}' AND Ativo=1 AND EmitirBoleto=1", grupoGerencialId );
-			return Get( filtro );
+			return Get(string.Format("GrupoGerencialId='{0}' AND Ativo=1 AND EmitirBoleto=1", grupoGerencialId));
 		}
 
 		#endregion
