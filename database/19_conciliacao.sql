@@ -90,11 +90,13 @@ END //
 CREATE PROCEDURE Financeiro_ConciliacaoAutomaticaRegras_Add(IN Id CHAR(36), IN GrupoGerencialId CHAR(36), IN Ativo TINYINT(1),
     IN Nome VARCHAR(255), IN CondicaoExtrato VARCHAR(2000), IN CondicaoLancamento VARCHAR(2000), IN AgruparLancamentos TINYINT(1))
 BEGIN
+    DECLARE NovaOrdem INT;
     CALL Financeiro_ConciliacaoAutomaticaRegras_Verificar(GrupoGerencialId);
+    -- a plain read, then a plain insert: an INSERT ... SELECT locks the index gap and deadlocks with another group's insert
+    SELECT COALESCE(MAX(r.Ordem), 0) + 1 INTO NovaOrdem FROM Financeiro_ConciliacaoAutomaticaRegras r WHERE r.GrupoGerencialId = GrupoGerencialId;
     INSERT INTO Financeiro_ConciliacaoAutomaticaRegras (Id, GrupoGerencialId, Ativo, Nome, CondicaoExtrato, CondicaoLancamento,
         AgruparLancamentos, Ordem)
-    SELECT Id, GrupoGerencialId, Ativo, Nome, CondicaoExtrato, CondicaoLancamento, AgruparLancamentos, COALESCE(MAX(r.Ordem), 0) + 1
-    FROM Financeiro_ConciliacaoAutomaticaRegras r WHERE r.GrupoGerencialId = GrupoGerencialId;
+    VALUES (Id, GrupoGerencialId, Ativo, Nome, CondicaoExtrato, CondicaoLancamento, AgruparLancamentos, NovaOrdem);
 END //
 
 CREATE PROCEDURE Financeiro_ConciliacaoAutomaticaRegras_Update(IN Id CHAR(36), IN GrupoGerencialId CHAR(36), IN Ativo TINYINT(1),
