@@ -10,6 +10,11 @@ using Xunit;
 
 namespace FinanceiroLibrary.Tests
 {
+    /// <summary>The access check times its connections: it runs alone, so that the other tests' load does not delay them.</summary>
+    [CollectionDefinition("Acessos", DisableParallelization = true)]
+    public class AcessosSozinhos { }
+
+    [Collection("Acessos")]
     public class AcessoTests : Banco
     {
         [Fact]
