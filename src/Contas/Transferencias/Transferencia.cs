@@ -875,14 +875,6 @@ namespace FinanceiroLibrary.Contas.Transferencias
       child.FetchObject(dr); 
       using (OtmSqlConnection cn = new OtmSqlConnection(CoreDatabase.PrincipalConnections))
       {
-        try
-        {
-          cn.Open();
-        }
-        catch (Exception ex)
-        {
-          throw new DatabaseConnectionException(cn.SqlConnection, ex);
-        }
         child._databaseConnection = cn.ConnectionString;                        // DEFINE CONEXÃO ATUAL
       }
       child.FetchChildren(dr);
