@@ -127,6 +127,11 @@ namespace FinanceiroLibrary.Tests
             Assert.Contains("Já existe uma transferência com este nome", Transferencia.TrySave(ref repetida).Descricao);
             var inativa = NovaTransferencia(unidade, ContaTests.Salva(Unico("Inativa "), ContaTipoEnum.Capital, unidade.Item2, false).Id, para, "Inativa", false);
             Assert.Equal(Mensagens.MensagemAlerta.TransferenciaContaDesativada, inativa.Transferir(10m, DateTime.Today, unidade.Item1).Descricao);
+            // A credit that fails leaves no debit behind.
+            var semCentro = NovaTransferencia(unidade, de, para, "Centro removido", false);
+            semCentro.CentroCustoParaId = Guid.NewGuid();
+            Assert.ThrowsAny<Exception>(() => semCentro.Transferir(10m, DateTime.Today, unidade.Item1));
+            Assert.Equal(-50m, Conta.ObterSaldo(de, DateTime.MaxValue));
 
             var saida = ContaTests.Salva(Unico("Saída "), ContaTipoEnum.Capital, unidade.Item2).Id;
             var entrada = ContaTests.Salva(Unico("Entrada "), ContaTipoEnum.Capital, unidade.Item2).Id;

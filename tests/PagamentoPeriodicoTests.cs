@@ -64,8 +64,12 @@ namespace FinanceiroLibrary.Tests
             Assert.True(PagamentoPeriodico.TrySave(ref lido).Sucesso);
             Assert.Equal("Reajuste", PagamentoPeriodico.Get(pagamento.Id).Observacoes);
 
+            var item = PagamentoPeriodicoViewListInfo.Get(string.Format("Id = '{0}'", pagamento.Id), "").Single();
             Assert.True(PagamentoPeriodico.TryDelete(pagamento.Id, true).Sucesso);
             Assert.False(PagamentoPeriodico.TryGet(pagamento.Id, out lido).Sucesso);
+            // Launched from a list read before the deletion: the model can't be marked, so no debit is kept.
+            Assert.False(PagamentoPeriodico.LancarPagamentoPeriodicoParaLancamentos(new DateTime(2026, 3, 1), item).Sucesso);
+            Assert.Empty(LancamentoViewListInfo.Get(string.Format("ContaControleId = '{0}'", conta.Id), true));
         }
 
         [Fact]

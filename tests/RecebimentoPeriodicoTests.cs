@@ -42,8 +42,12 @@ namespace FinanceiroLibrary.Tests
             Assert.True(RecebimentoPeriodico.TrySave(ref lido).Sucesso);
             Assert.Equal(30, RecebimentoPeriodico.Get(recebimento.Id).VencimentoDia);
 
+            var item = RecebimentoPeriodicoViewListInfo.Get(string.Format("Id = '{0}'", recebimento.Id), "").Single();
             Assert.True(RecebimentoPeriodico.TryDelete(recebimento.Id).Sucesso);
             Assert.False(RecebimentoPeriodico.TryGet(recebimento.Id, out lido).Sucesso);
+            // Launched from a list read before the deletion: the model can't be marked, so no credit is kept.
+            Assert.False(RecebimentoPeriodico.LancarParaRecebimento(2026, 3, item).Sucesso);
+            Assert.Empty(LancamentoViewListInfo.Get(string.Format("ContaControleId = '{0}'", conta.Id), true));
         }
 
         [Theory]

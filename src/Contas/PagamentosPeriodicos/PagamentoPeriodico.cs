@@ -1037,18 +1037,23 @@ namespace FinanceiroLibrary.Contas.PagamentosPeriodicos
                 lancamentoPagto.Data = new DateTime(vencimentoData.Year, item.VencimentoMes, Math.Min(item.VencimentoDia, DateTime.DaysInMonth(vencimentoData.Year, item.VencimentoMes)));
             }
 
-            var msg = FinanceiroLibrary.Lancamentos.Lancamento.TrySave(ref lancamentoPagto);
-            if (!msg.Sucesso)
+            using (var transacao = new System.Transactions.TransactionScope())
             {
+                var msg = FinanceiroLibrary.Lancamentos.Lancamento.TrySave(ref lancamentoPagto);
+                if (!msg.Sucesso)
+                {
+                    return msg;
+                }
+
+                // atualizar Pagamento Periodico
+                var businessObject = PagamentoPeriodico.Get(item.Id);
+                businessObject.UltimoLancamento = DateTime.Now;                        
+                msg = PagamentoPeriodico.TrySave(ref businessObject);
+                if (msg.Sucesso)
+                    transacao.Complete();
+
                 return msg;
             }
-
-            // atualizar Pagamento Periodico
-            var businessObject = PagamentoPeriodico.Get(item.Id);
-            businessObject.UltimoLancamento = DateTime.Now;                        
-            msg = PagamentoPeriodico.TrySave(ref businessObject);
-
-            return msg;
         }
 
         [Serializable]

@@ -1041,16 +1041,22 @@ namespace FinanceiroLibrary.Contas.RecebimentosPeriodicos
 
             lancamento.Data = data.AddDays(Math.Min(item.VencimentoDia, DateTime.DaysInMonth(Ano, Mes)) - 1);
 
-            Mensagem mensagemLancamento = Lancamento.TrySave(ref lancamento);
-
-            if (!mensagemLancamento.Sucesso)
+            using (var transacao = new System.Transactions.TransactionScope())
             {
-                return mensagemLancamento;
-            }
+                Mensagem mensagemLancamento = Lancamento.TrySave(ref lancamento);
 
-            RecebimentoPeriodico recebimentoPeriodico = RecebimentoPeriodico.Get(item.Id);
-            recebimentoPeriodico.UltimoLancamento = DateTime.Now;
-            return TrySave(ref recebimentoPeriodico);
+                if (!mensagemLancamento.Sucesso)
+                {
+                    return mensagemLancamento;
+                }
+
+                RecebimentoPeriodico recebimentoPeriodico = RecebimentoPeriodico.Get(item.Id);
+                recebimentoPeriodico.UltimoLancamento = DateTime.Now;
+                Mensagem mensagem = TrySave(ref recebimentoPeriodico);
+                if (mensagem.Sucesso)
+                    transacao.Complete();
+                return mensagem;
+            }
         }
 
         #endregion

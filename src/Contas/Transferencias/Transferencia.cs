@@ -1050,8 +1050,12 @@ namespace FinanceiroLibrary.Contas.Transferencias
       objLancamentoDe.TransferenciaNumero = numero;
       objLancamentoPara.TransferenciaNumero = numero;
 
-      objLancamentoDe.Save();
-      objLancamentoPara.Save();
+      using (var transacao = new System.Transactions.TransactionScope())
+      {
+        objLancamentoDe.Save();
+        objLancamentoPara.Save();
+        transacao.Complete();
+      }
 
       #endregion
 
