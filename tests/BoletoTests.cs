@@ -170,8 +170,8 @@ namespace FinanceiroLibrary.Tests
             Assert.Equal(boleto.Id, id);
 
             Boleto achado;
-            Assert.True(Boleto.ObterPorNossoNumero(boleto.NossoNumero, out achado).Sucesso);
-            Assert.Equal("Nenhum boleto encontrado com o nosso número 99999.", Boleto.ObterPorNossoNumero(99999, out achado).Descricao);
+            Assert.True(Boleto.ObterPorNossoNumero(boleto.NossoNumero, conta.Id, out achado).Sucesso);
+            Assert.Equal("Nenhum boleto encontrado com o nosso número 99999.", Boleto.ObterPorNossoNumero(99999, conta.Id, out achado).Descricao);
         }
 
         [Fact]

@@ -29,8 +29,7 @@ namespace FinanceiroLibrary.Tests
         }
 
         /// <summary>
-        /// A boleto account of its own nosso número range (the return finds a boleto by nosso número alone); the Caixa's
-        /// has 17 digits, starting with 14 for the carteira RG.
+        /// A boleto account of its own nosso número range; the Caixa's has 17 digits, starting with 14 for the carteira RG.
         /// </summary>
         private static Conta ContaBoleto(int banco, int cnab, string carteira = "09")
         {
@@ -107,6 +106,10 @@ namespace FinanceiroLibrary.Tests
             var rejeitado = BoletoTests.Salvo(conta, DateTime.Today.AddDays(10));
             var lancamentoId = BoletoTests.Vincular(pago);
             BoletoTests.Vincular(rejeitado);
+            var outra = BoletoTests.ContaBoleto(237, 400, conta.InicioNossoNumero, conta.FimNossoNumero);
+            var mesmoNumero = BoletoTests.Salvo(outra, DateTime.Today.AddDays(10));
+            Assert.Equal(pago.NossoNumero, mesmoNumero.NossoNumero);
+            BoletoTests.Vincular(mesmoNumero);
 
             var linhas = Remessa(conta, TipoArquivo.CNAB400, pago, rejeitado);
             Assert.Equal(new[] { '0', '1', '1', '9' }, linhas.Select(l => l[0]));
@@ -148,6 +151,18 @@ namespace FinanceiroLibrary.Tests
             var ocorrencia = Assert.Single(Boleto.Get(rejeitado.Id).ObterOcorrencias());
             Assert.Equal("03", ocorrencia.OcorrenciaCodigo);
             Assert.Equal(arquivo.NomeArquivo, ocorrencia.ArquivoRetornoNome);
+
+            // The other account's return pays its own boleto of the same nosso número.
+            var daOutra = Remessa(outra, TipoArquivo.CNAB400, mesmoNumero);
+            daOutra[0] = Campo(daOutra[0], 2, "2RETORNO");
+            daOutra[1] = Resposta(daOutra[1], "06", "", 200m, 0m);
+            var arquivoDaOutra = ArquivoRetorno(outra, daOutra);
+            retorno = new ArquivoRetornoCNAB400();
+            retorno.LerArquivoRetorno(banco, arquivoDaOutra.ArquivoStream);
+            Boleto.ProcessarRetornoCNAB400(banco, retorno.ListaDetalhe.Single(), outra, ref alertas, ref jaProcessadas, ref duplicados, ref processados, ref pagos,
+                ref registrados, ref semRegistro, ref valorInferior, ref tarifas, "retorno", arquivoDaOutra);
+            Assert.Equal("", alertas + jaProcessadas);
+            Assert.True(Boleto.Get(mesmoNumero.Id).Pago);
 
             Papeis(pagamento.Id);
             var pesquisa = RetornaPagamentoPesquisa.New();

@@ -2037,13 +2037,13 @@ namespace FinanceiroLibrary.Boletos
             return mensagem;
         }
 
-        public static Mensagem ObterPorNossoNumero(long nossoNumero, out Boleto boleto)
+        public static Mensagem ObterPorNossoNumero(long nossoNumero, Guid contaBancariaId, out Boleto boleto)
         {
             boleto = null;
             Mensagem mensagem = new Mensagem();
 
             Guid boletoId;
-            mensagem = BoletoViewListInfo.TryGetId(string.Format("NossoNumero = {0}", nossoNumero), out boletoId);
+            mensagem = BoletoViewListInfo.TryGetId(string.Format("NossoNumero = {0} AND ContaBancariaId = '{1}'", nossoNumero, contaBancariaId), out boletoId);
             if (!mensagem.Sucesso)
                 return mensagem;
 
@@ -2970,10 +2970,10 @@ namespace FinanceiroLibrary.Boletos
         private static Mensagem CarregarBoletoConformeRetorno(Contas.Conta contaBancaria, long nossoNumero, string agencia, string conta, out Boleto boleto)
         {
             boleto = null;
-            contaBancaria = null;
             Mensagem mensagem = new Mensagem();
 
-            mensagem = ObterPorNossoNumero(nossoNumero, out boleto);
+            mensagem = ObterPorNossoNumero(nossoNumero, contaBancaria.Id, out boleto);
+            contaBancaria = null;
             if (!mensagem.Sucesso)
                 return mensagem;
 
