@@ -82,6 +82,10 @@ namespace FinanceiroLibrary.Tests
             var pagamento = ContaTests.Salva(nome + " pagamentos", ContaTipoEnum.Pagamento, unidade.Item2);
             ContaTests.Salva(nome + " de outro grupo");
 
+            // An account that the user may not see is left out, unless the caller may see them all.
+            Assert.Empty(ContaConsultaViewListInfo.GetByFiltroContaNome(Guid.Empty, unidade.Item2, unidade.Item1, ContaTipoEnum.Capital, nome, false));
+            Assert.Equal(caixa.Id, ContaConsultaViewListInfo.GetByFiltroContaNome(Guid.Empty, unidade.Item2, unidade.Item1, ContaTipoEnum.Capital, nome, true).Single().Id);
+            Papeis(new[] { caixa, inativa, pagamento }.Select(c => Conta.STR_ContaGet + "_" + c.Id).ToArray());
             var achadas = ContaConsultaViewListInfo.GetByFiltroContaNome(Guid.Empty, unidade.Item2, unidade.Item1, ContaTipoEnum.Capital, nome, false);
             Assert.Equal(caixa.Id, achadas.Single().Id);
             Assert.Equal("Filial", achadas[0].UnidadeOrganizacionalNomeFantasia);

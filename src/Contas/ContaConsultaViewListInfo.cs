@@ -126,7 +126,7 @@ namespace FinanceiroLibrary.Contas
       else
         commandText = string.Format("SELECT * FROM dbo.Financeiro_Contas_Consulta_View WITH (NOLOCK) {0}{1}", sqlWhere, sortOrder);
       
-      
+      int rowsRead = 0;
       using (var command = cn.CreateCommand())
       {
         command.CommandType = CommandType.Text;
@@ -135,20 +135,23 @@ namespace FinanceiroLibrary.Contas
         {
           while (dr.Read())
           {
-    				Add(ContaConsultaViewChildInfo.Get(dr));
+            rowsRead++;
+            var item = ContaConsultaViewChildInfo.Get(dr);
+            if (Conta.CanGetObject(item.Id) || criteria.PodeVerTodasContas)
+              Add(item);
           }
         }
       }
       _totalRowCount = Count;
       if (criteria.RowStart > 0 && criteria.RowEnd > 0 && criteria.RowStart != criteria.RowEnd)
       {
-        if ((criteria.RowEnd - criteria.RowStart) + 1 == this.Count)
+        if ((criteria.RowEnd - criteria.RowStart) + 1 == rowsRead)
         {
           if (criteria.RetrieveTotalRowCount)
             _totalRowCount = ContaConsultaViewListInfo.GetCount(criteria.Filter);
         }
         else
-          _totalRowCount = this.Count + criteria.RowStart - 1;
+          _totalRowCount = rowsRead + criteria.RowStart - 1;
       }
     }
 
