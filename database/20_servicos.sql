@@ -191,10 +191,11 @@ BEGIN
     DELETE t FROM Servicos_Tipos t WHERE t.Id = Id;
 END //
 
--- The rows of the view that meet the filter (a WHERE condition; empty: all).
-CREATE PROCEDURE Servicos_Tipos_GetList(IN Filter TEXT)
+-- The rows of the view that meet the filter (a WHERE condition; empty: all), in the order asked (empty: by name).
+CREATE PROCEDURE Servicos_Tipos_GetList(IN Filter TEXT, IN `Order` TEXT)
 BEGIN
-    SET @sql = CONCAT('SELECT * FROM Servicos_Tipos_View', IF(IFNULL(Filter, '') = '', '', CONCAT(' WHERE ', Filter)), ' ORDER BY Nome');
+    SET @sql = CONCAT('SELECT * FROM Servicos_Tipos_View', IF(IFNULL(Filter, '') = '', '', CONCAT(' WHERE ', Filter)),
+        ' ORDER BY ', IF(IFNULL(`Order`, '') = '', 'Nome', `Order`));
     PREPARE consulta FROM @sql;
     EXECUTE consulta;
     DEALLOCATE PREPARE consulta;
@@ -338,10 +339,11 @@ BEGIN
     DELETE i FROM Servicos_ItensMedicao i WHERE i.Id = Id;
 END //
 
--- The rows of the view that meet the filter (a WHERE condition; empty: all).
-CREATE PROCEDURE Servicos_ItensMedicao_GetList(IN Filter TEXT)
+-- The rows of the view that meet the filter (a WHERE condition; empty: all), in the order asked (empty: by service name).
+CREATE PROCEDURE Servicos_ItensMedicao_GetList(IN Filter TEXT, IN `Order` TEXT)
 BEGIN
-    SET @sql = CONCAT('SELECT * FROM Servicos_ItensMedicao_View', IF(IFNULL(Filter, '') = '', '', CONCAT(' WHERE ', Filter)), ' ORDER BY ServicoNome');
+    SET @sql = CONCAT('SELECT * FROM Servicos_ItensMedicao_View', IF(IFNULL(Filter, '') = '', '', CONCAT(' WHERE ', Filter)),
+        ' ORDER BY ', IF(IFNULL(`Order`, '') = '', 'ServicoNome', `Order`));
     PREPARE consulta FROM @sql;
     EXECUTE consulta;
     DEALLOCATE PREPARE consulta;

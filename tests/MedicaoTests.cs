@@ -149,6 +149,8 @@ namespace FinanceiroLibrary.Tests
 
             var itens = ItemMedicaoViewListInfo.Get(string.Format("MedicaoId = '{0}'", medicao.Id));
             Assert.Equal(2, itens.Count);
+            Assert.Equal(new[] { 4, 10 }, ItemMedicaoViewListInfo.Get(string.Format("MedicaoId = '{0}'", medicao.Id), "Quantidade").Select(i => i.Quantidade));
+            Assert.Equal(new[] { 10, 4 }, ItemMedicaoViewListInfo.Get(string.Format("MedicaoId = '{0}'", medicao.Id), "Quantidade DESC").Select(i => i.Quantidade));
             int indice;
             var vinculado = Guid.NewGuid();
             itens[1].ItemServicoVinculadoId = vinculado;

@@ -37,6 +37,9 @@ namespace FinanceiroLibrary.Tests
             Assert.True(TipoServico.TrySelect(out vinculados, "Vinculo = ?", vinculo).Sucesso);
             Assert.Equal(tipo.Id, vinculados.Single().Id);
 
+            Sql("INSERT INTO Servicos_Tipos (Id, Nome, Vinculo, UnidadeId, CentroCustoId) VALUES (@p0, 'Área', @p1, @p2, @p3)", Guid.NewGuid(), vinculo, unidade, centro.Id);
+            Assert.Equal(new[] { "Desconto de área", "Área" }, TipoServicoViewListInfo.Get(string.Format("Vinculo = '{0}'", vinculo), "Nome DESC").Select(t => t.Nome));
+            Sql("DELETE FROM Servicos_Tipos WHERE Vinculo = @p0 AND Nome = 'Área'", vinculo);
             var lista = TipoServicoViewListInfo.Get(string.Format("Vinculo = '{0}'", vinculo));
             lista.Single().ValorUnitario = 15m;
             Assert.True(TipoServicoViewListInfo.TrySave(ref lista).Sucesso);

@@ -67,6 +67,7 @@ namespace FinanceiroLibrary.Medicoes
                 cm.CommandText = "Servicos_ItensMedicao_GetList";
 
                 cm.Parameters.AddWithValue("@Filter", criteria.Filter);
+                cm.Parameters.AddWithValue("@Order", criteria.Order);
 
                 using (Csla.Data.SafeDataReader dr = new Csla.Data.SafeDataReader(cm.ExecuteReader()))
                 {

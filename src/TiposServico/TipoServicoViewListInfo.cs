@@ -67,6 +67,7 @@ namespace FinanceiroLibrary.TiposServico
                 cm.CommandText = "Servicos_Tipos_GetList";
 
                 cm.Parameters.AddWithValue("@Filter", criteria.Filter);
+                cm.Parameters.AddWithValue("@Order", criteria.Order);
 
                 using (Csla.Data.SafeDataReader dr = new Csla.Data.SafeDataReader(cm.ExecuteReader()))
                 {
